@@ -1,0 +1,76 @@
+using MTD.Business;
+using MTD.Services;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace MTD.Views
+{
+    /// <summary>
+    /// End-of-map results for Element maps: rank and reward from total damage.
+    /// </summary>
+    public class FinishElementMapPanelView : FinishMapPanelView
+    {
+        public Text RankText;
+        public Text DamageText;
+        public Text RewardValueText;
+
+        public override void Init()
+        {
+            base.Init();
+            var userMap = UserService.GetMap(UserService.UserData.CurrentMapId);
+            DamageText.text = $"{UserService.GetUIText("DamageText")}: {Converters.ShortDamageNumber(UserService.UserData.TotalDamage)}";
+            RankText.text = $"{UserService.GetUIText("RankText")} {UserService.GetRank(userMap.MapLevel, UserService.UserData.TotalDamage)}";
+            var award = UserService.GetRankReward(userMap.MapLevel, UserService.UserData.TotalDamage);
+            RewardValueText.text = $"+{award}";
+        }
+
+        public void OnBtnSelectMapClick()
+        {
+            SoundManager.PlayButtonGeneral();
+            ViewManager.NewSelectMapPanelView.Init();
+            ViewManager.NewSelectMapPanelView.Show();
+        }
+
+        public void OnBtnRankingClick()
+        {
+            SoundManager.PlayButtonGeneral();
+
+            // A signed-out player is sent to log in; on success the score is submitted rather than
+            // the leaderboard opened.
+            if (!FacebookService.IsLoggedIn)
+            {
+                ViewManager.ShowFBLogin(false, () =>
+                {
+                    if (FacebookService.IsLoggedIn)
+                    {
+                        var userMap = UserService.GetMap(UserService.UserData.CurrentMapId);
+
+                        // Only Element maps submit a score; Hard uses board 2, every other level
+                        // board 1.
+                        if (userMap.MapType == "Element")
+                        {
+                            var mode = 0;
+
+                            if(userMap.MapLevel == "Hard")
+                            {
+                                mode = 2;
+                            }
+                            else
+                            {
+                                mode = 1;
+                            }
+
+                            FacebookService.SubmitScore(mode, UserService.UserData.TotalDamage);
+                        }
+                    }
+                });
+            }
+            else
+            {
+                var map = UserService.GetMap(UserService.UserData.CurrentMapId);
+                ViewManager.LeaderboardPanelView.Show();
+                ViewManager.LeaderboardPanelView.Init(map);
+            }
+        }
+    }
+}
