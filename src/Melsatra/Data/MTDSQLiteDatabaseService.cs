@@ -4,7 +4,6 @@ using SQLite4Unity3d;
 using MTD.Models;
 using MTD.Models.DB;
 using Melsatra;
-using MiniJSON;
 using UnityEngine;
 using Melsatra.Data;
 
