@@ -1,7 +1,5 @@
-using MTD.Service;
 
 using UnityEngine;
-using MTD.Util;
 using MTD.Models;
 using MTD.Services;
 namespace MTD.Business{

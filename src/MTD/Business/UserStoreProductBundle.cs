@@ -1,9 +1,7 @@
 using System.ComponentModel;
 
-using MTD.Service;
 
 using UnityEngine;
-using MTD.Util;
 using MTD.Models;
 using MTD.Services;
 namespace MTD.Business{

@@ -2,10 +2,8 @@ using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
 
-using MTD.Service;
 
 using UnityEngine;
-using MTD.Util;
 using MTD.Models;
 using MTD.Services;
 namespace MTD.Business{

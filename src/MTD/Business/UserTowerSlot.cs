@@ -1,10 +1,8 @@
 using System.ComponentModel;
 using System.Collections.Generic;
 
-using MTD.Service;
 
 using UnityEngine;
-using MTD.Util;
 using MTD.Models;
 using MTD.Services;
 namespace MTD.Business{

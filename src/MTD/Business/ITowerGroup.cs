@@ -1,0 +1,9 @@
+namespace MTD.Business
+{
+    /// <summary>
+    /// Marks the user's side of a tower group (UserTowerGroup).
+    /// </summary>
+    public interface ITowerGroup
+    {
+    }
+}
