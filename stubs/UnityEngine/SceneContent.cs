@@ -1,0 +1,83 @@
+// Stand-in for the Unity engine's scene and prefab files: the start builds in code what the scene would
+// hold. A component that comes from the scene or a prefab gets, for each serialized reference (a public
+// field of a GameObject or Component type) that nothing set, a blank child object of the field's name
+// carrying that component.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class SceneContent
+	{
+		/// <summary>An object of the scene with a component as the scene would hold it.</summary>
+		public static T Create<T>(string name, Transform parent = null, bool active = true) where T : Component
+		{
+			return Add<T>(new GameObject(name, active, parent));
+		}
+
+		/// <summary>A component as the scene or a prefab would hold it: its unset references get blanks.</summary>
+		public static T Add<T>(GameObject go) where T : Component
+		{
+			return (T)go.AddComponent(typeof(T), true);
+		}
+
+		/// <summary>A prefab: an asset outside the scene, to be copied with Object.Instantiate.</summary>
+		public static GameObject Prefab(string name)
+		{
+			return new GameObject(name, true, null, true);
+		}
+
+		internal static IEnumerable<FieldInfo> SerializedFields(Type type)
+		{
+			for (Type t = type; t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (!f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly)
+					{
+						yield return f;
+					}
+				}
+			}
+		}
+
+		internal static void Fill(GameObject go)
+		{
+			foreach (Component c in go.components.ToList())
+			{
+				FillComponent(c);
+			}
+			foreach (Transform child in go.transform.children.ToList())
+			{
+				Fill(child.gameObject);
+			}
+		}
+
+		internal static void FillComponent(Component c)
+		{
+			foreach (FieldInfo f in SerializedFields(c.GetType()))
+			{
+				Type type = f.FieldType;
+				if ((type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || (f.GetValue(c) as Object) != null)
+				{
+					continue;
+				}
+				// A game component that refers to one of its enclosing objects' components gets that one.
+				Component up = null;
+				for (Transform t = c.transform.parent; up == null && t != null && type.Assembly != typeof(Object).Assembly; t = t.parent)
+				{
+					up = t.gameObject.components.FirstOrDefault(type.IsInstanceOfType);
+				}
+				if (up != null)
+				{
+					f.SetValue(c, up);
+					continue;
+				}
+				var blank = new GameObject(f.Name, true, c.transform);
+				f.SetValue(c, type == typeof(GameObject) ? blank : typeof(Transform).IsAssignableFrom(type) ? blank.transform : (object)blank.AddComponent(type, true));
+			}
+		}
+	}
+}
