@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Melsatra;
 using MTD.Business;
 using MTD.Managers;
-using Stores;
 
 namespace MTD.Views
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
-using MTD.Domain.Services;
-using MTD.Data.Services;
 using MTD.Services;
 using MTD.Business;
 using System.Linq;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using MTD.Business;
 using MTD.Services;
 using MTD.Views;
-using MTD.Models.ViewModels;
 
 namespace MTD.Views
 {

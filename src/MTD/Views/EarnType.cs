@@ -1,13 +1,9 @@
 using UnityEngine;
 
-using ModestTree;
-using Zenject;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using TMPro;
 using DG.Tweening;
 using MTD.Business;
-using MTD.Controllers;
 using MTD.Services;
 
 #if PURCHASESDK

@@ -184,12 +184,12 @@ namespace MTD.Views
             foreach (PlayerSkillButtonView view in SkillButtonList)
             {
                 // Skills are blocked in every action state except WaveActive.
-                view.UpdateSkillBlock(UserService.UserData.ActionType != UserGameActionType.WaveActive);
+                view.UpdateSkillBlock(UserService.UserData.ActionType != GameActionType.WaveActive);
             }
 
             foreach (PlayerSkillButtonView view in MasterSkillButtonList)
             {
-                view.UpdateSkillBlock(UserService.UserData.ActionType != UserGameActionType.WaveActive);
+                view.UpdateSkillBlock(UserService.UserData.ActionType != GameActionType.WaveActive);
             }
         }
 
@@ -269,7 +269,7 @@ namespace MTD.Views
         public void OnOpenMenuButtonClick()
         {
             // The menu cannot be opened after a lost wave.
-            if(UserService.UserData.ActionType == UserGameActionType.WaveLose)
+            if(UserService.UserData.ActionType == GameActionType.WaveLose)
             {
                 return;
             }
@@ -286,17 +286,17 @@ namespace MTD.Views
 
             // Each tutorial step is finished before the next one starts, so they advance in order
             // only when the current step is active.
-            if (UserService.IsTutorialStarted(TutorialName.UpgradeSkillOpenMenu))
+            if (UserService.IsTutorialStarted(Tutorial.UpgradeSkillOpenMenu))
             {
-                UserService.CheckFinishTutorial(TutorialName.UpgradeSkillOpenMenu);
-                UserService.CheckStartTutorial(TutorialName.UpgradeSkillButton);
+                UserService.CheckFinishTutorial(Tutorial.UpgradeSkillOpenMenu);
+                UserService.CheckStartTutorial(Tutorial.UpgradeSkillButton);
             }
         }
 
         public void OnOpenEditButtonClick()
         {
             // Edit mode cannot be opened after a lost wave.
-            if (UserService.UserData.ActionType == UserGameActionType.WaveLose)
+            if (UserService.UserData.ActionType == GameActionType.WaveLose)
             {
                 return;
             }
@@ -315,23 +315,23 @@ namespace MTD.Views
 
             // At most one tutorial branch runs per press. The first started step wins, in wave
             // order.
-            if (UserService.IsTutorialStarted(TutorialName.Wave1OpenEdit))
+            if (UserService.IsTutorialStarted(Tutorial.Wave1OpenEdit))
             {
                 TrackEventService.TrackEvent("funnel_a_07_tapeditmenu");
-                UserService.CheckFinishTutorial(TutorialName.Wave1OpenEdit);
-                UserService.CheckStartTutorial(TutorialName.Wave1SelectTowerSlot);
+                UserService.CheckFinishTutorial(Tutorial.Wave1OpenEdit);
+                UserService.CheckStartTutorial(Tutorial.Wave1SelectTowerSlot);
             }
-            else if (UserService.IsTutorialStarted(TutorialName.Wave2OpenEdit))
+            else if (UserService.IsTutorialStarted(Tutorial.Wave2OpenEdit))
             {
                 TrackEventService.TrackEvent("funnel_a_11_tapeditmenu");
-                UserService.CheckFinishTutorial(TutorialName.Wave2OpenEdit);
-                UserService.CheckStartTutorial(TutorialName.Wave2UpgradeButton);
+                UserService.CheckFinishTutorial(Tutorial.Wave2OpenEdit);
+                UserService.CheckStartTutorial(Tutorial.Wave2UpgradeButton);
             }
-            else if (UserService.IsTutorialStarted(TutorialName.Wave3OpenEdit))
+            else if (UserService.IsTutorialStarted(Tutorial.Wave3OpenEdit))
             {
                 TrackEventService.TrackEvent("funnel_a_17_tapeditmenu");
-                UserService.CheckFinishTutorial(TutorialName.Wave3OpenEdit);
-                UserService.CheckStartTutorial(TutorialName.Wave3SelectTowerSlot);
+                UserService.CheckFinishTutorial(Tutorial.Wave3OpenEdit);
+                UserService.CheckStartTutorial(Tutorial.Wave3SelectTowerSlot);
             }
         }
 
@@ -346,10 +346,10 @@ namespace MTD.Views
             ToggleMenuContainerToHUD();
             ViewManager.ToggleClose(null);
 
-            if (UserService.IsTutorialStarted(TutorialName.UpgradeSkillCloseMenu))
+            if (UserService.IsTutorialStarted(Tutorial.UpgradeSkillCloseMenu))
             {
-                UserService.CheckFinishTutorial(TutorialName.UpgradeSkillCloseMenu);
-                UserService.CheckStartTutorial(TutorialName.UpgradeSkillLikeBubble);
+                UserService.CheckFinishTutorial(Tutorial.UpgradeSkillCloseMenu);
+                UserService.CheckStartTutorial(Tutorial.UpgradeSkillLikeBubble);
             }
         }
 
@@ -435,23 +435,23 @@ namespace MTD.Views
             ViewManager.MapView.SetObstacleAlpha(1f);
             UpgradeTowerNotice.SetActive(UserService.CanUpgradeAssignedTower());
 
-            if (UserService.IsTutorialStarted(TutorialName.Wave1CloseEdit))
+            if (UserService.IsTutorialStarted(Tutorial.Wave1CloseEdit))
             {
                 TrackEventService.TrackEvent("funnel_a_10_tapexit");
-                UserService.CheckFinishTutorial(TutorialName.Wave1CloseEdit);
-                UserService.CheckStartTutorial(TutorialName.Wave1LikeBubble);
+                UserService.CheckFinishTutorial(Tutorial.Wave1CloseEdit);
+                UserService.CheckStartTutorial(Tutorial.Wave1LikeBubble);
             }
-            else if (UserService.IsTutorialStarted(TutorialName.Wave2CloseEdit))
+            else if (UserService.IsTutorialStarted(Tutorial.Wave2CloseEdit))
             {
                 TrackEventService.TrackEvent("funnel_a_13_tapexit");
-                UserService.CheckFinishTutorial(TutorialName.Wave2CloseEdit);
-                UserService.CheckStartTutorial(TutorialName.Wave2LikeBubble);
+                UserService.CheckFinishTutorial(Tutorial.Wave2CloseEdit);
+                UserService.CheckStartTutorial(Tutorial.Wave2LikeBubble);
             }
-            else if (UserService.IsTutorialStarted(TutorialName.Wave3CloseEdit))
+            else if (UserService.IsTutorialStarted(Tutorial.Wave3CloseEdit))
             {
                 TrackEventService.TrackEvent("funnel_a_19_tapexit");
-                UserService.CheckFinishTutorial(TutorialName.Wave3CloseEdit);
-                UserService.CheckStartTutorial(TutorialName.Wave3LikeBubble);
+                UserService.CheckFinishTutorial(Tutorial.Wave3CloseEdit);
+                UserService.CheckStartTutorial(Tutorial.Wave3LikeBubble);
             }
         }
 
@@ -502,7 +502,7 @@ namespace MTD.Views
             ViewManager.MapView.SetObstacleAlpha(1f);
             UpgradeTowerNotice.SetActive(UserService.CanUpgradeAssignedTower());
             // The wave starts only after the HUD and the map are restored.
-            UserService.UpdateGameAction(UserGameActionType.WaveActive);
+            UserService.UpdateGameAction(GameActionType.WaveActive);
         }
         
         /// <summary>
@@ -545,10 +545,10 @@ namespace MTD.Views
         {
             // The edit button is visible during any OpenEdit tutorial step, and always once
             // Wave3LikeBubble is finished.
-            if(UserService.IsTutorialFinished(TutorialName.Wave3LikeBubble) || 
-                UserService.IsTutorialStarted(TutorialName.Wave1OpenEdit) || 
-                UserService.IsTutorialStarted(TutorialName.Wave2OpenEdit) ||
-                UserService.IsTutorialStarted(TutorialName.Wave3OpenEdit))
+            if(UserService.IsTutorialFinished(Tutorial.Wave3LikeBubble) || 
+                UserService.IsTutorialStarted(Tutorial.Wave1OpenEdit) || 
+                UserService.IsTutorialStarted(Tutorial.Wave2OpenEdit) ||
+                UserService.IsTutorialStarted(Tutorial.Wave3OpenEdit))
             {
                 OpenEditButton.gameObject.SetActive(true);
                 // When the button is shown, it fades in from its current alpha. Its alpha is 0
@@ -561,7 +561,7 @@ namespace MTD.Views
                 OpenEditButton.gameObject.SetActive(false);
             }
 
-            if (UserService.IsTutorialFinished(TutorialName.Wave3LikeBubble))
+            if (UserService.IsTutorialFinished(Tutorial.Wave3LikeBubble))
             {
                 OpenMenuButton.gameObject.SetActive(true);
                 OpenMenuButton.DOFade(1, 0.2f).SetUpdate(true);
@@ -572,7 +572,7 @@ namespace MTD.Views
                 OpenMenuButton.gameObject.SetActive(false);
             }
 
-            if (UserService.IsTutorialFinished(TutorialName.Wave2SkillBubble))
+            if (UserService.IsTutorialFinished(Tutorial.Wave2SkillBubble))
             {
                 
                 SkillContainer.gameObject.SetActive(true);
@@ -587,7 +587,7 @@ namespace MTD.Views
             // Once Wave1LikeBubble is finished, the master coin view is shown without a fade,
             // since it has no CanvasGroup. In the else branch only CoinContainer is hidden, and
             // MasterCoinContainer is left as it was.
-            if (UserService.IsTutorialFinished(TutorialName.Wave1LikeBubble))
+            if (UserService.IsTutorialFinished(Tutorial.Wave1LikeBubble))
             {
                 if(CurrentMenuType == "HUDMaster")
                 {

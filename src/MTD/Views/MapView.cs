@@ -7,7 +7,6 @@ using Melsatra;
 using MTD.Business;
 using MTD.Managers;
 using DG.Tweening;
-using AssemblyCSharp;
 
 namespace MTD.Views
 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+using Spine.Unity;
 
 namespace MTD.Views
 {
@@ -69,7 +70,7 @@ namespace MTD.Views
         /// </summary>
         private void UpdateBaseHealth()
         {
-            UserPlayerSkill userPlayerSkill = UserService.GetUserPlayerSkill((int)ActiveSkillType.Obstacle);
+            UserPlayerSkill userPlayerSkill = UserService.GetUserPlayerSkill(PlayerSkillId.CoinObstacleLevelUp);
             if (userPlayerSkill != null && userPlayerSkill.CurrentPlayerSkillUpgrade != null)
             {
                 _baseHealth = (int)userPlayerSkill.CurrentPlayerSkillUpgrade.Amount;
@@ -82,7 +83,7 @@ namespace MTD.Views
 
         private void ResetSkeletonData()
         {
-            UserPlayerSkill userPlayerSkill = UserService.GetUserPlayerSkill((int)ActiveSkillType.Obstacle);
+            UserPlayerSkill userPlayerSkill = UserService.GetUserPlayerSkill(PlayerSkillId.CoinObstacleLevelUp);
             // Upgrade level is 1-based and indexes the skin array; levels beyond the array keep
             // the current skeleton.
             if (userPlayerSkill != null && userPlayerSkill.CurrentPlayerSkillUpgrade != null && (userPlayerSkill.CurrentPlayerSkillUpgrade.Level - 1) < ObstacleDataAssets.Length)

@@ -25,7 +25,7 @@ namespace MTD.Views
 			PlayerAnimator.InitWithAnimation("Idle");
 			// The chest throw plays only until the Wave3LikeBubble tutorial is finished;
 			// afterwards the player starts idle.
-			if (!UserService.IsTutorialFinished(TutorialType.Wave3LikeBubble))
+			if (!UserService.IsTutorialFinished(Tutorial.Wave3LikeBubble))
 			{
 				PlayerAnimator.StopAnimation();
 				PlayerAnimator.PlayAnimation("ChestTransitionIn");
@@ -82,7 +82,7 @@ namespace MTD.Views
 				case "chest_throw":
 					ViewManager.MapView.PlayTreasureChestAnimation("TransitionIn");
 					SoundManager.Play("sfx_place_treasure_box");
-					UserService.CheckStartTutorial(TutorialType.Wave1Bubble);
+					UserService.CheckStartTutorial(Tutorial.Wave1Bubble);
 					break;
 			}
 		}

@@ -54,7 +54,7 @@ namespace MTD.Views
 			_targetWaypoint = null;
 			// Sets the Cooldown state directly without walking out.
 			transform.position = ViewManager.MapView.WaypointDict[MapTargetType.NpcEntrance].position;
-			UserService.UpdateSalesmanAction(SalesmanActionType.Cooldown);
+			UserService.UpdateSalesmanAction(NpcActionType.Cooldown);
 		}
 		#endregion /Public methods
 
@@ -63,13 +63,13 @@ namespace MTD.Views
 		{
 			switch (UserSalesman.ActionType)
 			{
-				case SalesmanActionType.Come:
+				case NpcActionType.Come:
 					ViewManager.TransitionOverlayView.ShowNPCAppearOverlay(true);
 
 					SalesmanAnimator.PlayAnimation("Walk", true);
 					Move(new List<Transform>() { ViewManager.MapView.WaypointDict[MapTargetType.NpcEntrance], ViewManager.MapView.WaypointDict[MapTargetType.NpcTriggerSpot], ViewManager.MapView.WaypointDict[MapTargetType.NpcSpot] });
 					break;
-				case SalesmanActionType.Active:
+				case NpcActionType.Active:
 					ViewManager.TowerListView.TowerClearTargetAndDebuff();
 					SalesmanAnimator.PlayAnimation("Idle", true);
 
@@ -101,11 +101,11 @@ namespace MTD.Views
 						}
 					}
 					break;
-				case SalesmanActionType.Leave:
+				case NpcActionType.Leave:
 					SalesmanAnimator.PlayAnimation("Walk", true);
 					Move(new List<Transform>() { ViewManager.MapView.WaypointDict[MapTargetType.NpcSpot], ViewManager.MapView.WaypointDict[MapTargetType.NpcEntrance] });
 					break;
-				case SalesmanActionType.LeaveSadly:
+				case NpcActionType.LeaveSadly:
 					SalesmanAnimator.PlayAnimation("WalkSad", true);
 					Move(new List<Transform>() { ViewManager.MapView.WaypointDict[MapTargetType.NpcSpot], ViewManager.MapView.WaypointDict[MapTargetType.NpcEntrance] });
 					break;
@@ -145,12 +145,12 @@ namespace MTD.Views
 				// reach final destination
 				switch (UserSalesman.ActionType)
 				{
-					case SalesmanActionType.Come:
-						UserService.UpdateSalesmanAction(SalesmanActionType.Active);
+					case NpcActionType.Come:
+						UserService.UpdateSalesmanAction(NpcActionType.Active);
 						break;
-					case SalesmanActionType.Leave:
-					case SalesmanActionType.LeaveSadly:
-						UserService.UpdateSalesmanAction(SalesmanActionType.Cooldown);
+					case NpcActionType.Leave:
+					case NpcActionType.LeaveSadly:
+						UserService.UpdateSalesmanAction(NpcActionType.Cooldown);
 						break;
 				}
 			}
@@ -160,7 +160,7 @@ namespace MTD.Views
 				_targetWaypoint = _path[_wayPointIndex];
 				// Player reacts as the salesman heads to its final spot; this relies on the
 				// waypoint object's name.
-				if(UserSalesman.ActionType == SalesmanActionType.Come && _targetWaypoint.name == "NpcSpot")
+				if(UserSalesman.ActionType == NpcActionType.Come && _targetWaypoint.name == "NpcSpot")
 				{
 					ViewManager.MapView.PlayPlayerAnimation("SalesmanEnter");
 				}

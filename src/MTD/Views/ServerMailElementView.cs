@@ -14,9 +14,9 @@ namespace MTD.Views
         public Text MailTitleText;
         public Image MailCurrencyIcon;
 
-        public MailService.MailInfo MailInfo { get; set; }
+        public Melsatra.MailService.MailInfo MailInfo { get; set; }
         
-        public void Init(MailService.MailInfo mailInfo)
+        public void Init(Melsatra.MailService.MailInfo mailInfo)
         {
             MailInfo = mailInfo;
             

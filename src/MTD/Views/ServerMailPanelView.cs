@@ -114,11 +114,11 @@ namespace MTD.Views
         {
             ViewManager.ShowLoadingText(true);
                                         
-            MailService.MailService.Instance.RemoveMail(view.MailInfo.MailId, mailInfo =>
+            Melsatra.MailService.MailService.Instance.RemoveMail(view.MailInfo.MailId, mailInfo =>
             {
                 if (mailInfo != null)
                 {
-                    MailService.MailRewardInfo mailRewardInfo = null;
+                    Melsatra.MailService.MailRewardInfo mailRewardInfo = null;
                     if (mailInfo.RewardList.Count > 0)
                     {
                         // Only the first reward of a mail is granted here, matching the icon shown
@@ -142,7 +142,7 @@ namespace MTD.Views
             });
         }
 
-        void CollectMailReward(MailService.MailRewardInfo mailRewardInfo)
+        void CollectMailReward(Melsatra.MailService.MailRewardInfo mailRewardInfo)
         {
             if (mailRewardInfo == null)
             {

@@ -727,7 +727,7 @@ namespace MTD.Views
 			// entry for every index in that range, because the result is used directly.
 			for (int i = 1; i <= 20; i++) {
 				UserFriendInvite userFriendInvite = UserService.GetUserFriendInvite (i);
-				userFriendInvite.State = (int)FacebookService.InviteState.NotInvited;
+				userFriendInvite.State = (int)Melsatra.SocialPlatformService.FacebookService.InviteState.NotInvited;
 				Models.UserFriendInviteDao.Save (userFriendInvite);
 			}
 		}

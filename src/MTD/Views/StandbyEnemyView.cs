@@ -66,7 +66,7 @@ namespace MTD.Views
 		public override void Update()
 		{
 			// Everything, including skill cooldowns, freezes outside an active wave.
-			if (UserService.UserData.ActionType != UserActionType.WaveActive)
+			if (UserService.UserData.ActionType != GameActionType.WaveActive)
 			{
 				return;
 			}

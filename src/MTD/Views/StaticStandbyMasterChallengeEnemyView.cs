@@ -2,9 +2,7 @@ using UnityEngine;
 using MTD.Business;
 using Melsatra;
 using System.Collections.Generic;
-using bleak;
 using System;
-using Bolt;
 
 namespace MTD.Views
 {

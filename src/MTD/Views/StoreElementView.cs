@@ -118,7 +118,7 @@ namespace MTD.Views
                 case "PowerStone":
                 case "EvoGem":
                     StoreProductNameText.text = UserService.GetOtherText("StoreProductName", StoreProduct.StoreProductId);
-                    _totalAmount = StoreProduct.Amount;
+                    _totalAmount = (long)StoreProduct.Amount;
                     CurrencyContainer.gameObject.SetActive(true);
                     DescriptionContainer.gameObject.SetActive(false);
                     CurrencyIcon.sprite = ViewManager.UIAtlas.GetSprite(MTD.Business.CurrencyIcon.GetIconName(StoreProduct.ProductType));

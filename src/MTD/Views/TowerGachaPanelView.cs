@@ -79,7 +79,7 @@ namespace MTD.Views
 
             // The rare orb summon unlocks once the wave before OrbGachaRareUnlockWave has at least
             // one completion. The index is zero-based, so an unlock wave of 5 checks index 4.
-            var unlocked = UserService.GetUserWave(GameType.GameTypeInstance, (int)UserService.GetGeneralConfig("OrbGachaRareUnlockWave") - 1).CompleteCount > 0;
+            var unlocked = UserService.GetUserWave(1, (int)UserService.GetGeneralConfig("OrbGachaRareUnlockWave") - 1).CompleteCount > 0;
             OrbGachaRareContainer.SetActive(unlocked);
             OrbGachaRareBlock.SetActive(!unlocked);
             OrbGachaRareUnlockText.text = string.Format(UserService.GetUIText("UnlockAtWaveText"), (int)UserService.GetGeneralConfig("OrbGachaRareUnlockWave"));

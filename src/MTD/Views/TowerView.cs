@@ -5,8 +5,6 @@ using DG.Tweening;
 
 using MTD.Services;
 using MTD.Business;
-using MTD.Controllers;
-using MTD.Helpers;
 
 using Spine.Unity;
 using System.Collections;
