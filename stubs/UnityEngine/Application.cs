@@ -44,6 +44,12 @@ namespace UnityEngine
 
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
+		/// <summary>Ends every object of the scene (OnDisable, OnDestroy), as quitting the app does.</summary>
+		public static void Quit()
+		{
+			UnityEngine.SceneManagement.SceneManager.EndAll();
+		}
+
 		public static void OpenURL(string url)
 		{
 			Console.WriteLine("Open URL: " + url);

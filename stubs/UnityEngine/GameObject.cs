@@ -86,6 +86,11 @@ namespace UnityEngine
 			return components.OfType<T>().FirstOrDefault();
 		}
 
+		public T[] GetComponents<T>()
+		{
+			return components.OfType<T>().ToArray();
+		}
+
 		public T GetComponentInChildren<T>()
 		{
 			if (!activeInHierarchy)

@@ -23,6 +23,12 @@ namespace UnityEngine
 			return (T)go.AddComponent(typeof(T), true);
 		}
 
+		/// <summary>The objects of the loaded scene, for the host.</summary>
+		public static IEnumerable<GameObject> Objects
+		{
+			get { return GameObject.all.ToList(); }
+		}
+
 		/// <summary>A prefab: an asset outside the scene, to be copied with Object.Instantiate.</summary>
 		public static GameObject Prefab(string name)
 		{

@@ -26,6 +26,14 @@ namespace UnityEngine.SceneManagement
 			pending = sceneName;
 		}
 
+		internal static void EndAll()
+		{
+			foreach (GameObject g in GameObject.all.Where(g => g.transform.parent == null).ToList())
+			{
+				g.DestroyTree();
+			}
+		}
+
 		internal static void LoadPending()
 		{
 			string scene = pending;
@@ -34,10 +42,7 @@ namespace UnityEngine.SceneManagement
 			{
 				return;
 			}
-			foreach (GameObject g in GameObject.all.Where(g => g.transform.parent == null).ToList())
-			{
-				g.DestroyTree();
-			}
+			EndAll();
 			scenes[scene]();
 		}
 	}

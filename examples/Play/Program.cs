@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using MTD;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// The host: what Unity's player does for MainScene. Reads one command a line on standard input:
+//   tap <object> <method> [args]   calls the handler on the named active object's script
+//   wait <seconds>                 runs frames for that much game time
+//   show                           prints the active panels and their texts
+//   quit
+const float FrameLength = 1f / 30f;
+SceneManager.Register("MainScene", () => SceneContent.Create<ProjectRoot>("ProjectRoot"));
+SceneManager.LoadScene("MainScene");
+PlayerLoop.RunFrame(FrameLength);
+Console.WriteLine("MainScene loaded; data folder " + Application.persistentDataPath);
+
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+	string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+	if (words.Length == 0)
+	{
+		continue;
+	}
+	if (words[0] == "quit")
+	{
+		break;
+	}
+	else if (words[0] == "wait" && words.Length == 2)
+	{
+		PlayerLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture), FrameLength);
+	}
+	else if (words[0] == "show")
+	{
+		Show();
+	}
+	else if (words[0] == "tap" && words.Length >= 3)
+	{
+		Console.WriteLine(Tap(words[1], words[2], words.Skip(3).ToArray()));
+		PlayerLoop.RunFrame(FrameLength);
+	}
+	else
+	{
+		Console.WriteLine("Commands: tap <object> <method> [args], wait <seconds>, show, quit");
+	}
+}
+Application.Quit();
+
+static string Tap(string objectName, string method, string[] args)
+{
+	GameObject target = GameObject.Find(objectName);
+	if (target == null)
+	{
+		return "No active object " + objectName;
+	}
+	foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
+	{
+		MethodInfo m = script.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+		if (m == null)
+		{
+			continue;
+		}
+		// A hidden button cannot be pressed: OnXButtonClick belongs to the field XButton.
+		if (method.StartsWith("On") && method.EndsWith("Click")
+			&& script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) is Button button
+			&& !button.gameObject.activeInHierarchy)
+		{
+			return "Refused: " + button.name + " is hidden";
+		}
+		object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum
+			? Enum.Parse(p.ParameterType, args[i])
+			: Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		m.Invoke(script, values);
+		return "Tapped " + objectName + "." + method;
+	}
+	return "No method " + method + " on " + objectName;
+}
+
+static void Show()
+{
+	foreach (GameObject g in SceneContent.Objects.Where(g => g.activeInHierarchy))
+	{
+		MonoBehaviour panel = g.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name.EndsWith("PanelView"));
+		if (panel != null)
+		{
+			Console.WriteLine("[" + panel.GetType().Name + "]");
+		}
+		Text text = g.GetComponent<Text>();
+		if (text != null && text.enabled && text.text.Length > 0)
+		{
+			Console.WriteLine("  " + Path(g.transform) + ": " + text.text);
+		}
+	}
+}
+
+static string Path(Transform t)
+{
+	return t.parent == null ? t.gameObject.name : Path(t.parent) + "/" + t.gameObject.name;
+}
