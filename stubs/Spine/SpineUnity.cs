@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Spine.Unity
 {
-	public class SkeletonDataAsset : ScriptableObject
+	public class SkeletonDataAsset : UnityEngine.Object
 	{
 		SkeletonData _data;
 
@@ -117,7 +117,7 @@ namespace Spine.Unity
 		}
 	}
 
-	public class SkeletonGraphic : UnityEngine.UI.MaskableGraphic
+	public class SkeletonGraphic : UnityEngine.UI.Graphic
 	{
 		readonly SkeletonHolder _holder = new SkeletonHolder();
 
