@@ -48,7 +48,7 @@ namespace MTD.Services
 			IUserService userService = SC.Resolve<IUserService>();
 			var info = new FBSaveDataInfo
 			{
-				Version = string.Join(".", MTDApplicationDetails.CurrentDetails.GetApplicationVersion()),
+				Version = MTDApplicationDetails.CurrentDetails.Version,
 				Data = CommonCloud.ReadDatabase(),
 				Coins = userService.UserData.UserCoin,
 				Gems = userService.UserData.UserGem,
