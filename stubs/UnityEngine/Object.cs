@@ -11,8 +11,24 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
+		string objectName;
 
-		public string name { get; set; }
+		// A component's name is its GameObject's.
+		public string name
+		{
+			get { return this is Component c ? c.gameObject.name : objectName; }
+			set
+			{
+				if (this is Component c)
+				{
+					c.gameObject.name = value;
+				}
+				else
+				{
+					objectName = value;
+				}
+			}
+		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
