@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The engine stand-in's scene, time and the DAOs' connection are static: tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace MTD.Tests
 {
 	public class StartTests : IDisposable
