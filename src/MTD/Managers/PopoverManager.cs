@@ -1,0 +1,71 @@
+using DG.Tweening;
+using MTD.Views;
+using UnityEngine;
+
+namespace MTD.Managers
+{
+    /// <summary>
+    /// Makes the UI popovers that follow world objects (tower and player) and the small UI
+    /// effects. Tower popovers sit under their own parent so they can be hidden together.
+    /// </summary>
+    public class PopoverManager : MonoBehaviour
+    {
+        public GameObject TowerPopoverPrefab;
+        public GameObject PlayerPopoverPrefab;
+        public GameObject TowerLevelUpEffectPrefab;
+        public GameObject EarnGemEffectPrefab;
+        public Transform TowerPopoverParent;
+        public Transform PopoverParent;
+        /// <summary>
+        /// Where the earned gems fly to (the gem counter).
+        /// </summary>
+        public Transform EarnGemTarget;
+
+        GameObject Spawn(GameObject prefab, Transform parent)
+        {
+            GameObject go = Instantiate(prefab);
+            go.transform.SetParent(parent, false);
+            go.SetActive(true);
+            return go;
+        }
+
+        public TowerPopover SpawnTowerPopover()
+        {
+            return Spawn(TowerPopoverPrefab, TowerPopoverParent).GetComponent<TowerPopover>();
+        }
+
+        public PlayerPopover SpawnPlayerPopover()
+        {
+            return Spawn(PlayerPopoverPrefab, PopoverParent).GetComponent<PlayerPopover>();
+        }
+
+        public void SpawnTowerLevelUpEffect(Transform parent)
+        {
+            GameObject effect = Spawn(TowerLevelUpEffectPrefab, parent);
+            Destroy(effect, 1f);
+        }
+
+        public void TurnOnTowerPopoverParent(bool on)
+        {
+            TowerPopoverParent.gameObject.SetActive(on);
+        }
+
+        /// <summary>
+        /// Up to five gems fly from the position to the gem counter, one after another, on
+        /// unscaled time.
+        /// </summary>
+        public void UIEarnGemEffect(Vector3 position, int amount, Transform parent)
+        {
+            int count = Mathf.Clamp(amount, 1, 5);
+            for (int i = 0; i < count; i++)
+            {
+                GameObject gem = Spawn(EarnGemEffectPrefab, parent);
+                gem.transform.position = position;
+                gem.transform.DOMove(EarnGemTarget.position, 0.5f).SetDelay(i * 0.1f).SetEase(Ease.InQuad).SetUpdate(true).OnComplete(() =>
+                {
+                    Destroy(gem);
+                });
+            }
+        }
+    }
+}
