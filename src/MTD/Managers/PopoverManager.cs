@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using DG.Tweening;
 using MTD.Views;
 using UnityEngine;
@@ -41,8 +43,13 @@ namespace MTD.Managers
 
         public void SpawnTowerLevelUpEffect(Transform parent)
         {
-            GameObject effect = Spawn(TowerLevelUpEffectPrefab, parent);
-            Destroy(effect, 1f);
+            StartCoroutine(DestroyLater(Spawn(TowerLevelUpEffectPrefab, parent), 1f));
+        }
+
+        IEnumerator DestroyLater(GameObject effect, float seconds)
+        {
+            yield return new WaitForSecondsRealtime(seconds);
+            Destroy(effect);
         }
 
         public void TurnOnTowerPopoverParent(bool on)
@@ -56,7 +63,7 @@ namespace MTD.Managers
         /// </summary>
         public void UIEarnGemEffect(Vector3 position, int amount, Transform parent)
         {
-            int count = Mathf.Clamp(amount, 1, 5);
+            int count = Math.Max(1, Math.Min(amount, 5));
             for (int i = 0; i < count; i++)
             {
                 GameObject gem = Spawn(EarnGemEffectPrefab, parent);
