@@ -21,7 +21,7 @@ namespace MTD.Views
         EffectManager _effectManager;
         PopoverManager _popoverManager;
         UpdateManager _updateManager;
-        Melsatra.SocialPlatformService.FacebookService _facebookService;
+        FacebookService _facebookService;
         TrackEventService _trackEventService;
         ServerEventService _serverEventService;
 
@@ -31,7 +31,7 @@ namespace MTD.Views
         public EffectManager EffectManager { get { return Resolve(ref _effectManager); } }
         public PopoverManager PopoverManager { get { return Resolve(ref _popoverManager); } }
         public UpdateManager UpdateManager { get { return Resolve(ref _updateManager); } }
-        public Melsatra.SocialPlatformService.FacebookService FacebookService { get { return Resolve(ref _facebookService); } }
+        public FacebookService FacebookService { get { return Resolve(ref _facebookService); } }
         public TrackEventService TrackEventService { get { return Resolve(ref _trackEventService); } }
         public ServerEventService ServerEventService { get { return Resolve(ref _serverEventService); } }
 
