@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using DG.Tweening;
 using MTD.Views;
 using UnityEngine;
 
@@ -66,13 +65,21 @@ namespace MTD.Managers
             int count = Math.Max(1, Math.Min(amount, 5));
             for (int i = 0; i < count; i++)
             {
-                GameObject gem = Spawn(EarnGemEffectPrefab, parent);
-                gem.transform.position = position;
-                gem.transform.DOMove(EarnGemTarget.position, 0.5f).SetDelay(i * 0.1f).SetEase(Ease.InQuad).SetUpdate(true).OnComplete(() =>
-                {
-                    Destroy(gem);
-                });
+                StartCoroutine(FlyGem(Spawn(EarnGemEffectPrefab, parent), position, i * 0.1f));
             }
+        }
+
+        IEnumerator FlyGem(GameObject gem, Vector3 from, float delay)
+        {
+            gem.transform.position = from;
+            yield return new WaitForSecondsRealtime(delay);
+            const float duration = 0.5f;
+            for (float t = 0f; t < duration; t += Time.unscaledDeltaTime)
+            {
+                gem.transform.position = from + (EarnGemTarget.position - from) * (t / duration);
+                yield return null;
+            }
+            Destroy(gem);
         }
     }
 }
