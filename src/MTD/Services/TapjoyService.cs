@@ -1,6 +1,5 @@
 using Melsatra;
 using UnityEngine;
-using Tapjoy;
 
 namespace MTD.Services
 {

@@ -332,18 +332,9 @@ namespace MTD.Services
 			return enemyWave.PowerStoneDrop;
 		}
 
-		/// <summary>
-		/// On a MasterChallenge map the evolution gems are loot of the challenge: they are kept in
-		/// TempEvoGemLootForWave and paid with its result.
-		/// </summary>
 		public int GetEnemyEarnEvoGem(EnemyWave enemyWave)
 		{
-			var evoGem = (int)(enemyWave.EvoGemDrop * (1 + GetUnlockedPlayerSkillAmount(PlayerSkillId.MasterEvoGemBuff)));
-			if (CurrentMapType == MapType.MasterChallenge)
-			{
-				UserData.TempEvoGemLootForWave += evoGem;
-			}
-			return evoGem;
+			return (int)(enemyWave.EvoGemDrop * (1 + GetUnlockedPlayerSkillAmount(PlayerSkillId.MasterEvoGemBuff)));
 		}
 
 		/// <summary>
@@ -489,14 +480,6 @@ namespace MTD.Services
 				}
 
 				UserData.CurrentWave++;
-				// Slot n of the unlock order opens with wave n + 3, all of them once map 1 is
-				// finished.
-				var mapCompleted = GetUserMap(1) != null && GetUserMap(1).CompleteCount > 0;
-				foreach (var userTowerSlot in UserTowerSlotList.Where(x => !x.Unlocked && x.TowerSlot != null && (mapCompleted || x.TowerSlot.UnlockOrder + 3 <= UserData.CurrentWave)))
-				{
-					userTowerSlot.Unlocked = true;
-					UserTowerSlotDao.Save(userTowerSlot);
-				}
 				if (nextAction == GameActionType.WaitForSelection)
 				{
 					UpdateSalesmanAction(NpcActionType.Come);
@@ -504,24 +487,30 @@ namespace MTD.Services
 				UpdateGameAction(nextAction);
 			}
 
+			// Slot n of the unlock order opens with wave n + 3, all of them once map 1 is
+			// finished.
+			var mapCompleted = GetUserMap(1) != null && GetUserMap(1).CompleteCount > 0;
+			foreach (var userTowerSlot in UserTowerSlotList.Where(x => !x.Unlocked && x.TowerSlot != null && (mapCompleted || x.TowerSlot.UnlockOrder + 3 <= UserData.CurrentWave)))
+			{
+				userTowerSlot.Unlocked = true;
+				UserTowerSlotDao.Save(userTowerSlot);
+			}
 			UserDataDao.Save(UserData);
 			CommitUnitOfWork();
 			CommitDatabase();
 		}
 
 		/// <summary>
-		/// Writes the result of a master challenge as "wave_loot_bonus" (cleared waves, the
-		/// evolution gems looted, and the cleared waves again when every wave was cleared) and
-		/// pays the total in evolution gems.
+		/// Writes the result of a finished master challenge as "wave_loot_bonus" like LoseWave
+		/// does (waves, the master coins left), with the cleared waves again as the bonus for
+		/// clearing them all, and pays the total in master coins.
 		/// </summary>
 		void SettleMasterChallengeResult(int completedWaves)
 		{
-			var loot = UserData.TempEvoGemLootForWave;
-			var bonus = GetWaveConfig(completedWaves + 1, UserData.CurrentMapId) == null ? completedWaves : 0;
-			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", completedWaves, loot, bonus);
-			UserData.EvoGemLoot = completedWaves + loot + bonus;
-			UserData.TempEvoGemLootForWave = 0;
-			EarnCurrency(CurrencyType.EvoGem, UserData.EvoGemLoot);
+			var loot = UserData.TempMasterCoinForWave;
+			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", completedWaves, loot, completedWaves);
+			UserData.TempMasterCoinForWave = 0;
+			UserData.UserMasterCoin += completedWaves + loot + completedWaves;
 		}
 
 		public long GetClearWaveEarnOrb()
