@@ -6,7 +6,6 @@ using Xunit;
 
 namespace MTD.Tests
 {
-	[Collection("Database")]
 	public class DatabaseUpgradeTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "mtd-upgrade-" + Guid.NewGuid().ToString("N"));

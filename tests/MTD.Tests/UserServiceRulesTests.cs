@@ -8,7 +8,6 @@ using DB = MTD.Models.DB;
 
 namespace MTD.Tests
 {
-	[Collection("Database")]
 	public class UserServiceRulesTests : IDisposable
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "mtd-us-" + Guid.NewGuid().ToString("N"));
