@@ -724,10 +724,7 @@ namespace MTD.Services
 
 		public void UpdateHasAchievementReward()
 		{
-			if (UserData != null)
-			{
-				UserData.HasAchievementReward = UserAchievementList.Any(CanCollectUserAchievementReward);
-			}
+			UserData.HasAchievementReward = UserAchievementList.Any(CanCollectUserAchievementReward);
 		}
 		#endregion
 
@@ -743,19 +740,6 @@ namespace MTD.Services
 				}
 				return _PlayerSkillList;
 			}
-		}
-
-		/// <summary>
-		/// The effect of a skill the player has (unlocked, level 1 or more), else 0.
-		/// </summary>
-		float GetPlayerSkillAmount(int playerSkillId)
-		{
-			var userPlayerSkill = GetUserPlayerSkill(playerSkillId);
-			if (userPlayerSkill == null || !userPlayerSkill.IsUnlocked || userPlayerSkill.Level < 1 || userPlayerSkill.CurrentPlayerSkillUpgrade == null)
-			{
-				return 0;
-			}
-			return userPlayerSkill.CurrentPlayerSkillUpgrade.Amount;
 		}
 		#endregion
 
@@ -989,20 +973,20 @@ namespace MTD.Services
 			}
 			attack *= 1 + GetTowerBuff(userTowerSlot, "AdjacentAttackBuff");
 
-			float skillBuff = GetPlayerSkillAmount(PlayerSkillId.TowerAttackBuff) + GetPlayerSkillAmount(PlayerSkillId.GemTowerAttackBuff) + GetPlayerSkillAmount(PlayerSkillId.MasterTowerAttackBuff);
+			float skillBuff = GetUnlockedPlayerSkillAmount(PlayerSkillId.TowerAttackBuff) + GetUnlockedPlayerSkillAmount(PlayerSkillId.GemTowerAttackBuff) + GetUnlockedPlayerSkillAmount(PlayerSkillId.MasterTowerAttackBuff);
 			switch (element)
 			{
 				case "Fire":
-					skillBuff += GetPlayerSkillAmount(PlayerSkillId.FireDamageBuff);
+					skillBuff += GetUnlockedPlayerSkillAmount(PlayerSkillId.FireDamageBuff);
 					break;
 				case "Lightning":
-					skillBuff += GetPlayerSkillAmount(PlayerSkillId.LightningDamageBuff);
+					skillBuff += GetUnlockedPlayerSkillAmount(PlayerSkillId.LightningDamageBuff);
 					break;
 				case "Ice":
-					skillBuff += GetPlayerSkillAmount(PlayerSkillId.IceDamageBuff);
+					skillBuff += GetUnlockedPlayerSkillAmount(PlayerSkillId.IceDamageBuff);
 					break;
 			}
-			attack *= (1 + skillBuff) * (1 + GetPlayerSkillAmount(PlayerSkillId.GemDoubleTowerAttack)) * UserBonusDamage;
+			attack *= (1 + skillBuff) * (1 + GetUnlockedPlayerSkillAmount(PlayerSkillId.GemDoubleTowerAttack)) * UserBonusDamage;
 			return (long)attack;
 		}
 
@@ -1038,7 +1022,7 @@ namespace MTD.Services
 			{
 				speed *= GetTowerGachaLevelMultiplier(userTower);
 			}
-			return speed * (1 + GetPlayerSkillAmount(PlayerSkillId.TowerSpeedBuff) + GetPlayerSkillAmount(PlayerSkillId.GemTowerSpeedBuff));
+			return speed * (1 + GetUnlockedPlayerSkillAmount(PlayerSkillId.TowerSpeedBuff) + GetUnlockedPlayerSkillAmount(PlayerSkillId.GemTowerSpeedBuff));
 		}
 
 		/// <summary>
@@ -1047,7 +1031,7 @@ namespace MTD.Services
 		public float GetUserTowerSkillSpeed(UserTowerSlot userTowerSlot)
 		{
 			var userTower = userTowerSlot.UserTowerGroup.CurrentUserTower;
-			return userTower.TowerSkill.Speed * (1 + GetTowerBuffSpeedBuff(userTowerSlot)) * (1 + GetPlayerSkillAmount(PlayerSkillId.TowerSpeedBuff) + GetPlayerSkillAmount(PlayerSkillId.GemTowerSpeedBuff));
+			return userTower.TowerSkill.Speed * (1 + GetTowerBuffSpeedBuff(userTowerSlot)) * (1 + GetUnlockedPlayerSkillAmount(PlayerSkillId.TowerSpeedBuff) + GetUnlockedPlayerSkillAmount(PlayerSkillId.GemTowerSpeedBuff));
 		}
 
 		public bool IsCritical(UserTowerSlot userTowerSlot)
