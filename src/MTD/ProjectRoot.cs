@@ -1,7 +1,11 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Melsatra;
 using Melsatra.Data;
+using MTD.Services;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -18,6 +22,18 @@ namespace MTD
 
 		public MTDSQLiteDatabaseService DatabaseService { get; private set; }
 
+		public UserService UserService { get; private set; }
+
+		/// <summary>
+		/// True when this start made the user data (no save was found).
+		/// </summary>
+		public bool FirstLaunch { get; private set; }
+
+		/// <summary>
+		/// Set once the user data is loaded, initialised and brought up to date.
+		/// </summary>
+		public bool Booted { get; private set; }
+
 		private void Awake ()
 		{
 			DatabaseService = new MTDSQLiteDatabaseService ();
@@ -30,6 +46,57 @@ namespace MTD
 			Debug.Log (DatabaseService.IsNewDatabase ? "New save created" : "Save found, last opened by version " + string.Join (".", previousVersion));
 			DatabaseService.Upgrade (previousVersion);
 			PlayerPrefs.SetString (LaunchVersionKey, Application.version);
+
+			UserService = new UserService ();
+			SC.Register<IUserService> (UserService);
+			var tapjoyService = new TapjoyService ();
+			SC.Register (tapjoyService);
+			tapjoyService.Init ();
+			var serverMailService = new ServerMailService ();
+			SC.Register (serverMailService);
+			serverMailService.Init (DatabaseService.Connection);
+			var notificationService = new NotificationService ();
+			SC.Register (notificationService);
+			notificationService.Init (UserService, "mtd");
+			StartCoroutine (Boot (previousVersion));
+		}
+
+		/// <summary>
+		/// The user data part of the start (gaps/views.md section 4): made or loaded, preloaded
+		/// over frames, initialised (tutorial last, as its reset uses towers, slots and
+		/// obstacles), then brought up to this version and to the time spent away.
+		/// </summary>
+		private IEnumerator Boot (IList<int> previousVersion)
+		{
+			FirstLaunch = UserService.CheckFirstLaunch ();
+			UserService.InitUserData ();
+			UserService.InitLanguage ();
+			yield return StartCoroutine (UserService.PreloadAsync ());
+			UserService.InitUserMap ();
+			UserService.InitUserWave ();
+			UserService.InitUserTower ();
+			UserService.InitUserTowerSlot ();
+			UserService.InitUserObstacle ();
+			UserService.InitUserEnemy ();
+			UserService.InitUserPlayerSkill ();
+			UserService.InitUserAchievement ();
+			UserService.InitUserBonus ();
+			UserService.InitUserStoreProductBundle ();
+			UserService.InitUserTutorial ();
+			long refundCoin = 0;
+			long refundGem = 0;
+			UserService.AppUpdateHandle (previousVersion, ref refundCoin, ref refundGem);
+			UserService.ResumeUpdateGameTime (UserService.UserData.SignOutTime, DateTime.Now, false);
+			UserService.CommitUnitOfWork ();
+			UserService.CommitDatabase ();
+			Booted = true;
+		}
+
+		private void Update ()
+		{
+			if (Booted) {
+				UserService.UpdateGameProgress (Time.unscaledDeltaTime);
+			}
 		}
 
 		/// <summary>
@@ -48,6 +115,10 @@ namespace MTD
 		public void QuitGame ()
 		{
 			StopAllCoroutines ();
+			if (Booted) {
+				UserService.UpdateSignOutTime ();
+				Booted = false;
+			}
 			if (DatabaseService != null) {
 				DatabaseService.Close ();
 				DatabaseService = null;

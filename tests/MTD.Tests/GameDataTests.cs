@@ -87,6 +87,9 @@ namespace MTD.Tests
 		[Fact]
 		public void UserRowsRoundTripThroughCreateSaveAndGetAll()
 		{
+			// The DAO caches outlive a database; reading first drops the rows of an earlier test's file.
+			UserDataDao.GetAll();
+			UserTowerSlotDao.GetAll();
 			var userData = new MTD.Business.UserData { UserCoin = 10, UserEvolutionStone = 42, SelectedPlayerSkill = new UserPlayerSkill { PlayerSkillId = 3 } };
 			userData.Create();
 			userData.UserCoin = 20;

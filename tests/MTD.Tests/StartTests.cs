@@ -27,23 +27,36 @@ namespace MTD.Tests
 		{
 			SceneManager.LoadScene("MainScene");
 			PlayerLoop.RunFrame(0.1f);
-			return GameObject.Find("ProjectRoot").GetComponent<ProjectRoot>();
+			ProjectRoot root = GameObject.Find("ProjectRoot").GetComponent<ProjectRoot>();
+			// The preload yields a frame per list.
+			for (int i = 0; i < 100 && !root.Booted; i++)
+			{
+				PlayerLoop.RunFrame(0.1f);
+			}
+			return root;
 		}
 
 		[Fact]
-		public void StartCreatesTheSaveKeepsItAndResetStartsOver()
+		public void StartBootsTheUserDataResumesItAndResetStartsOver()
 		{
-			Start().DatabaseService.Connection.Insert(new UserData { UserEnergy = 7 });
+			ProjectRoot root = Start();
+			Assert.True(root.Booted && root.FirstLaunch);
+			Assert.Equal(root.UserService.MapList.Count, root.UserService.UserMapList.Count);
+			long powerStone = root.UserService.UserData.UserPowerStone + 7;
+			root.UserService.EarnPowerStone(7);
+			root.UserService.CommitUnitOfWork();
+			root.UserService.CommitDatabase();
 			Assert.True(File.Exists(Path.Combine(_folder, "mtd.db")));
 
-			ProjectRoot root = Start();
-			Assert.Equal(7, root.DatabaseService.Connection.Table<UserData>().First().UserEnergy);
+			root = Start();
+			Assert.True(root.Booted && !root.FirstLaunch);
+			Assert.Equal(powerStone, root.UserService.UserData.UserPowerStone);
+			Assert.Equal(1, root.DatabaseService.Connection.Table<UserData>().Count());
 
 			root.ResetGame();
 			PlayerLoop.RunFrame(0.1f);
 			root = GameObject.Find("ProjectRoot").GetComponent<ProjectRoot>();
-			Assert.True(root.DatabaseService.IsNewDatabase);
-			Assert.Equal(0, root.DatabaseService.Connection.Table<UserData>().Count());
+			Assert.True(root.DatabaseService.IsNewDatabase && root.FirstLaunch);
 		}
 	}
 }

@@ -188,13 +188,12 @@ namespace MTD.Tests
 		[Fact]
 		public void LanguageFallsBackToEnglishAndIsRemembered()
 		{
-			var translated = _service.UITextDict.Values.First(x => !string.IsNullOrEmpty(x.TextZHTW));
-			var untranslated = _service.UITextDict.Values.First(x => string.IsNullOrEmpty(x.TextZHTW));
+			var uiText = _service.UITextDict.Values.First(x => !string.IsNullOrEmpty(x.TextFR) && x.TextFR != x.TextEN && string.IsNullOrEmpty(x.TextZHTW));
 
+			_service.SetLanguage("FR");
+			Assert.Equal(uiText.TextFR, _service.GetUIText(uiText.UITextName));
 			_service.SetLanguage("zhTW");
-
-			Assert.Equal(translated.TextZHTW, _service.GetUIText(translated.UITextName));
-			Assert.Equal(untranslated.TextEN, _service.GetUIText(untranslated.UITextName));
+			Assert.Equal(uiText.TextEN, _service.GetUIText(uiText.UITextName));
 			Assert.Equal("NoSuchText", _service.GetUIText("NoSuchText"));
 			var next = new UserService();
 			next.InitLanguage();
