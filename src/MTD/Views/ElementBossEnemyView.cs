@@ -1,0 +1,40 @@
+namespace MTD.Views
+{
+	/// <summary>
+	/// The boss of an Element map: towers wear its health down but cannot kill it. At Exit it
+	/// meets the player, whose chosen skills decide through MapView.ElementBossMeetEnd whether it
+	/// dies or the wave is lost.
+	/// </summary>
+	public class ElementBossEnemyView : EnemyView
+	{
+		public string Element
+		{
+			get { return Enemy.Element; }
+		}
+
+		/// <summary>
+		/// True once the damage taken, the skills' included, reaches its health.
+		/// </summary>
+		public bool CanDie
+		{
+			get { return _health <= 0; }
+		}
+
+		protected override void OnHealthDepleted()
+		{
+		}
+
+		protected override void GetNextWaypoint()
+		{
+			if (_currentWaypoint.name == "Exit")
+			{
+				_targetWaypoint = null;
+				EnemyAnimator.PlayAnimation(GetAnimationName("Idle"), true);
+				ViewManager.MapView.ElementBossMeetEnd(this);
+				return;
+			}
+
+			base.GetNextWaypoint();
+		}
+	}
+}
