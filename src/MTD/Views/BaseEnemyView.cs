@@ -108,7 +108,7 @@ namespace MTD.Views
 		/// </summary>
 		public void UpdateEnemySortingOrder()
 		{
-			EnemyAnimator.GetComponent<Renderer>().sortingOrder = 500 - Mathf.RoundToInt(transform.position.y / 66.5f * 5f);
+			EnemyAnimator.GetComponent<Renderer>().sortingOrder = 500 - (int)System.Math.Round(transform.position.y / 66.5f * 5f);
 		}
 
 		public virtual void OnEnemyAnimatorEvent(string eventName)

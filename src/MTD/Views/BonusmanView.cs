@@ -68,7 +68,7 @@ namespace MTD.Views
 					BonusmanAnimator.PlayAnimation("Idle", true);
 					ViewManager.EarnPanelView.Show(true);
 					ViewManager.EarnPanelView.Init(UserBonusman.Bonus, true);
-					UserService.UpdateBonusmanAction(NpcActionType.Leave);
+					UserService.UpdateBonusmanAction(NpcActionType.Leave, true);
 					break;
 				case NpcActionType.Leave:
 					BonusmanAnimator.PlayAnimation("Walk", true);

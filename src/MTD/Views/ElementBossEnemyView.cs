@@ -1,7 +1,7 @@
 namespace MTD.Views
 {
 	/// <summary>
-	/// The boss of an Element map: towers wear its health down but cannot kill it. At Exit it
+	/// The boss of an Element map: towers add to the run's damage but cannot kill it. At Exit it
 	/// meets the player, whose chosen skills decide through MapView.ElementBossMeetEnd whether it
 	/// dies or the wave is lost.
 	/// </summary>
@@ -13,12 +13,9 @@ namespace MTD.Views
 		}
 
 		/// <summary>
-		/// True once the damage taken, the skills' included, reaches its health.
+		/// Set by the skill fight (SkillDamagePanelView) from the damage of the run.
 		/// </summary>
-		public bool CanDie
-		{
-			get { return _health <= 0; }
-		}
+		public bool CanDie { get; set; }
 
 		protected override void OnHealthDepleted()
 		{

@@ -17,7 +17,7 @@ namespace MTD.Views
 		// How near an obstacle an enemy stops to attack it, in world units (3/4 of a range unit).
 		private const float ObstacleAttackDistance = 50f;
 
-		protected long _health;
+		private long _health;
 		private long _maxHealth;
 		private bool _dying;
 		private float _burnDamage;
@@ -366,7 +366,7 @@ namespace MTD.Views
 		private float GetDefence()
 		{
 			float defence = EnemyWave.Defence + GetBuffAmount("Defence") - GetBuffAmount("DefenceBreak");
-			return Mathf.Clamp(defence, 0f, UserService.GetGeneralConfig(GeneralConfigKey.DefenceUpperBound));
+			return System.Math.Clamp(defence, 0f, UserService.GetGeneralConfig(GeneralConfigKey.DefenceUpperBound));
 		}
 
 		private long GetAttack()
@@ -576,7 +576,7 @@ namespace MTD.Views
 
 			if (EnemyAnimator.CurrentAnimation == GetAnimationName("Walk"))
 			{
-				WalkToTargetWaypoint(_movementSpeed * Mathf.Max(0f, 1f + GetBuffAmount("Speed") - GetBuffAmount("Slow")));
+				WalkToTargetWaypoint(_movementSpeed * System.Math.Max(0f, 1f + GetBuffAmount("Speed") - GetBuffAmount("Slow")));
 			}
 		}
 		#endregion /Monobehaviour methods

@@ -50,8 +50,9 @@ namespace MTD.Views
 		}
 
 		/// <summary>
-		/// Finds or adds the skeleton; a data name loads that skeleton from Resources/Spine. The
-		/// events are hooked once per animation state, which a reload replaces.
+		/// Finds or adds the skeleton, with the renderer Spine's skeleton component requires; a data
+		/// name loads that skeleton. The events are hooked once per animation
+		/// state.
 		/// </summary>
 		protected void InitSkeleton(string skeletonDataName)
 		{
@@ -62,12 +63,16 @@ namespace MTD.Views
 				{
 					SkeletonAnimation = gameObject.AddComponent<SkeletonAnimation>();
 				}
+				if (GetComponent<Renderer>() == null)
+				{
+					gameObject.AddComponent<Renderer>();
+				}
 				SkeletonAnimation.Initialize(false);
 			}
 
 			if (skeletonDataName != null)
 			{
-				SkeletonAnimation.skeletonDataAsset = Resources.Load<SkeletonDataAsset>("Spine/" + skeletonDataName);
+				SkeletonAnimation.skeletonDataAsset = Resources.Load<SkeletonDataAsset>(skeletonDataName);
 				SkeletonAnimation.Initialize(true);
 			}
 
@@ -105,7 +110,7 @@ namespace MTD.Views
 		/// </summary>
 		public void StopAnimation()
 		{
-			SkeletonAnimation.AnimationState.ClearTrack(0);
+			SkeletonAnimation.AnimationState.ClearTracks();
 		}
 
 		/// <summary>

@@ -3,16 +3,10 @@ using UnityEngine;
 namespace MTD.Views
 {
 	/// <summary>
-	/// A particle system that keeps playing in unscaled time, for panels shown while the game is
-	/// paused.
+	/// Marks a particle effect of a panel shown while the game is paused (the glow dot of the tower
+	/// collection); the panel only shows and hides it, and the engine draws it.
 	/// </summary>
 	public class UnscaledTimeParticleSystem : MonoBehaviour
 	{
-		public ParticleSystem ParticleSystem;
-
-		public void Update()
-		{
-			ParticleSystem.Simulate(Time.unscaledDeltaTime, true, false);
-		}
 	}
 }
