@@ -383,20 +383,16 @@ namespace MTD.Managers
         /// </summary>
         public void FBLoginShotCut()
         {
-            BaseFacebookService().GetData((serverSuccess, data) =>
+            FacebookService facebookService = SC.Resolve<FacebookService>();
+            facebookService.GetData((serverSuccess, data) =>
             {
-                BaseFacebookService().IsFoundSave = data != null;
+                facebookService.IsFoundSave = data != null;
                 if (data != null)
                 {
                     FBSaveFoundPanelView.Show();
                     FBSaveFoundPanelView.Init(data, null);
                 }
             });
-        }
-
-        Melsatra.SocialPlatformService.FacebookService BaseFacebookService()
-        {
-            return SC.Resolve<Melsatra.SocialPlatformService.FacebookService>();
         }
 
         public void OpenFacebookLink()
