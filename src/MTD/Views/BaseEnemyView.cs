@@ -45,8 +45,8 @@ namespace MTD.Views
 			Enemy = UserService.GetEnemy(enemyWave.EnemyId);
 			ActiveEnemySkill = Enemy.EnemySkill;
 			SummonEnemyWaveList = UserService.GetSummonEnemyWaveList(enemyWave);
-			// Speed is in range units per second; a range unit is 66.5 world units.
-			_movementSpeed = enemyWave.Speed * 66.5f;
+			// Speed is in world units per second, as the salesman's.
+			_movementSpeed = enemyWave.Speed;
 			// Skill speed is casts per second while walking, so the first cast waits one period.
 			_enemySkillCooldown = ActiveEnemySkill != null && ActiveEnemySkill.Speed > 0 ? 1f / ActiveEnemySkill.Speed : 0f;
 			_targetTowerView = null;

@@ -4,6 +4,7 @@ using MTD.Services;
 using PathologicalGames;
 using Spine.Unity;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace MTD.Views
 {
@@ -70,7 +71,9 @@ namespace MTD.Views
 			}
 
 			towerListView.TowerViewPrefab = CreatePrefab<TowerView>("TowerView", "Tower").gameObject;
-			popoverManager.TowerPopoverPrefab = CreatePrefab<TowerPopover>("TowerPopover", null).gameObject;
+			var towerPopover = CreatePrefab<TowerPopover>("TowerPopover", null);
+			towerPopover.UpgradeCostText.gameObject.AddComponent<Outline>();
+			popoverManager.TowerPopoverPrefab = towerPopover.gameObject;
 			popoverManager.PlayerPopoverPrefab = CreatePrefab<PlayerPopover>("PlayerPopover", null).gameObject;
 		}
 
