@@ -51,8 +51,7 @@ namespace MTD.Views
 
 		/// <summary>
 		/// Finds or adds the skeleton, with the renderer Spine's skeleton component requires; a data
-		/// name loads that skeleton. The events are hooked once per animation
-		/// state.
+		/// name loads that skeleton. The events are hooked once per animation state.
 		/// </summary>
 		protected void InitSkeleton(string skeletonDataName)
 		{
