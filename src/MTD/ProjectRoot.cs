@@ -5,9 +5,12 @@ using System.IO;
 using System.Linq;
 using Melsatra;
 using Melsatra.Data;
+using MTD.Managers;
 using MTD.Services;
+using MTD.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.U2D;
 
 namespace MTD
 {
@@ -34,8 +37,13 @@ namespace MTD
 		/// </summary>
 		public bool Booted { get; private set; }
 
+		public ViewManager ViewManager { get; private set; }
+
 		private void Awake ()
 		{
+			SetUpScene ();
+			ViewManager.LoadingScreenView.Init ();
+
 			DatabaseService = new MTDSQLiteDatabaseService ();
 			DatabaseService.Open (Application.persistentDataPath);
 			// A new file was opened by no earlier version.
@@ -58,6 +66,13 @@ namespace MTD
 			var notificationService = new NotificationService ();
 			SC.Register (notificationService);
 			notificationService.Init (UserService, "mtd");
+			SC.Register (new IAPService ());
+			SC.Register (new CloudService ());
+			SC.Register (new SocialService ());
+			SC.Register (new AppsFlyerService ());
+			SC.Register (new FacebookService ());
+			SC.Register (new TrackEventService ());
+			SC.Register (new ServerEventService ());
 			StartCoroutine (Boot (previousVersion));
 		}
 
@@ -90,6 +105,58 @@ namespace MTD
 			UserService.CommitUnitOfWork ();
 			UserService.CommitDatabase ();
 			Booted = true;
+
+			MapSceneContent.SetUpPools (UserService);
+			SC.Resolve<CharacterManager> ().Init ();
+			SC.Resolve<EffectManager> ().Init ();
+			SC.Resolve<SoundManager> ().Init ();
+			ViewManager.Init ();
+			ViewManager.LoadingScreenView.PlayCloseAnimation ();
+		}
+
+		/// <summary>
+		/// What MainScene holds besides this object: the cameras, the managers (each registered in
+		/// SC), the views and panels the view manager holds (the panels hidden until shown, but
+		/// the loading screen), their prefabs, and the map's waypoints, obstacles and slots.
+		/// </summary>
+		private void SetUpScene ()
+		{
+			SceneContent.Create<Camera> ("MainCamera");
+			SceneContent.Create<Camera> ("MapCamera");
+			SC.Register (SceneContent.Create<SoundManager> ("SoundManager"));
+			SC.Register (SceneContent.Create<UpdateManager> ("UpdateManager"));
+			SC.Register (SceneContent.Create<CharacterManager> ("CharacterManager"));
+			SC.Register (SceneContent.Create<EffectManager> ("EffectManager"));
+			var popoverManager = SceneContent.Create<PopoverManager> ("PopoverManager");
+			SC.Register (popoverManager);
+			ViewManager = SceneContent.Create<ViewManager> ("ViewManager");
+			SC.Register (ViewManager);
+			ViewManager.UIAtlas = ViewManager.IconAtlas = Resources.Load<SpriteAtlas> ("Atlas");
+
+			ViewManager.MainMenuView.SkillButtonPrefab = Prefab<PlayerSkillButtonView> ("SkillButton");
+			ViewManager.AchievementPanelView.AchievementElementPrefab = Prefab<AchievementElementView> ("AchievementElement");
+			ViewManager.CurrencyStorePanelView.StoreElementPrefab = Prefab<CurrencyStoreElementView> ("CurrencyStoreElement");
+			ViewManager.StorePanelView.StoreElementPrefab = Prefab<StoreElementView> ("StoreElement");
+			ViewManager.StorePanelView.StorePackageElementPrefab = Prefab<StorePackageElementView> ("StorePackageElement");
+			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
+			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
+			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
+			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
+			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
+			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");
+			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
+
+			foreach (var field in typeof (ViewManager).GetFields ()) {
+				var panel = field.GetValue (ViewManager) as BasePanelView;
+				if (panel != null && panel != ViewManager.LoadingScreenView) {
+					panel.gameObject.SetActive (false);
+				}
+			}
+		}
+
+		private static GameObject Prefab<T> (string name) where T : Component
+		{
+			return SceneContent.Add<T> (SceneContent.Prefab (name)).gameObject;
 		}
 
 		private void Update ()
