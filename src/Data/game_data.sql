@@ -517,7 +517,27 @@ INSERT INTO "ui_text" ("ui_text_id", "ui_text_name", "text_en", "text_zhtw", "te
 (69, 'PowerStonesText', 'Power Stones', NULL, NULL, 'Power Stones', NULL, NULL, NULL, NULL, NULL, NULL),
 (70, 'EvoGemsText', 'Evolution Gems', NULL, NULL, 'Evolution Gems', NULL, NULL, NULL, NULL, NULL, NULL),
 (71, 'StonesText', 'Stones', NULL, NULL, 'Stones', NULL, NULL, NULL, NULL, NULL, NULL),
-(72, 'MasterCoinsText', 'Master Coins', NULL, NULL, 'Master Coins', NULL, NULL, NULL, NULL, NULL, NULL);
+(72, 'MasterCoinsText', 'Master Coins', NULL, NULL, 'Master Coins', NULL, NULL, NULL, NULL, NULL, NULL),
+(73, 'Wave1Bubble', 'A treasure chest! Monsters will come for it.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(74, 'Wave1LightBulb', 'Let us guard it with towers.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(75, 'Wave1RestoreObstacle', 'The rocks hold the small monsters back.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(76, 'Wave1OrbBubble', 'Summon a tower with orbs.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(77, 'Wave1LikeBubble', 'Great! Here they come!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(78, 'Wave2Bubble', 'Stronger monsters are on their way.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(79, 'Wave2LightBulb', 'Towers grow stronger with coins.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(80, 'Wave2UpgradeBubble', 'Upgrade your tower.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(81, 'Wave2LikeBubble', 'Well done! Here they come!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(82, 'Wave2ExclamationBubble', 'Watch out, they got through!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(83, 'Wave2SkillLightBulb', 'You have skills of your own.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(84, 'Wave2SkillBubble', 'Cast a skill on them.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(85, 'Wave3Bubble', 'More monsters are coming.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(86, 'Wave3LightBulb', 'A second tower will help.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(87, 'Wave3OrbBubble', 'Summon another tower with orbs.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(88, 'Wave3LikeBubble', 'You are ready. Good luck!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(89, 'UpgradeSkillCoinBubble', 'You have plenty of coins.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(90, 'UpgradeSkillLightBulb', 'Skills can be made stronger.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(91, 'UpgradeSkillBubble', 'Upgrade a skill in the menu.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(92, 'UpgradeSkillLikeBubble', 'Stronger than ever! Here they come!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "ultra_enemy_rate" ("ultra_enemy_rate_id" integer primary key autoincrement not null, "map_id" integer, "rate_type" integer, "appear_chance" float, "stone_drop_min" integer, "stone_drop_max" integer);
 INSERT INTO "ultra_enemy_rate" ("ultra_enemy_rate_id", "map_id", "rate_type", "appear_chance", "stone_drop_min", "stone_drop_max") VALUES
 (1, 1, 1, 0.3, 1, 3),

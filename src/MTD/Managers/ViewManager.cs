@@ -28,6 +28,7 @@ namespace MTD.Managers
         public HUDView HUDView;
         public TopCurrencyView TopCurrencyView;
         public TransitionOverlayView TransitionOverlayView;
+        public TutorialView TutorialView;
         public LoadingScreenView LoadingScreenView;
         public LoadingTextView LoadingTextView;
         public IntroPanelView IntroPanelView;
@@ -143,6 +144,7 @@ namespace MTD.Managers
             TowerListView.Init();
             HUDView.Init();
             MainMenuView.Init();
+            TutorialView.Init();
 
             UserData userData = UserService.UserData;
             _disposables.Add(PropertyWeakSubscription.Subscribe(userData, () => userData.ActionType, OnGameActionTypeChanged));
@@ -185,6 +187,10 @@ namespace MTD.Managers
                     break;
                 case GameActionType.WaitForNpc:
                 case GameActionType.WaitForSelection:
+                    break;
+                case GameActionType.WaitForStart:
+                    // Set again, so the tutorial view starts the wave's tutorial.
+                    UserService.UpdateGameAction(GameActionType.WaitForStart);
                     break;
                 default:
                     UserService.UpdateGameAction(GameActionType.WaveActive);

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Melsatra;
+using MTD.Business;
+using MTD.Services;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace MTD.Tests
+{
+	/// <summary>
+	/// The game as the host runs it: MainScene loaded in a temp data folder, taps on the scene's
+	/// handlers, and frames of simulated time.
+	/// </summary>
+	public class GameFixture : IDisposable
+	{
+		public readonly string Folder = Path.Combine(Path.GetTempPath(), "mtd-game-" + Guid.NewGuid().ToString("N"));
+
+		public GameFixture()
+		{
+			Environment.SetEnvironmentVariable("MTD_DATA_PATH", Folder);
+			SceneManager.Register("MainScene", () => SceneContent.Create<ProjectRoot>("ProjectRoot"));
+		}
+
+		public ProjectRoot Root { get; private set; }
+
+		public IUserService UserService
+		{
+			get { return Root.UserService; }
+		}
+
+		public UserData UserData
+		{
+			get { return Root.UserService.UserData; }
+		}
+
+		/// <summary>
+		/// Loads MainScene and runs frames until the start has booted and the loading screen is gone.
+		/// </summary>
+		public ProjectRoot Start()
+		{
+			SceneManager.LoadScene("MainScene");
+			PlayerLoop.RunFrame(0.1f);
+			Root = GameObject.Find("ProjectRoot").GetComponent<ProjectRoot>();
+			for (int i = 0; i < 100 && !Root.Booted; i++)
+			{
+				PlayerLoop.RunFrame(0.1f);
+			}
+			Wait(1.5f);
+			return Root;
+		}
+
+		/// <summary>
+		/// A started game whose tutorial is done, as a player who went through it has it.
+		/// </summary>
+		public ProjectRoot StartAfterTutorial()
+		{
+			Start();
+			foreach (UserTutorial userTutorial in UserService.UserTutorialDict.Values)
+			{
+				userTutorial.ActionType = TutorialActionType.Finished;
+				MTD.Models.UserTutorialDao.Save(userTutorial);
+			}
+			UserService.CommitUnitOfWork();
+			UserService.CommitDatabase();
+			return Start();
+		}
+
+		public void Wait(float seconds)
+		{
+			PlayerLoop.Run(seconds, 1f / 30f);
+		}
+
+		/// <summary>
+		/// What a finger does: calls the handler on the named active object's script, unless the
+		/// handler's button (XButton for OnXButtonClick) is hidden. False when refused.
+		/// </summary>
+		public bool Tap(string objectName, string method, params object[] args)
+		{
+			GameObject target = GameObject.Find(objectName);
+			if (target == null)
+			{
+				return false;
+			}
+			foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
+			{
+				MethodInfo m = script.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+				if (m == null)
+				{
+					continue;
+				}
+				if (method.StartsWith("On") && method.EndsWith("Click")
+					&& script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) is Button button
+					&& !button.gameObject.activeInHierarchy)
+				{
+					return false;
+				}
+				m.Invoke(script, args);
+				PlayerLoop.RunFrame(1f / 30f);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The type names of the active panels.
+		/// </summary>
+		public List<string> Panels()
+		{
+			return SceneContent.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>())
+				.Select(c => c.GetType().Name).Where(n => n.EndsWith("PanelView")).ToList();
+		}
+
+		/// <summary>
+		/// The text shown by the active object of that name.
+		/// </summary>
+		public string Text(string objectName)
+		{
+			GameObject g = GameObject.Find(objectName);
+			return g == null ? null : g.GetComponent<Text>().text;
+		}
+
+		public void Dispose()
+		{
+			Application.Quit();
+			SC.Clear();
+			Directory.Delete(Folder, true);
+		}
+	}
+}
