@@ -66,6 +66,11 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
 				Type type = f.FieldType;
+				// Unity loads a serialized array that the scene leaves unset as an empty one.
+				if (type.IsArray && f.GetValue(c) == null)
+				{
+					f.SetValue(c, Array.CreateInstance(type.GetElementType(), 0));
+				}
 				if ((type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || (f.GetValue(c) as Object) != null)
 				{
 					continue;

@@ -331,7 +331,7 @@ namespace MTD.Views
 		}
 
 		/// <summary>
-		/// Starts the skill clip when the cooldown is over and the enemy walks; a skill aimed at a
+		/// Starts the skill clip when the cooldown of walking is over; a skill aimed at a
 		/// tower also waits for a target. True on the frame the cast starts.
 		/// </summary>
 		protected virtual bool UpdateActiveEnemySkill()
@@ -340,13 +340,17 @@ namespace MTD.Views
 			{
 				return false;
 			}
+			// The cooldown runs while the enemy walks, so a cast clip does not eat it up.
+			if (EnemyAnimator.CurrentAnimation != GetAnimationName("Walk"))
+			{
+				return false;
+			}
 			if (_enemySkillCooldown > 0)
 			{
 				_enemySkillCooldown -= Time.deltaTime;
 				return false;
 			}
-			if (EnemyAnimator.CurrentAnimation != GetAnimationName("Walk")
-				|| (UserService.IsTargetEnemySkill(ActiveEnemySkill.EnemySkillType) && _targetTowerView == null))
+			if (UserService.IsTargetEnemySkill(ActiveEnemySkill.EnemySkillType) && _targetTowerView == null)
 			{
 				return false;
 			}
