@@ -249,6 +249,12 @@ INSERT INTO "other_text" ("other_text_id", "other_text_type", "reference_id", "t
 (51, 'PlayerSkillDescription', 28, 'The Gem Luck skill.', NULL, NULL, 'The Gem Luck skill.', NULL, NULL, NULL, NULL, NULL, NULL),
 (52, 'PlayerSkillName', 29, 'Wall Repair', NULL, NULL, 'Wall Repair', NULL, NULL, NULL, NULL, NULL, NULL),
 (53, 'PlayerSkillDescription', 29, 'The Wall Repair skill.', NULL, NULL, 'The Wall Repair skill.', NULL, NULL, NULL, NULL, NULL, NULL),
+(70, 'PlayerSkillName', 20, 'Fire Strike', NULL, NULL, 'Fire Strike', NULL, NULL, NULL, NULL, NULL, NULL),
+(71, 'PlayerSkillDescription', 20, 'The Fire Strike skill.', NULL, NULL, 'The Fire Strike skill.', NULL, NULL, NULL, NULL, NULL, NULL),
+(72, 'PlayerSkillName', 21, 'Lightning Strike', NULL, NULL, 'Lightning Strike', NULL, NULL, NULL, NULL, NULL, NULL),
+(73, 'PlayerSkillDescription', 21, 'The Lightning Strike skill.', NULL, NULL, 'The Lightning Strike skill.', NULL, NULL, NULL, NULL, NULL, NULL),
+(74, 'PlayerSkillName', 22, 'Ice Strike', NULL, NULL, 'Ice Strike', NULL, NULL, NULL, NULL, NULL, NULL),
+(75, 'PlayerSkillDescription', 22, 'The Ice Strike skill.', NULL, NULL, 'The Ice Strike skill.', NULL, NULL, NULL, NULL, NULL, NULL),
 (54, 'MapName', 1, 'Green Valley', NULL, NULL, 'Green Valley', NULL, NULL, NULL, NULL, NULL, NULL),
 (55, 'MapName', 2, 'Green Valley', NULL, NULL, 'Green Valley', NULL, NULL, NULL, NULL, NULL, NULL),
 (56, 'MapName', 3, 'Volcano', NULL, NULL, 'Volcano', NULL, NULL, NULL, NULL, NULL, NULL),
@@ -278,7 +284,10 @@ INSERT INTO "player_skill" ("player_skill_id", "order", "icon", "player_skill_ty
 (26, 9, 'icon_pskill_26', 'MasterPassive', 0, 0),
 (27, 10, 'icon_pskill_27', 'MasterPassive', 0, 0),
 (28, 11, 'icon_pskill_28', 'MasterPassive', 0, 0),
-(29, 12, 'icon_pskill_29', 'MasterPassive', 0, 0);
+(29, 12, 'icon_pskill_29', 'MasterPassive', 0, 0),
+(20, 13, 'icon_pskill_20', 'Passive', 0, 0),
+(21, 14, 'icon_pskill_21', 'Passive', 0, 0),
+(22, 15, 'icon_pskill_22', 'Passive', 0, 0);
 CREATE TABLE "player_skill_upgrade" ("player_skill_upgrade_id" integer primary key autoincrement not null, "player_skill_id" integer, "level" integer, "upgrade_currency_type" varchar, "upgrade_currency_amount" bigint, "amount" float, "radius" float, "duration" float, "cooldown_time" integer);
 INSERT INTO "player_skill_upgrade" ("player_skill_upgrade_id", "player_skill_id", "level", "upgrade_currency_type", "upgrade_currency_amount", "amount", "radius", "duration", "cooldown_time") VALUES
 (1, 2, 1, 'Coin', 0, 100, 2, 0, 30),
@@ -303,7 +312,13 @@ INSERT INTO "player_skill_upgrade" ("player_skill_upgrade_id", "player_skill_id"
 (20, 28, 1, 'MasterCoin', 10, 0.1, 2, 2, 20),
 (21, 28, 2, 'MasterCoin', 20, 0.2, 2, 3, 20),
 (22, 29, 1, 'MasterCoin', 10, 0.1, 2, 2, 20),
-(23, 29, 2, 'MasterCoin', 20, 0.2, 2, 3, 20);
+(23, 29, 2, 'MasterCoin', 20, 0.2, 2, 3, 20),
+(24, 20, 1, 'Coin', 0, 0, 0, 0, 0),
+(25, 20, 2, 'Coin', 300, 0, 0, 0, 0),
+(26, 21, 1, 'Coin', 0, 0, 0, 0, 0),
+(27, 21, 2, 'Coin', 300, 0, 0, 0, 0),
+(28, 22, 1, 'Coin', 0, 0, 0, 0, 0),
+(29, 22, 2, 'Coin', 300, 0, 0, 0, 0);
 CREATE TABLE "rank_config" ("rank_id" integer primary key not null, "mode" varchar, "ranking" varchar, "score_min" bigint, "reward_power_stone" bigint);
 INSERT INTO "rank_config" ("rank_id", "mode", "ranking", "score_min", "reward_power_stone") VALUES
 (1, 'Normal', 'S', 100000, 30),
