@@ -138,6 +138,7 @@ namespace MTD
 			ViewManager.CurrencyStorePanelView.StoreElementPrefab = Prefab<CurrencyStoreElementView> ("CurrencyStoreElement");
 			ViewManager.StorePanelView.StoreElementPrefab = Prefab<StoreElementView> ("StoreElement");
 			ViewManager.StorePanelView.StorePackageElementPrefab = Prefab<StorePackageElementView> ("StorePackageElement");
+			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.StorePanelView.StoreElementGrid.gameObject);
 			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
