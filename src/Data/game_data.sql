@@ -338,22 +338,22 @@ INSERT INTO "store_product" ("store_product_id", "order", "name", "product_type"
 (8, 8, 'package_bundle', 'PackageBundle', 0, 0, 1, '', '', 'mtd.package', 'IAP', 4.99, 'icon_bundle', 0, '$20', '75%', 0, ''),
 (9, 9, 'seller_bundle', 'SellerBundle', 0, 0, 1, '', '', 'mtd.seller', 'IAP', 1.99, 'icon_bundle', 0, '$10', '80%', 0, ''),
 (10, 10, 'old_coin_pack', 'Coin', 0, 100, 1, '', '', '', 'Gem', 5, 'icon_coin', 0, '', '', 1, ''),
-(301, 11, 'starter_301', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.301', 'IAP', 4.99, 'icon_bundle', 86400, '$25', '80%', 0, 'mtd.starter.301.bonus'),
-(302, 12, 'starter_302', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.302', 'IAP', 4.99, 'icon_bundle', 86400, '$25', '80%', 0, 'mtd.starter.302.bonus'),
-(303, 13, 'starter_303', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.303', 'IAP', 4.99, 'icon_bundle', 86400, '$25', '80%', 0, 'mtd.starter.303.bonus'),
-(305, 14, 'starter_305', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.305', 'IAP', 4.99, 'icon_bundle', 86400, '$25', '80%', 0, 'mtd.starter.305.bonus'),
-(306, 15, 'starter_306', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.306', 'IAP', 4.99, 'icon_bundle', 86400, '$25', '80%', 0, 'mtd.starter.306.bonus'),
+(301, 11, 'starter_301', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.301', 'IAP', 4.99, 'icon_bundle', 86400, '25', '80%', 0, 'mtd.starter.301.bonus'),
+(302, 12, 'starter_302', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.302', 'IAP', 4.99, 'icon_bundle', 86400, '25', '80%', 0, 'mtd.starter.302.bonus'),
+(303, 13, 'starter_303', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.303', 'IAP', 4.99, 'icon_bundle', 86400, '25', '80%', 0, 'mtd.starter.303.bonus'),
+(305, 14, 'starter_305', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.305', 'IAP', 4.99, 'icon_bundle', 86400, '25', '80%', 0, 'mtd.starter.305.bonus'),
+(306, 15, 'starter_306', 'Bundle', 0, 0, 1, '', '', 'mtd.starter.306', 'IAP', 4.99, 'icon_bundle', 86400, '25', '80%', 0, 'mtd.starter.306.bonus'),
 (1001, 16, 'stone_small', 'Stone', 0, 10, 1, '', '', '', 'Gem', 20, 'icon_stone', 0, '', '', 0, ''),
 (1002, 17, 'stone_large', 'Stone', 0, 60, 1, '', '', '', 'Gem', 100, 'icon_stone', 0, '', '', 0, '');
 CREATE TABLE "store_product_bundle" ("store_product_bundle_id" integer primary key autoincrement not null, "store_product_id" integer, "coin_amount" bigint, "gem_amount" bigint, "tower_id" integer, "orb_amount" bigint);
 INSERT INTO "store_product_bundle" ("store_product_bundle_id", "store_product_id", "coin_amount", "gem_amount", "tower_id", "orb_amount") VALUES
 (1, 8, 5000, 100, 0, 30),
 (2, 9, 3000, 50, 0, 20),
-(3, 301, 10000, 200, 0, 50),
+(3, 301, 10000, 200, 5, 50),
 (4, 302, 10000, 200, 5, 50),
-(5, 303, 20000, 400, 0, 100),
+(5, 303, 20000, 400, 6, 100),
 (6, 305, 10000, 200, 6, 50),
-(7, 306, 20000, 400, 0, 100);
+(7, 306, 20000, 400, 5, 100);
 CREATE TABLE "tower" ("tower_id" integer primary key not null, "tower_type" varchar, "gacha_level_bonus_type" varchar, "growth_type" varchar, "rarity" varchar, "gacha_weight" integer, "block_gacha_type" varchar, "element" varchar, "ignore_power_stone" integer);
 INSERT INTO "tower" ("tower_id", "tower_type", "gacha_level_bonus_type", "growth_type", "rarity", "gacha_weight", "block_gacha_type", "element", "ignore_power_stone") VALUES
 (1, 'Normal', 'Attack', 'Normal', 'Common', 10, '', 'Fire', 0),
