@@ -139,6 +139,8 @@ namespace MTD
 			ViewManager.StorePanelView.StoreElementPrefab = Prefab<StoreElementView> ("StoreElement");
 			ViewManager.StorePanelView.StorePackageElementPrefab = Prefab<StorePackageElementView> ("StorePackageElement");
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.StorePanelView.StoreElementGrid.gameObject);
+			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
+			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
 			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");

@@ -84,6 +84,13 @@ namespace MTD.Views
                 // Currency is earned before the reward is marked collected.
                 UserService.EarnCurrency(UserAchievement.Achievement.RewardCurrencyType, amount);
                 UserService.CollectUserAchievementReward(UserAchievement);
+                // The row moves on to the next tier, or leaves the list after the last one.
+                ClearDisposables();
+                if (UserAchievement.Achievement != null)
+                {
+                    Init(UserAchievement);
+                }
+                gameObject.SetActive(UserAchievement.Achievement != null);
             }
         }
 

@@ -28,7 +28,7 @@ namespace MTD.Views
             }
             else
             {
-                foreach (AchievementElementView x in List)
+                foreach (AchievementElementView x in List.Where(x => x.UserAchievement.Achievement != null))
                 {
                     x.Resubscribe();
                 }
