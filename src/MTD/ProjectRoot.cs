@@ -141,6 +141,11 @@ namespace MTD
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.StorePanelView.StoreElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
+			ViewManager.SettingPanelView.CheatObjects = new GameObject[0];
+			var setting = ViewManager.SettingPanelView;
+			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
+				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
+			}
 			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
