@@ -8,6 +8,7 @@ using UnityEngine.UI;
 
 // The host: what Unity's player does for MainScene. Reads one command a line on standard input:
 //   tap <object> <method> [args]   calls the handler on the named active object's script
+//   click <object>                 a finger on the map where the named active object is
 //   wait <seconds>                 runs frames for that much game time
 //   show                           prints the active panels and their texts
 //   quit
@@ -33,6 +34,17 @@ while ((line = Console.ReadLine()) != null)
 	{
 		PlayerLoop.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture), FrameLength);
 	}
+	else if (words[0] == "click" && words.Length == 2)
+	{
+		// A finger on the map where the named object is, e.g. an enemy to cast the selected skill at.
+		GameObject target = GameObject.Find(words[1]);
+		Console.WriteLine(target == null ? "No active object " + words[1] : "Clicked " + words[1]);
+		if (target != null)
+		{
+			Input.Click(target.transform.position);
+			PlayerLoop.RunFrame(FrameLength);
+		}
+	}
 	else if (words[0] == "show")
 	{
 		Show();
@@ -44,7 +56,7 @@ while ((line = Console.ReadLine()) != null)
 	}
 	else
 	{
-		Console.WriteLine("Commands: tap <object> <method> [args], wait <seconds>, show, quit");
+		Console.WriteLine("Commands: tap <object> <method> [args], click <object>, wait <seconds>, show, quit");
 	}
 }
 Application.Quit();

@@ -123,6 +123,7 @@ namespace MTD
 		{
 			SceneContent.Create<Camera> ("MainCamera");
 			SceneContent.Create<Camera> ("MapCamera");
+			SceneContent.Create<UnityEngine.EventSystems.EventSystem> ("EventSystem");
 			SC.Register (SceneContent.Create<SoundManager> ("SoundManager"));
 			SC.Register (SceneContent.Create<UpdateManager> ("UpdateManager"));
 			SC.Register (SceneContent.Create<CharacterManager> ("CharacterManager"));

@@ -81,10 +81,20 @@ namespace UnityEngine
 	}
 
 	// No finger touches the stand-in's screen: taps come from the host as calls to the handlers.
+	// A finger on the screen (screen and world coincide): Click presses it for the next frame.
 	public static class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetMouseButtonDown(int button) { return false; }
+		static int downFrame = -1;
+
+		public static Vector3 mousePosition { get; private set; }
+
+		public static void Click(Vector3 position)
+		{
+			mousePosition = position;
+			downFrame = PlayerLoop.frame + 1;
+		}
+
+		public static bool GetMouseButtonDown(int button) { return button == 0 && PlayerLoop.frame == downFrame; }
 	}
 
 	public struct LayerMask

@@ -60,6 +60,8 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current { get; set; }
 
+		void Awake() { current = this; }
+
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { }
 	}
 
