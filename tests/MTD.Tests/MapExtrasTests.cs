@@ -66,5 +66,28 @@ namespace MTD.Tests
 			Assert.True(RunUntil("LoseElementWavePanelView", 10));
 			Assert.Equal(0, UserService.GetUserMap(3).CompleteCount);
 		}
+
+		[Fact]
+		public void APlayerSkillIsUpgradedThenCastAtAnEnemy()
+		{
+			StartAfterTutorial();
+			UserPlayerSkill skill = UserService.GetUserPlayerSkill(PlayerSkillId.AOEDamage);
+			skill.IsUnlocked = true;
+			long coin = UserData.UserCoin;
+			Tap("MainMenuView", "OnOpenMenuButtonClick");
+			Assert.True(Tap("PlayerSkillPanelView", "OnSkillButtonClick", PlayerSkillId.AOEDamage));
+			Assert.Equal(2, skill.Level);
+			Assert.Equal(coin - skill.CurrentPlayerSkillUpgrade.UpgradeCurrencyAmount, UserData.UserCoin);
+			Tap("MainMenuView", "OnCloseMenuButtonClick");
+
+			Assert.True(Tap("SkillButton(Clone)", "OnSkillButtonClick"));
+			Assert.Same(skill, UserData.SelectedPlayerSkill);
+			Wait(5f);
+			var enemies = Root.ViewManager.MapView.EnemyViewList.ToList();
+			UnityEngine.Input.Click(enemies[0].transform.position);
+			Wait(4f);
+			Assert.Equal(SkillActionType.Cooldown, skill.ActionType);
+			Assert.True(enemies[0].IsDead());
+		}
 	}
 }
