@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
 using MTD.Business;
+using MTD.Views;
+using UnityEngine;
 using Xunit;
 
 namespace MTD.Tests
@@ -23,16 +26,30 @@ namespace MTD.Tests
 		}
 
 		/// <summary>
-		/// Runs the game, taking the bonusman's gifts, until the panel shows or the time is up.
+		/// Runs the game, taking the bonusman's gifts, until done or the time is up.
 		/// </summary>
-		private bool RunUntil(string panel, int seconds = 400)
+		private bool RunUntil(Func<bool> done, int seconds = 400)
 		{
-			for (int i = 0; i < seconds && !Panels().Contains(panel); i++)
+			for (int i = 0; i < seconds && !done(); i++)
 			{
 				Wait(1f);
 				Tap("EarnPanelView", "OnConfirmButtonClick");
 			}
-			return Panels().Contains(panel);
+			return done();
+		}
+
+		private static bool Shows(string name)
+		{
+			return GameObject.Find(name) != null;
+		}
+
+		/// <summary>
+		/// Taps the skill's HUD button, then the map where the enemy is.
+		/// </summary>
+		private void Cast(int playerSkillId, EnemyView enemy)
+		{
+			SceneContent.Objects.Select(g => g.GetComponent<PlayerSkillButtonView>()).First(x => x != null && x.UserPlayerSkill.PlayerSkillId == playerSkillId).OnSkillButtonClick();
+			Input.Click(enemy.transform.position);
 		}
 
 		private void ChooseElementSkills()
@@ -48,10 +65,10 @@ namespace MTD.Tests
 		{
 			PlayMapGroup(2);
 			Assert.Equal(MapType.Element, UserService.CurrentMapType);
-			Assert.True(RunUntil("ChooseSkillPanelView"));
+			Assert.True(RunUntil(() => Shows("ChooseSkillPanelView")));
 			long damage = UserData.TotalDamage;
 			ChooseElementSkills();
-			Assert.True(RunUntil("FinishElementMapPanelView", 10));
+			Assert.True(RunUntil(() => Shows("FinishElementMapPanelView"), 10));
 			Assert.True(UserData.TotalDamage > damage);
 			Assert.Equal(1, UserService.GetUserMap(3).CompleteCount);
 		}
@@ -60,10 +77,10 @@ namespace MTD.Tests
 		public void ElementBossSurvivesADamageBelowTheLowestRankAndTheMapIsLost()
 		{
 			PlayMapGroup(2);
-			Assert.True(RunUntil("ChooseSkillPanelView"));
+			Assert.True(RunUntil(() => Shows("ChooseSkillPanelView")));
 			UserData.TotalDamage = long.MinValue / 2;
 			ChooseElementSkills();
-			Assert.True(RunUntil("LoseElementWavePanelView", 10));
+			Assert.True(RunUntil(() => Shows("LoseElementWavePanelView"), 10));
 			Assert.Equal(0, UserService.GetUserMap(3).CompleteCount);
 		}
 
@@ -80,14 +97,42 @@ namespace MTD.Tests
 			Assert.Equal(coin - skill.CurrentPlayerSkillUpgrade.UpgradeCurrencyAmount, UserData.UserCoin);
 			Tap("MainMenuView", "OnCloseMenuButtonClick");
 
-			Assert.True(Tap("SkillButton(Clone)", "OnSkillButtonClick"));
-			Assert.Same(skill, UserData.SelectedPlayerSkill);
 			Wait(5f);
 			var enemies = Root.ViewManager.MapView.EnemyViewList.ToList();
-			UnityEngine.Input.Click(enemies[0].transform.position);
+			Cast(PlayerSkillId.AOEDamage, enemies[0]);
 			Wait(4f);
 			Assert.Equal(SkillActionType.Cooldown, skill.ActionType);
 			Assert.True(enemies[0].IsDead());
+		}
+
+		[Fact]
+		public void MasterChallengeOffersPowerUpsThenItsHeroStealsTheChest()
+		{
+			PlayMapGroup(3);
+			MapView mapView = Root.ViewManager.MapView;
+			Assert.NotNull(mapView.StaticStandbyMasterChallengeEnemyView);
+			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
+			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
+			// The meteor, whichever power-up was picked, clears the first wave.
+			UserPlayerSkill meteor = UserService.GetUserPlayerSkill(PlayerSkillId.MasterAOEDamage);
+			UserService.UpgradeUserPlayerSkill(meteor, false);
+			Assert.True(RunUntil(() =>
+			{
+				EnemyView enemy = mapView.EnemyViewList.FirstOrDefault(x => !x.IsDead());
+				if (enemy != null && meteor.ActionType == SkillActionType.Idle)
+				{
+					Cast(PlayerSkillId.MasterAOEDamage, enemy);
+				}
+				return UserData.CurrentWave == 2;
+			}, 60));
+
+			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
+			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
+			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
+			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
+			Assert.StartsWith("1_", UserData.MasterChallengeResult);
+			Assert.True(Tap("LoseMasterWavePanelView", "OnBtnTryAgainClick"));
+			Assert.Equal(1, UserData.CurrentWave);
 		}
 	}
 }
