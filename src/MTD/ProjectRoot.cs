@@ -139,7 +139,10 @@ namespace MTD
 			ViewManager.StorePanelView.StoreElementPrefab = Prefab<StoreElementView> ("StoreElement");
 			ViewManager.StorePanelView.StorePackageElementPrefab = Prefab<StorePackageElementView> ("StorePackageElement");
 			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
+			SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ScrollContent", ViewManager.SelectTowerPanelView.transform);
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
+			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
+			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");

@@ -115,9 +115,16 @@ namespace UnityEngine
 			return found != null || transform.parent == null ? found : transform.parent.gameObject.GetComponentInParent<T>();
 		}
 
+		// A name with '/' is a path down the hierarchy, e.g. "TowerSlot_5/TowerView(Clone)".
 		public static GameObject Find(string name)
 		{
-			return all.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+			string[] path = name.Split('/');
+			return all.FirstOrDefault(g => Named(g.transform, path, path.Length - 1) && g.activeInHierarchy);
+		}
+
+		static bool Named(Transform t, string[] path, int i)
+		{
+			return t != null && t.gameObject.name == path[i] && (i == 0 || Named(t.parent, path, i - 1));
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

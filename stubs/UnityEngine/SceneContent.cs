@@ -66,6 +66,11 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
 				Type type = f.FieldType;
+				// Unity serializes a list field as an empty list, never null.
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(c) == null)
+				{
+					f.SetValue(c, Activator.CreateInstance(type));
+				}
 				if ((type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || (f.GetValue(c) as Object) != null)
 				{
 					continue;

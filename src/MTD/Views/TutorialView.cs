@@ -14,6 +14,8 @@ namespace MTD.Views
     {
         public Button BubbleButton;
         public Text BubbleText;
+        // The orb the orb steps point at: it opens the summon panel, whose Init finishes the step.
+        public Button OrbButton;
 
         // The steps in their order, which is also the order of their RequireTutorialName chain.
         static readonly string[] Steps = typeof(Tutorial).GetFields().Select(x => (string)x.GetValue(null)).ToArray();
@@ -76,6 +78,14 @@ namespace MTD.Views
             _bubbleStep = Steps.FirstOrDefault(x => (x.EndsWith("Bubble") || x.EndsWith("LightBulb") || x == Tutorial.Wave1RestoreObstacle) && UserService.IsTutorialStarted(x));
             BubbleButton.gameObject.SetActive(_bubbleStep != null);
             BubbleText.text = _bubbleStep == null ? string.Empty : UserService.GetUIText(_bubbleStep);
+            OrbButton.gameObject.SetActive(UserService.IsTutorialStarted(Tutorial.Wave1OrbButton) || UserService.IsTutorialStarted(Tutorial.Wave3OrbButton));
+        }
+
+        public void OnOrbButtonClick()
+        {
+            SoundManager.PlayOpenTowerGachaPanel();
+            ViewManager.TowerGachaPanelView.Show(true);
+            ViewManager.TowerGachaPanelView.Init(true);
         }
 
         public void OnBubbleButtonClick()
