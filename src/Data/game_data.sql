@@ -385,8 +385,8 @@ INSERT INTO "tower_gacha_level" ("tower_gacha_level_id", "rarity", "level", "pie
 (15, 'Ultra', 3, 3, 1.2, 1.2, 1.2);
 CREATE TABLE "tower_gacha_sequence" ("tower_gacha_sequence_id" integer primary key autoincrement not null, "sequence" integer, "tower_id" integer);
 INSERT INTO "tower_gacha_sequence" ("tower_gacha_sequence_id", "sequence", "tower_id") VALUES
-(1, 0, 1),
-(2, 1, 2);
+(1, 1, 1),
+(2, 2, 2);
 CREATE TABLE "tower_skill" ("tower_id" integer primary key not null, "tower_skill_type" varchar, "aoe_type" varchar, "range" float, "speed" float, "impact_radius" float, "attack_multiplier" float, "amount" float, "duration" float, "icon" varchar, "element" varchar);
 INSERT INTO "tower_skill" ("tower_id", "tower_skill_type", "aoe_type", "range", "speed", "impact_radius", "attack_multiplier", "amount", "duration", "icon", "element") VALUES
 (1, 'Damage', 'None', 4.5, 0.2, 0, 2, 0, 0, 'icon_skill_1', 'Fire'),

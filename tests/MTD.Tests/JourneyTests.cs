@@ -1,0 +1,168 @@
+using System.Linq;
+using MTD.Business;
+using MTD.Views;
+using UnityEngine;
+using Xunit;
+
+namespace MTD.Tests
+{
+	/// <summary>
+	/// The jobs of a new player from the start: the tutorial, editing the towers, waves won and
+	/// lost, time warp and try again, and the next map.
+	/// </summary>
+	public class JourneyTests : GameFixture
+	{
+		const string Slot5 = "TowerSlot_5/TowerView(Clone)";
+
+		[Fact]
+		public void TheTutorialSummonsPlacesAndUpgradesATowerThroughTwoWaves()
+		{
+			Start();
+			Wait(30f);
+			for (int i = 0; i < 4; i++)
+			{
+				Tap("TutorialView", "OnBubbleButtonClick");
+			}
+			Assert.True(Tap("TutorialView", "OnOrbButtonClick"));
+			Assert.True(Tap("TowerGachaPanelView", "OnOrbGachaButtonClick"));
+			Tap("AlertPanelView", "OnConfirmButtonClick");
+			Wait(1f);
+			Tap("TowerGachaPanelView", "OnCloseButtonClick");
+			Assert.True(ViewManager().IsEditMode);
+			Assert.True(Tap(Slot5, "CheckOpenTowerInfo"));
+			Assert.True(Tap("SelectTowerElement(Clone)", "OnSelectButtonClick"));
+			Assert.Equal(1, UserService.UserTowerSlotList.First(x => x.Slot == 5).TowerId);
+			Assert.True(Tap("MainMenuView", "OnCloseEditButtonClick"));
+			Tap("TutorialView", "OnBubbleButtonClick");
+			Wait(40f);
+
+			Assert.Equal(2, UserData.CurrentWave);
+			for (int i = 0; i < 3; i++)
+			{
+				Tap("TutorialView", "OnBubbleButtonClick");
+			}
+			Assert.True(Tap("MainMenuView", "OnOpenEditButtonClick"));
+			while (UserService.IsTutorialStarted(Tutorial.Wave2UpgradeButton))
+			{
+				Tap(Slot5, "OnUpgradeButtonClick");
+			}
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+			Tap("TutorialView", "OnBubbleButtonClick");
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+		}
+
+		[Fact]
+		public void InEditAPlacedTowerIsUpgradedAndRemoved()
+		{
+			StartAfterTutorial();
+			UserService.GachaTowerPiece("Coin", 0, "Common", 1);
+			Tap("MainMenuView", "OnOpenEditButtonClick");
+			Assert.Equal(0f, Time.timeScale);
+			Tap(Slot5, "CheckOpenTowerInfo");
+			Tap("SelectTowerElement(Clone)", "OnSelectButtonClick");
+			UserTower tower = UserService.UserTowerSlotList.First(x => x.Slot == 5).UserTowerGroup.CurrentUserTower;
+			long coin = UserData.UserCoin;
+
+			Tap(Slot5, "OnUpgradeButtonClick");
+			Assert.Equal(2, tower.Level);
+			Assert.True(UserData.UserCoin < coin);
+			Tap(Slot5, "OnRemoveButtonClick");
+			Assert.Equal(0, UserService.UserTowerSlotList.First(x => x.Slot == 5).TowerId);
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+			Wait(1f);
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		/// <summary>
+		/// Without towers wave 1 is lost: the lose panel offers the time warp, which starts the
+		/// map again from the checkpoint (wave 1) in tower setup; its confirm starts the wave.
+		/// </summary>
+		[Fact]
+		public void ALostWaveShowsTheLosePanelAndTheTimeWarpStartsOverInTowerSetup()
+		{
+			StartAfterTutorial();
+			Wait(60f);
+			Assert.Equal(GameActionType.WaveLose, UserData.ActionType);
+			Assert.Contains("LoseWavePanelView", Panels());
+
+			Assert.True(Tap("LoseWavePanelView", "OnTimeWarpButtonClick"));
+			Assert.True(Tap("TimeWarpPanelView", "OnHalfProgressButtonClick"));
+			Assert.True(ViewManager().IsTowerSetupMode);
+			Assert.DoesNotContain("LoseWavePanelView", Panels());
+			Assert.True(Tap("MainMenuView", "OnTowerSetupConfirmButtonClick"));
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+		}
+
+		[Fact]
+		public void TryAgainUsesTheFreeRetryThenSpendsGems()
+		{
+			StartAfterTutorial();
+			Wait(60f);
+			Tap("LoseWavePanelView", "OnTryAgainButtonClick");
+			long gem = UserData.UserGem;
+			Assert.True(Tap("TryAgainPanelView", "OnTryAgainButtonClick"));
+			Assert.Equal(gem, UserData.UserGem);
+			Assert.True(UserData.FreeRetryRemainTime > 0);
+			Tap("MainMenuView", "OnTowerSetupConfirmButtonClick");
+
+			Wait(60f);
+			Assert.True(Tap("LoseWavePanelView", "OnTryAgainButtonClick"));
+			long cost = UserService.GetCurrentRetryConfig().GemCost;
+			Assert.True(Tap("TryAgainPanelView", "OnTryAgainButtonClick"));
+			Assert.Equal(gem - cost, UserData.UserGem);
+		}
+
+		[Fact]
+		public void AFinishedMapLeadsToTheChoiceOfTheNextMapWhichStartsInTowerSetup()
+		{
+			StartAfterTutorial();
+			UserService.GetUserMap(1).CompleteCount = 1;
+			UserService.UpdateGameAction(GameActionType.FinishMap);
+			Assert.Contains("FinishMapPanelView", Panels());
+			Assert.True(Tap("FinishMapPanelView", "OnContinueButtonClick"));
+			Assert.Contains("NewSelectMapPanelView", Panels());
+
+			Assert.True(Tap("NewSelectMapPanelView", "OnMapButtonClick", 2));
+			Assert.Equal(3, UserData.CurrentMapId);
+			Assert.True(ViewManager().IsTowerSetupMode);
+			Assert.DoesNotContain("FinishMapPanelView", Panels());
+		}
+
+		[Fact]
+		public void TheLosePanelFollowsTheMapType()
+		{
+			StartAfterTutorial();
+			UserService.SelectMap(3);
+			ViewManager().ShowLoseWavePanel();
+			Assert.Contains("LoseElementWavePanelView", Panels());
+			Assert.DoesNotContain("LoseWavePanelView", Panels());
+		}
+
+		[Fact]
+		public void APausePanelStopsTheGameUntilItCloses()
+		{
+			StartAfterTutorial();
+			ViewManager().TowerGachaPanelView.Show();
+			Assert.Equal(0f, Time.timeScale);
+			Tap("TowerGachaPanelView", "OnCloseButtonClick");
+			Wait(1f);
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void WaveActiveSetAgainDoesNotRestartTheRunningWave()
+		{
+			StartAfterTutorial();
+			Wait(3f);
+			var enemies = ViewManager().MapView.EnemyViewList.ToList();
+			Assert.NotEmpty(enemies);
+			UserService.UpdateGameAction(GameActionType.WaveActive);
+			Assert.Equal(enemies, ViewManager().MapView.EnemyViewList.Take(enemies.Count));
+		}
+
+		Managers.ViewManager ViewManager()
+		{
+			return Root.ViewManager;
+		}
+	}
+}
