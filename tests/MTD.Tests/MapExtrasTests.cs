@@ -134,5 +134,53 @@ namespace MTD.Tests
 			Assert.True(Tap("LoseMasterWavePanelView", "OnBtnTryAgainClick"));
 			Assert.Equal(1, UserData.CurrentWave);
 		}
+
+		[Fact]
+		public void TheSalesmanAfterWaveFiveTradesCoinsForHisOffer()
+		{
+			// A saved game at wave 5 of map 1 with an upgraded tower on slot 5.
+			StartAfterTutorial();
+			UserService.GachaTowerPiece("Coin", 0, "Common", 1);
+			Tap("MainMenuView", "OnOpenEditButtonClick");
+			Tap("TowerSlot_5/TowerView(Clone)", "CheckOpenTowerInfo");
+			Tap("SelectTowerElement(Clone)", "OnSelectButtonClick");
+			for (int i = 0; i < 3; i++)
+			{
+				Tap("TowerSlot_5/TowerView(Clone)", "OnUpgradeButtonClick");
+			}
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+			UserData.CurrentWave = 5;
+			UserService.CommitUnitOfWork();
+			UserService.CommitDatabase();
+			Start();
+
+			Assert.True(RunUntil(() => Shows("SalesmanPanelView"), 60));
+			UserSalesman salesman = UserService.UserSalesman;
+			UserService.EarnCoin(salesman.CostAmount);
+			long coin = UserData.UserCoin, gem = UserData.UserGem, orb = UserData.UserOrb;
+			Assert.True(Tap("SalesmanPanelView", "OnBuyButtonClick"));
+			Assert.Equal(coin - salesman.CostAmount, UserData.UserCoin);
+			Assert.Equal(salesman.ReceiveAmount, salesman.SalesmanOffer.OfferType == OfferType.Gem ? UserData.UserGem - gem : UserData.UserOrb - orb);
+			Tap("EarnPanelView", "OnConfirmButtonClick");
+			Assert.True(RunUntil(() => salesman.ActionType == NpcActionType.Cooldown, 20));
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+			Assert.Equal(6, UserData.CurrentWave);
+		}
+
+		[Fact]
+		public void TheBonusmanBringsABonusBetweenWaves()
+		{
+			PlayMapGroup(2);
+			int bonuses = UserService.UserBonusList.Count;
+			for (int i = 0; i < 120 && !Shows("EarnPanelView"); i++)
+			{
+				Wait(1f);
+			}
+			Assert.Equal(NpcActionType.Leave, UserService.UserBonusman.ActionType);
+			Assert.Equal(bonuses + 1, UserService.UserBonusList.Count);
+			Assert.True(Tap("EarnPanelView", "OnConfirmButtonClick"));
+			Assert.True(RunUntil(() => UserData.ActionType == GameActionType.WaveActive, 20));
+			Assert.Equal(NpcActionType.Cooldown, UserService.UserBonusman.ActionType);
+		}
 	}
 }
