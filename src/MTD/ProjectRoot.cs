@@ -143,6 +143,7 @@ namespace MTD
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
+			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
 			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 

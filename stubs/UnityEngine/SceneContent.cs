@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's scene and prefab files: the start builds in code what the scene would
 // hold. A component that comes from the scene or a prefab gets, for each serialized reference (a public
 // field of a GameObject or Component type) that nothing set, a blank child object of the field's name
-// carrying that component.
+// carrying that component; an unset array or list is empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +66,12 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
 				Type type = f.FieldType;
+				// A serialized array or list the scene leaves unset is empty, never null.
+				if ((type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(c) == null)
+				{
+					f.SetValue(c, type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
+					continue;
+				}
 				if ((type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || (f.GetValue(c) as Object) != null)
 				{
 					continue;
