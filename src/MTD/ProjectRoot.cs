@@ -168,6 +168,24 @@ namespace MTD
 		}
 
 		/// <summary>
+		/// Going to the background saves the sign-out time; coming back applies the time away.
+		/// </summary>
+		private void OnApplicationPause (bool pause)
+		{
+			if (!Booted) {
+				return;
+			}
+			if (ViewManager.IntroPanelView != null && ViewManager.IntroPanelView.IsShowing ()) {
+				ViewManager.IntroPanelView.OnPause (pause);
+			}
+			if (pause) {
+				UserService.UpdateSignOutTime ();
+			} else {
+				UserService.ResumeUpdateGameTime (UserService.UserData.SignOutTime, DateTime.Now, true);
+			}
+		}
+
+		/// <summary>
 		/// Deletes the save and starts over from a new database.
 		/// </summary>
 		public void ResetGame ()

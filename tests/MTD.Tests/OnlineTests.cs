@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using Melsatra;
+using MTD.Services;
+using SQLite;
+using UnityEngine;
+using Xunit;
+
+namespace MTD.Tests
+{
+	public class OnlineTests : GameFixture
+	{
+		void Login(string panel, string method)
+		{
+			Tap(panel, method);
+			Tap("FBLoginPanelView", "OnBtnConnectNowClick");
+		}
+
+		[Fact]
+		public void LoginFindsTheServerSaveAndRestoresIt()
+		{
+			StartAfterTutorial();
+			Tap("HUDView", "OnSettingButtonClick");
+			Login("SettingPanelView", "OnFBConnectClick");
+			Assert.True(Tap("FBLoginSuccessPanelView", "OnBtnOKClick"));
+			SC.Resolve<FacebookService>().SaveData(success => Assert.True(success));
+			long coin = UserData.UserCoin;
+			UserService.EarnCurrency("Coin", 500);
+
+			Tap("HUDView", "OnSettingButtonClick");
+			Tap("SettingPanelView", "OnFBConnectClick");
+			Login("SettingPanelView", "OnFBConnectClick");
+			Assert.Contains("FBSaveFoundPanelView", Panels());
+			Tap("ServerSave", "OnBtnClick");
+			Tap("FBRestoreSavePanelView", "OnBtnYesClick");
+			Start();
+			Assert.Equal(coin, UserData.UserCoin);
+		}
+
+		[Fact]
+		public void ShareInviteAndClaimAnAcceptedInvite()
+		{
+			StartAfterTutorial();
+			Tap("HUDView", "OnInviteButtonClick");
+			Login("FBInviteFriendPanelView", "OnBtnInviteOrClaimClick");
+			Tap("FBLoginSuccessPanelView", "OnBtnOKClick");
+			string file = Path.Combine(Folder, "facebook.json");
+			File.WriteAllText(file, File.ReadAllText(file).Replace("\"Accepted\": false", "\"Accepted\": true"));
+			long coin = UserData.UserCoin;
+			Tap("FBInviteFriendPanelView", "OnCloseButtonClick");
+			Tap("HUDView", "OnInviteButtonClick");
+			Assert.True(Tap("FBInviteFriendElement(Clone)", "BtnClick"));
+			Assert.Equal(coin + UserService.GetUserFriendInvite(1).FriendInvite.RewardAmount, UserData.UserCoin);
+			Assert.Equal(2, UserService.GetUserFriendInvite(1).State);
+
+			long gem = UserData.UserGem;
+			Root.ViewManager.FBSharePanelView.Show(true);
+			Root.ViewManager.FBSharePanelView.Init(null);
+			Tap("FBSharePanelView", "OnBtnClick");
+			Assert.Equal(gem + 60, UserData.UserGem);
+		}
+
+		[Fact]
+		public void RankingAfterAnElementMapSubmitsTheDamageToTheFacebookBoard()
+		{
+			StartAfterTutorial();
+			UserData.CurrentMapId = UserService.MapList.First(m => m.MapType == "Element" && m.MapLevel == "Normal").MapId;
+			UserData.TotalDamage = 12345;
+			Root.ViewManager.ShowFinishMapPanel();
+			Login("FinishElementMapPanelView", "OnBtnRankingClick");
+			Tap("FBLoginSuccessPanelView", "OnBtnOKClick");
+			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
+			Assert.Contains("LeaderboardPanelView", Panels());
+			Assert.Equal("12345", Text("ScoreText"));
+		}
+
+		[Fact]
+		public void AMailPutInIsListedAndItsRewardCollected()
+		{
+			Directory.CreateDirectory(Folder);
+			File.WriteAllText(Path.Combine(Folder, "mail_mtd.json"),
+				"[{\"MailId\":7,\"Title\":\"Gift\",\"Message\":\"For you\",\"RewardList\":[{\"RewardType\":\"gem\",\"RewardValue\":100}]}]");
+			StartAfterTutorial();
+			long gem = UserData.UserGem;
+			Tap("HUDView", "OnSettingButtonClick");
+			Tap("SettingPanelView", "OnServerMailButtonClick");
+			Assert.Equal("Gift", Text("MailTitleText"));
+			Assert.True(Tap("ServerMailElement(Clone)", "OnRewardButtonClick"));
+			Assert.Equal(gem + 100, UserData.UserGem);
+			Assert.Equal("[]", File.ReadAllText(Path.Combine(Folder, "mail_mtd.json")));
+		}
+
+		[Fact]
+		public void TheScheduledEventOpensItsPanelsAndSendsItsEnemy()
+		{
+			Directory.CreateDirectory(Folder);
+			File.WriteAllText(Path.Combine(Folder, "server_events.json"), "[{\"EventId\":1,\"Start\":\""
+				+ DateTimeOffset.UtcNow.AddDays(-1).ToString("o") + "\",\"End\":\"" + DateTimeOffset.UtcNow.AddDays(1).ToString("o") + "\"}]");
+			StartAfterTutorial();
+			Assert.True(Tap("HUDView", "OnSpEventButtonClick"));
+			Assert.True(Tap("SpEventMainPanelView", "OnBtnHowToPlayClick"));
+			Assert.Contains("SpEventHowPanelView", Panels());
+
+			ServerEventService events = SC.Resolve<ServerEventService>();
+			UserService.GetUltraEnemyRate(UserService.GetUserEvent(events.EventId).Event.EnemyRateType, UserData.CurrentMapId).AppearChance = 1f;
+			Root.ViewManager.MapView.StartWave();
+			Assert.Contains(Root.ViewManager.MapView.WaveNodeList, n => n.EnemyWave != null && n.EnemyWave.EnemyId == events.EnemyId);
+		}
+
+		[Fact]
+		public void EnergyRefillsWhileAwayOnTheNextStartAndAfterAPause()
+		{
+			StartAfterTutorial();
+			int max = UserData.UserEnergy;
+			int refill = (int)UserService.GetGeneralConfig("EnergyRefillTime");
+			UserService.UseEnergy();
+			UserService.UseEnergy();
+			Application.Quit();
+			using (var db = new SQLiteConnection(Path.Combine(Folder, "mtd.db"), SQLiteOpenFlags.ReadWrite, false))
+			{
+				db.Execute("update user_data set sign_out_time = ?", DateTime.Now.AddSeconds(-refill - 1));
+			}
+			Start();
+			Assert.Equal(max - 1, UserData.UserEnergy);
+
+			PlayerLoop.ApplicationPause(true);
+			UserData.SignOutTime = UserData.SignOutTime.AddSeconds(-refill);
+			PlayerLoop.ApplicationPause(false);
+			Assert.Equal(max, UserData.UserEnergy);
+		}
+	}
+}
