@@ -151,6 +151,7 @@ namespace MTD
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
+			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
 			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 
@@ -171,6 +172,24 @@ namespace MTD
 		{
 			if (Booted) {
 				UserService.UpdateGameProgress (Time.unscaledDeltaTime);
+			}
+		}
+
+		/// <summary>
+		/// Going to the background saves the sign-out time; coming back applies the time away.
+		/// </summary>
+		private void OnApplicationPause (bool pause)
+		{
+			if (!Booted) {
+				return;
+			}
+			if (ViewManager.IntroPanelView != null && ViewManager.IntroPanelView.IsShowing ()) {
+				ViewManager.IntroPanelView.OnPause (pause);
+			}
+			if (pause) {
+				UserService.UpdateSignOutTime ();
+			} else {
+				UserService.ResumeUpdateGameTime (UserService.UserData.SignOutTime, DateTime.Now, true);
 			}
 		}
 
