@@ -141,7 +141,6 @@ namespace MTD
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.StorePanelView.StoreElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
-			ViewManager.SettingPanelView.CheatObjects = new GameObject[0];
 			var setting = ViewManager.SettingPanelView;
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
