@@ -140,7 +140,10 @@ namespace MTD
 			ViewManager.StorePanelView.StorePackageElementPrefab = Prefab<StorePackageElementView> ("StorePackageElement");
 			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
+			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
+			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
+			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
 			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");

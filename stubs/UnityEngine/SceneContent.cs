@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's scene and prefab files: the start builds in code what the scene would
 // hold. A component that comes from the scene or a prefab gets, for each serialized reference (a public
 // field of a GameObject or Component type) that nothing set, a blank child object of the field's name
-// carrying that component.
+// carrying that component; a serialized list that nothing set is empty, as Unity's serializer gives it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +66,10 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
 				Type type = f.FieldType;
+				if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && f.GetValue(c) == null)
+				{
+					f.SetValue(c, Activator.CreateInstance(type));
+				}
 				if ((type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) || type.IsAbstract || (f.GetValue(c) as Object) != null)
 				{
 					continue;
