@@ -1,0 +1,51 @@
+using Xunit;
+
+namespace MTD.Tests
+{
+	public class CollectionTests : GameFixture
+	{
+		[Fact]
+		public void SummonsOfEachKindCountAndPayAndAGroupEvolves()
+		{
+			StartAfterTutorial();
+			UserService.EarnCurrency("Gem", 100);
+			UserService.EarnCurrency("Orb", 30);
+			// Wave 5 done unlocks the rare orb summon.
+			UserService.GetUserWave(1, 5).CompleteCount = 1;
+			long orb = UserData.UserOrb, gem = UserData.UserGem;
+			Assert.True(Tap("MainMenuView", "OnTowerButtonClick"));
+			Assert.True(Tap("TowerCollectionPanelView", "OnGachaButtonClick"));
+			Assert.True(Tap("TowerGachaPanelView", "OnOrbGachaButtonClick"));
+			Assert.Equal(orb - 10, UserData.UserOrb);
+			Assert.Contains("AlertPanelView", Panels());
+			Assert.True(Tap("AlertPanelView", "OnConfirmButtonClick"));
+			Wait(0.5f);
+			Assert.True(Tap("TowerGachaPanelView", "OnOrbGachaRareButtonClick"));
+			Tap("AlertPanelView", "OnConfirmButtonClick");
+			Wait(0.5f);
+			Assert.Equal(orb - 40, UserData.UserOrb);
+			Assert.Equal(1, UserService.UserStats.OrbGachaRareCount);
+			Assert.True(Tap("TowerGachaPanelView", "OnGemGachaEpicButtonClick"));
+			Tap("AlertPanelView", "OnConfirmButtonClick");
+			Wait(0.5f);
+			Assert.Equal(gem - 100, UserData.UserGem);
+			Assert.Equal(1, UserService.UserStats.GemGachaEpicCount);
+			Assert.Contains(UserService.UserTowerDict.Values, x => x.GachaLevel > 0 && (x.Tower.Rarity == "Epic" || x.Tower.Rarity == "Legendary"));
+
+			// A group with a next stage evolves from the evolve tab.
+			UserService.GachaTowerPiece("Coin", 0, "Common", 7);
+			UserService.EarnCurrency("EvoGem", 100);
+			Tap("TowerGachaPanelView", "OnCloseButtonClick");
+			Tap("MainMenuView", "OnTowerButtonClick");
+			Tap("TowerCollectionPanelView", "OnGachaButtonClick");
+			Assert.True(Tap("TowerGachaPanelView", "OnBtnEvolveClick"));
+			Assert.True(Tap("EvolveElement(Clone)", "OnBtnSelfClick"));
+			Assert.True(Tap("TowerDetailPanelView", "OnBtnEvolveClick"));
+			Assert.Equal(2, UserService.GetUserTowerGroup(7).EvolutionLevel);
+			Assert.Equal(0, UserData.UserEvolutionStone);
+			Wait(5f);
+			Assert.True(Tap("EvolveTowerOverlayView", "OnConfirmButtonClick"));
+			Assert.Contains("TowerGachaPanelView", Panels());
+		}
+	}
+}
