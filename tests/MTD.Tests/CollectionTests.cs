@@ -47,5 +47,26 @@ namespace MTD.Tests
 			Assert.True(Tap("EvolveTowerOverlayView", "OnConfirmButtonClick"));
 			Assert.Contains("TowerGachaPanelView", Panels());
 		}
+
+		[Fact]
+		public void TheCollectionShowsAnOwnedTowerWhoseDetailUpgradesWithCoinsThenPowerStones()
+		{
+			StartAfterTutorial();
+			UserService.GachaTowerPiece("Coin", 0, "Common", 1);
+			UserService.EarnCurrency("Coin", 2000);
+			UserService.EarnPowerStone(10);
+			long coin = UserData.UserCoin;
+			Assert.True(Tap("MainMenuView", "OnTowerButtonClick"));
+			Assert.StartsWith("Unlocked 1/", Text("UnlockText"));
+			Assert.True(Tap("TowerCollectionElement(Clone)", "OnTowerButtonClick"));
+			Assert.Equal(UserService.GetTowerText("Name", 1), Text("TowerNameText"));
+			for (int i = 0; i < 6; i++)
+			{
+				Tap("TowerDetailPanelView", "OnUpgradeButtonClick");
+			}
+			Assert.Equal(coin - 1400, UserData.UserCoin);
+			Assert.Equal(0, UserData.UserPowerStone);
+			Assert.Equal(UserService.GetUIText("LevelText") + " 6", Text("TowerLevelText"));
+		}
 	}
 }

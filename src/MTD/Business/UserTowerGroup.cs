@@ -53,6 +53,8 @@ public class UserTowerGroup: INotifyPropertyChanged, ITowerGroup
     public void AddUserTower(int evolutionLevel, UserTower ut)
     {
         UserTowerDictionary.Add(evolutionLevel, ut);
+        // The group's Level and ExtraLevel are its current tower's, so their changes are the group's.
+        ut.PropertyChanged += (sender, e) => { if (ut == CurrentUserTower && (e.PropertyName == "Level" || e.PropertyName == "ExtraLevel")) { PropertyChangedExtensions.RaisePropertyChanged(this, e.PropertyName, PropertyChanged); } };
     }
 
     public string Rarity 
