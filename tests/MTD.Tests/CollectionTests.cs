@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace MTD.Tests
@@ -67,6 +68,20 @@ namespace MTD.Tests
 			Assert.Equal(coin - 1400, UserData.UserCoin);
 			Assert.Equal(0, UserData.UserPowerStone);
 			Assert.Equal(UserService.GetUIText("LevelText") + " 6", Text("TowerLevelText"));
+		}
+
+		[Fact]
+		public void TheEnemyCollectionShowsTheEnemyMetOnTheMapAndMarksItRead()
+		{
+			StartAfterTutorial();
+			Wait(3f);
+			var met = UserService.UserEnemyDict.Values.Single(x => x.IsUnlocked);
+			Assert.True(met.IsNew);
+			Assert.True(Tap("MainMenuView", "OnEnemyButtonClick"));
+			Assert.Equal("1/" + UserService.UserEnemyDict.Count, Text("CountText"));
+			Assert.Equal(UserService.GetEnemyText("Name", met.EnemyId), Text("NameText"));
+			Assert.False(met.IsNew);
+			Assert.False(Tap("EnemyCollectionPanelView", "OnNextButtonClick"));
 		}
 	}
 }
