@@ -154,6 +154,7 @@ namespace MTD
 			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
+			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
 			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 
@@ -174,6 +175,24 @@ namespace MTD
 		{
 			if (Booted) {
 				UserService.UpdateGameProgress (Time.unscaledDeltaTime);
+			}
+		}
+
+		/// <summary>
+		/// Going to the background saves the sign-out time; coming back applies the time away.
+		/// </summary>
+		private void OnApplicationPause (bool pause)
+		{
+			if (!Booted) {
+				return;
+			}
+			if (ViewManager.IntroPanelView != null && ViewManager.IntroPanelView.IsShowing ()) {
+				ViewManager.IntroPanelView.OnPause (pause);
+			}
+			if (pause) {
+				UserService.UpdateSignOutTime ();
+			} else {
+				UserService.ResumeUpdateGameTime (UserService.UserData.SignOutTime, DateTime.Now, true);
 			}
 		}
 
