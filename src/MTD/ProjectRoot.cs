@@ -151,6 +151,7 @@ namespace MTD
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
+			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
 			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
