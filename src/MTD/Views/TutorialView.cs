@@ -35,17 +35,17 @@ namespace MTD.Views
         }
 
         /// <summary>
-        /// A wave that waits for its tutorial starts the first step of its chain not yet done
-        /// (the chain of wave 11 is the skill upgrade); with the chain done, the wave starts.
+        /// A wave that waits for its tutorial starts the first step not yet done, which may be a
+        /// step of an earlier wave's lesson that its trigger never started (the skill lesson of
+        /// wave 2 waits for an enemy at Waypoint_9); the skill upgrade lesson waits for wave 11.
+        /// With nothing left to do, the wave starts.
         /// </summary>
         void OnGameActionTypeChanged()
         {
             if (UserService.UserData.ActionType == GameActionType.WaitForStart)
             {
-                int wave = UserService.UserData.CurrentWave;
-                string chain = wave == 11 ? "UpgradeSkill" : "Wave" + wave;
-                string step = Steps.FirstOrDefault(x => Chain(x) == chain && !UserService.IsTutorialFinished(x));
-                if (step == null)
+                string step = Steps.FirstOrDefault(x => !UserService.IsTutorialFinished(x));
+                if (step == null || (Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11))
                 {
                     UserService.UpdateGameAction(GameActionType.WaveActive);
                 }
@@ -56,6 +56,10 @@ namespace MTD.Views
             }
         }
 
+        /// <summary>
+        /// A finished step starts the next one of its chain; the last step of a lesson finished
+        /// while a wave waits lets the waiting wave go on with what comes next.
+        /// </summary>
         void OnTutorialChanged(UserTutorial userTutorial)
         {
             int index = System.Array.IndexOf(Steps, userTutorial.TutorialName);
@@ -63,6 +67,10 @@ namespace MTD.Views
                 && Chain(Steps[index + 1]) == Chain(userTutorial.TutorialName))
             {
                 UserService.CheckStartTutorial(Steps[index + 1]);
+            }
+            else if (userTutorial.ActionType == TutorialActionType.Finished)
+            {
+                OnGameActionTypeChanged();
             }
             UpdateBubble();
         }
