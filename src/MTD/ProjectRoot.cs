@@ -142,7 +142,6 @@ namespace MTD
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.StorePanelView.StoreElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
-			ViewManager.SettingPanelView.CheatObjects = new GameObject[0];
 			var setting = ViewManager.SettingPanelView;
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
@@ -153,8 +152,10 @@ namespace MTD
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
+			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
+			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
 			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 
@@ -175,6 +176,24 @@ namespace MTD
 		{
 			if (Booted) {
 				UserService.UpdateGameProgress (Time.unscaledDeltaTime);
+			}
+		}
+
+		/// <summary>
+		/// Going to the background saves the sign-out time; coming back applies the time away.
+		/// </summary>
+		private void OnApplicationPause (bool pause)
+		{
+			if (!Booted) {
+				return;
+			}
+			if (ViewManager.IntroPanelView != null && ViewManager.IntroPanelView.IsShowing ()) {
+				ViewManager.IntroPanelView.OnPause (pause);
+			}
+			if (pause) {
+				UserService.UpdateSignOutTime ();
+			} else {
+				UserService.ResumeUpdateGameTime (UserService.UserData.SignOutTime, DateTime.Now, true);
 			}
 		}
 
