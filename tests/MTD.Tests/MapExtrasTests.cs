@@ -52,6 +52,15 @@ namespace MTD.Tests
 			Input.Click(enemy.transform.position);
 		}
 
+		private void PlaceTowerOnSlot5()
+		{
+			UserService.GachaTowerPiece("Coin", 0, "Common", 1);
+			Tap("MainMenuView", "OnOpenEditButtonClick");
+			Tap("TowerSlot_5/TowerView(Clone)", "CheckOpenTowerInfo");
+			Tap("SelectTowerElement(Clone)", "OnSelectButtonClick");
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+		}
+
 		private void ChooseElementSkills()
 		{
 			foreach (int skillId in new[] { PlayerSkillId.FireDamageBuff, PlayerSkillId.LightningDamageBuff, PlayerSkillId.IceDamageBuff })
@@ -85,11 +94,13 @@ namespace MTD.Tests
 		}
 
 		[Fact]
-		public void APlayerSkillIsUpgradedThenCastAtAnEnemy()
+		public void APlayerSkillUnlockedByItsWaveIsUpgradedThenCastAtAnEnemy()
 		{
 			StartAfterTutorial();
+			PlaceTowerOnSlot5();
+			Assert.True(RunUntil(() => UserData.CurrentWave == 2 && UserData.ActionType == GameActionType.WaveActive, 60));
 			UserPlayerSkill skill = UserService.GetUserPlayerSkill(PlayerSkillId.AOEDamage);
-			skill.IsUnlocked = true;
+			Assert.True(skill.IsUnlocked);
 			long coin = UserData.UserCoin;
 			Tap("MainMenuView", "OnOpenMenuButtonClick");
 			Assert.True(Tap("PlayerSkillPanelView", "OnSkillButtonClick", PlayerSkillId.AOEDamage));
@@ -140,10 +151,8 @@ namespace MTD.Tests
 		{
 			// A saved game at wave 5 of map 1 with an upgraded tower on slot 5.
 			StartAfterTutorial();
-			UserService.GachaTowerPiece("Coin", 0, "Common", 1);
+			PlaceTowerOnSlot5();
 			Tap("MainMenuView", "OnOpenEditButtonClick");
-			Tap("TowerSlot_5/TowerView(Clone)", "CheckOpenTowerInfo");
-			Tap("SelectTowerElement(Clone)", "OnSelectButtonClick");
 			for (int i = 0; i < 3; i++)
 			{
 				Tap("TowerSlot_5/TowerView(Clone)", "OnUpgradeButtonClick");

@@ -495,6 +495,11 @@ namespace MTD.Services
 				userTowerSlot.Unlocked = true;
 				UserTowerSlotDao.Save(userTowerSlot);
 			}
+			// The skills of the wave reached unlock with it, as the unlock overlay has shown.
+			foreach (var userPlayerSkill in UserPlayerSkillList)
+			{
+				UpdatePlayerSkillLocked(userPlayerSkill);
+			}
 			UserDataDao.Save(UserData);
 			CommitUnitOfWork();
 			CommitDatabase();
