@@ -109,11 +109,11 @@ namespace MTD.Tests
 			Tap("MainMenuView", "OnCloseMenuButtonClick");
 
 			Wait(5f);
-			var enemies = Root.ViewManager.MapView.EnemyViewList.ToList();
-			Cast(PlayerSkillId.AOEDamage, enemies[0]);
+			EnemyView enemy = Root.ViewManager.MapView.EnemyViewList.First(x => x.CanTarget());
+			Cast(PlayerSkillId.AOEDamage, enemy);
 			Wait(4f);
 			Assert.Equal(SkillActionType.Cooldown, skill.ActionType);
-			Assert.True(enemies[0].IsDead());
+			Assert.True(enemy.IsDead());
 		}
 
 		[Fact]
