@@ -117,7 +117,9 @@ INSERT INTO "enemy_wave" ("enemy_wave_id", "map_id", "wave", "enemy_id", "enemy_
 (67, 4, 3, 1, 'Small', '', 200, 0, 40, 5, 10, 0.05, 0.02, 0, 1, 5, 0),
 (68, 4, 3, 2, 'SmallExplode', '', 200, 0, 40, 5, 10, 0.05, 0.02, 0, 1, 5, 0),
 (69, 4, 3, 9, 'Ultra', '', 200, 0, 80, 5, 10, 0.05, 0.02, 0, 1, 5, 0),
-(70, 4, 3, 11, 'Hero', 'SpawnAttack', 4000, 0.1, 40, 20, 50, 0.5, 0.02, 1, 1, 5, 0);
+(70, 4, 3, 11, 'Hero', 'SpawnAttack', 4000, 0.1, 40, 20, 50, 0.5, 0.02, 1, 1, 5, 0),
+(71, 1, 16, 1, 'Small', '', 700, 0, 40, 5, 10, 0.05, 0.02, 0, 0, 0, 3),
+(72, 1, 16, 9, 'Ultra', '', 700, 0, 80, 5, 10, 0.05, 0.02, 0, 0, 0, 0);
 CREATE TABLE "event" ("event_id" integer primary key not null, "tower_id" integer, "enemy_id" integer, "event_icon" varchar, "enemy_rate_type" integer);
 INSERT INTO "event" ("event_id", "tower_id", "enemy_id", "event_icon", "enemy_rate_type") VALUES
 (1, 33, 9, 'icon_event_1', 1);
@@ -584,7 +586,8 @@ INSERT INTO "wave_config" ("wave_config_id", "map_id", "wave", "salesman_appear"
 (21, 3, 3, 0, '2-3,1-8', 0),
 (22, 4, 1, 0, '1-10,3-1', 0),
 (23, 4, 2, 1, '3-1,1-11', 0),
-(24, 4, 3, 0, '4-1,1-2,1-11', 0);
+(24, 4, 3, 0, '4-1,1-2,1-11', 0),
+(25, 1, 16, 0, '4-1', 0);
 CREATE TABLE "wave_powerups" ("wave_powerups_id" integer primary key autoincrement not null, "map_id" integer, "wave" integer, "powerup" varchar, "wave_reward" integer, "ban_list" varchar);
 INSERT INTO "wave_powerups" ("wave_powerups_id", "map_id", "wave", "powerup", "wave_reward", "ban_list") VALUES
 (1, 4, 1, 'Bonus', 10, ''),

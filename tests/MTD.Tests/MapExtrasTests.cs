@@ -177,6 +177,27 @@ namespace MTD.Tests
 		}
 
 		[Fact]
+		public void TheSellerBundleAfterWaveFifteenAnswersUnpaidAndTheSalesmanLeaves()
+		{
+			StartAfterTutorial();
+			UserData.CurrentWave = 15;
+			UserService.CommitUnitOfWork();
+			UserService.CommitDatabase();
+			Start();
+			// The wave is won, as the player's smirk ends it.
+			UserService.CompleteWave();
+
+			Assert.True(RunUntil(() => Shows("SalesmanBundlePanelView"), 30));
+			long gem = UserData.UserGem;
+			Assert.True(Tap("SalesmanBundlePanelView", "OnBuyButtonClick"));
+			Assert.False(Root.ViewManager.StorePanelView.IsPurchasing);
+			Assert.Equal(gem, UserData.UserGem);
+			Tap("SalesmanBundlePanelView", "OnCloseButtonClick");
+			Assert.True(RunUntil(() => UserData.ActionType == GameActionType.WaveActive, 20));
+			Assert.Equal(16, UserData.CurrentWave);
+		}
+
+		[Fact]
 		public void TheBonusmanBringsABonusBetweenWaves()
 		{
 			PlayMapGroup(2);
