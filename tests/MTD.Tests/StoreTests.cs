@@ -94,6 +94,7 @@ namespace MTD.Tests
 			Tap("SettingPanelView", "OnLanguageButtonClick");
 			Tap("SettingPanelView", "OnFRButtonClick");
 			Assert.StartsWith("Musique", Text("MusicText"));
+			Assert.Equal("Vague 1", Text("HUDView/WaveText"));
 
 			Tap("SettingPanelView", "OnSignInOutGoogleClick");
 			Assert.Equal(UserService.GetUIText("ConnectedText"), Text("GoogleStateText"));

@@ -58,6 +58,12 @@ namespace MTD.Views
             WaveText.text = string.Format(UserService.GetUIText("WaveText"), UserService.UserData.CurrentWave);
         }
 
+        public override void RefreshLanguage()
+        {
+            base.RefreshLanguage();
+            OnWaveChanged();
+        }
+
         public void OnHasAchievementRewardChanged()
         {
             AchievementNotice.SetActive(UserService.UserData.HasAchievementReward);
