@@ -147,6 +147,25 @@ namespace MTD.Tests
 		}
 
 		[Fact]
+		public void AMasterChallengeWonToItsLastWavePaysItsMasterCoins()
+		{
+			PlayMapGroup(3);
+			int mapId = UserData.CurrentMapId;
+			while (UserService.GetWaveConfig(UserData.CurrentWave + 1, mapId) != null)
+			{
+				UserData.CurrentWave++;
+			}
+			long masterCoin = UserData.UserMasterCoin;
+			// The last wave is won, as the player's smirk ends it.
+			UserService.CompleteWave();
+
+			Assert.True(RunUntil(() => Shows("FinishMasterMapPanelView"), 10));
+			Assert.True(UserData.UserMasterCoin > masterCoin);
+			Assert.StartsWith(UserData.CurrentWave + "_", UserData.MasterChallengeResult);
+			Assert.Equal(1, UserService.GetUserMap(mapId).CompleteCount);
+		}
+
+		[Fact]
 		public void TheSalesmanAfterWaveFiveTradesCoinsForHisOffer()
 		{
 			// A saved game at wave 5 of map 1 with an upgraded tower on slot 5.
