@@ -18,7 +18,9 @@ namespace MTD.Tests
 		public void TheTutorialSummonsPlacesAndUpgradesATowerThroughTwoWaves()
 		{
 			Start();
+			Assert.Contains("IntroPanelView", Panels());
 			Wait(30f);
+			Assert.Equal(UserService.GetUIText(Tutorial.Wave1Bubble), Text("BubbleText"));
 			for (int i = 0; i < 4; i++)
 			{
 				Tap("TutorialView", "OnBubbleButtonClick");
