@@ -152,6 +152,27 @@ namespace MTD.Tests
 		}
 
 		[Fact]
+		public void AWaitingWaveStartsTheLessonStepItsTriggerLeftUndoneAndWithNoneLeftStarts()
+		{
+			StartAfterTutorial();
+			foreach (UserTutorial userTutorial in UserService.UserTutorialDict.Values.Where(x => x.TutorialName.StartsWith("Wave2S") || x.TutorialName.StartsWith("Wave2E") || x.TutorialName.StartsWith("Wave3")))
+			{
+				userTutorial.ActionType = TutorialActionType.None;
+			}
+			UserData.CurrentWave = 3;
+			UserService.UpdateGameAction(GameActionType.WaitForStart);
+			Assert.True(UserService.IsTutorialStarted(Tutorial.Wave2ExclamationBubble));
+			Assert.Equal(UserService.GetUIText(Tutorial.Wave2ExclamationBubble), Text("BubbleText"));
+
+			foreach (UserTutorial userTutorial in UserService.UserTutorialDict.Values)
+			{
+				userTutorial.ActionType = TutorialActionType.Finished;
+			}
+			UserService.UpdateGameAction(GameActionType.WaitForStart);
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+		}
+
+		[Fact]
 		public void WaveActiveSetAgainDoesNotRestartTheRunningWave()
 		{
 			StartAfterTutorial();
