@@ -12,6 +12,7 @@ using UnityEngine.UI;
 //   wait <seconds>                 runs frames for that much game time
 //   show                           prints the active panels and their texts
 //   quit
+// An object is named as GameObject.Find takes it, or name#n for the n-th active one of that name.
 const float FrameLength = 1f / 30f;
 SceneManager.Register("MainScene", () => SceneContent.Create<ProjectRoot>("ProjectRoot"));
 SceneManager.LoadScene("MainScene");
@@ -37,7 +38,7 @@ while ((line = Console.ReadLine()) != null)
 	else if (words[0] == "click" && words.Length == 2)
 	{
 		// A finger on the map where the named object is, e.g. an enemy to cast the selected skill at.
-		GameObject target = GameObject.Find(words[1]);
+		GameObject target = Find(words[1]);
 		Console.WriteLine(target == null ? "No active object " + words[1] : "Clicked " + words[1]);
 		if (target != null)
 		{
@@ -61,9 +62,22 @@ while ((line = Console.ReadLine()) != null)
 }
 Application.Quit();
 
+// A name may end in #n for the n-th active object of that name, as the finger picks one of a
+// list's alike elements (e.g. SelectTowerElement(Clone)#2).
+static GameObject Find(string objectName)
+{
+	string[] parts = objectName.Split('#');
+	if (parts.Length == 1)
+	{
+		return GameObject.Find(objectName);
+	}
+	return SceneContent.Objects.Where(g => g.activeInHierarchy && (Path(g.transform) + "/").EndsWith("/" + parts[0] + "/"))
+		.Skip(int.Parse(parts[1]) - 1).FirstOrDefault();
+}
+
 static string Tap(string objectName, string method, string[] args)
 {
-	GameObject target = GameObject.Find(objectName);
+	GameObject target = Find(objectName);
 	if (target == null)
 	{
 		return "No active object " + objectName;
