@@ -99,6 +99,8 @@ namespace MTD.Tests
 			Tap("SettingPanelView", "OnSignInOutGoogleClick");
 			Assert.Equal(UserService.GetUIText("ConnectedText"), Text("GoogleStateText"));
 			Tap("AlertPanelView", "OnConfirmButtonClick");
+			Tap("SettingPanelView", "OnLeaderboardButtonClick");
+			Assert.Contains("score:leaderboard_wave_record", System.IO.File.ReadAllText(System.IO.Path.Combine(Folder, "social.txt")));
 			Tap("SettingPanelView", "OnMoreGameButtonClick");
 			Assert.Contains("MoreGamePanelView", Panels());
 
