@@ -59,10 +59,9 @@ namespace MTD.Tests
 			Tap("StoreProductBundlePanelView", "OnBuyButtonClick");
 			Assert.Equal(coin + 10000, UserData.UserCoin);
 			Assert.True(UserService.GetUserStoreProductBundle(301).Purchased);
-			BillingStore.PayNextPurchase();
-			Tap("StoreProductBundlePanelView", "OnBuyButtonClick");
-			Assert.Equal(coin + 10000, UserData.UserCoin);
 			Assert.False(Root.ViewManager.StorePanelView.IsPurchasing);
+			// A bought bundle is not offered again.
+			Assert.False(Tap("StoreProductBundlePanelView", "OnBuyButtonClick") || Tap("HUDView", "OnBundleButtonClick"));
 		}
 
 		[Fact]
