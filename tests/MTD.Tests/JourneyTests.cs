@@ -152,17 +152,27 @@ namespace MTD.Tests
 		}
 
 		[Fact]
-		public void AWaitingWaveStartsTheLessonStepItsTriggerLeftUndoneAndWithNoneLeftStarts()
+		public void AWaitingWaveRunsTheSkillLessonItsTriggerLeftUndoneAndWithNoneLeftStarts()
 		{
 			StartAfterTutorial();
 			foreach (UserTutorial userTutorial in UserService.UserTutorialDict.Values.Where(x => x.TutorialName.StartsWith("Wave2S") || x.TutorialName.StartsWith("Wave2E") || x.TutorialName.StartsWith("Wave3")))
 			{
 				userTutorial.ActionType = TutorialActionType.None;
 			}
-			UserData.CurrentWave = 3;
-			UserService.UpdateGameAction(GameActionType.WaitForStart);
+			// Wave 2 is won with no enemy having passed Waypoint_9.
+			UserData.CurrentWave = 2;
+			UserService.CompleteWave();
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
 			Assert.True(UserService.IsTutorialStarted(Tutorial.Wave2ExclamationBubble));
 			Assert.Equal(UserService.GetUIText(Tutorial.Wave2ExclamationBubble), Text("BubbleText"));
+			for (int i = 0; i < 3; i++)
+			{
+				Tap("TutorialView", "OnBubbleButtonClick");
+			}
+			Assert.True(Tap("SkillButton(Clone)", "OnSkillButtonClick"));
+			Input.Click(GameObject.Find("Waypoint_9").transform.position);
+			Wait(1f);
+			Assert.True(UserService.IsTutorialFinished(Tutorial.Wave2SkillCast));
 
 			foreach (UserTutorial userTutorial in UserService.UserTutorialDict.Values)
 			{

@@ -70,6 +70,12 @@ namespace MTD.Views
 				mapView.ObstacleViewList.Add(obstacleView);
 			}
 
+			// The road, behind the towers and enemies: active skills are cast on it.
+			Transform path = CreateChild("Path", mapView.transform, 0f, 0f);
+			path.localPosition = new Vector3(0f, 0f, 0.5f);
+			path.gameObject.tag = "Path";
+			path.gameObject.AddComponent<BoxCollider>().size = new Vector3(8f, 14f, 0.1f);
+
 			towerListView.TowerViewPrefab = CreatePrefab<TowerView>("TowerView", "Tower").gameObject;
 			var towerPopover = CreatePrefab<TowerPopover>("TowerPopover", null);
 			towerPopover.UpgradeCostText.gameObject.AddComponent<Outline>();

@@ -35,21 +35,21 @@ namespace MTD.Views
         }
 
         /// <summary>
-        /// A wave that waits for its tutorial starts the first step not yet done, which may be a
-        /// step of an earlier wave's lesson that its trigger never started (the skill lesson of
-        /// wave 2 waits for an enemy at Waypoint_9); the skill upgrade lesson waits for wave 11.
-        /// With nothing left to do, the wave starts.
+        /// A wave that waits for its tutorial starts the first step not yet done; the skill
+        /// upgrade lesson waits for wave 11. The skill lesson of wave 2, which an enemy at
+        /// Waypoint_9 starts during that wave, runs in this wave when no enemy went that way:
+        /// its cast needs a running wave. With nothing left to do, the wave starts.
         /// </summary>
         void OnGameActionTypeChanged()
         {
             if (UserService.UserData.ActionType == GameActionType.WaitForStart)
             {
                 string step = Steps.FirstOrDefault(x => !UserService.IsTutorialFinished(x));
-                if (step == null || (Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11))
+                if (step == null || step == Tutorial.Wave2ExclamationBubble || (Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11))
                 {
                     UserService.UpdateGameAction(GameActionType.WaveActive);
                 }
-                else
+                if (step != null)
                 {
                     UserService.CheckStartTutorial(step);
                 }
