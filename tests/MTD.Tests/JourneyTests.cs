@@ -174,12 +174,14 @@ namespace MTD.Tests
 			Wait(1f);
 			Assert.True(UserService.IsTutorialFinished(Tutorial.Wave2SkillCast));
 
+			// The skill upgrade lesson waits for wave 11.
 			foreach (UserTutorial userTutorial in UserService.UserTutorialDict.Values)
 			{
-				userTutorial.ActionType = TutorialActionType.Finished;
+				userTutorial.ActionType = userTutorial.TutorialName.StartsWith("UpgradeSkill") ? TutorialActionType.None : TutorialActionType.Finished;
 			}
 			UserService.UpdateGameAction(GameActionType.WaitForStart);
 			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+			Assert.False(UserService.IsTutorialStarted(Tutorial.UpgradeSkillCoinBubble));
 		}
 
 		[Fact]

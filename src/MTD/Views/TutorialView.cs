@@ -45,7 +45,11 @@ namespace MTD.Views
             if (UserService.UserData.ActionType == GameActionType.WaitForStart)
             {
                 string step = Steps.FirstOrDefault(x => !UserService.IsTutorialFinished(x));
-                if (step == null || step == Tutorial.Wave2ExclamationBubble || (Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11))
+                if (step != null && Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11)
+                {
+                    step = null;
+                }
+                if (step == null || step == Tutorial.Wave2ExclamationBubble)
                 {
                     UserService.UpdateGameAction(GameActionType.WaveActive);
                 }
