@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Melsatra;
 using Melsatra.Data;
 using MTD.Managers;
+using MTD.Models;
 using MTD.Services;
 using MTD.Views;
 using UnityEngine;
@@ -20,9 +20,6 @@ namespace MTD
 	/// </summary>
 	public class ProjectRoot : MonoBehaviour
 	{
-		// The application version that last opened the database, kept for the next start's Upgrade.
-		private const string LaunchVersionKey = "launch_version";
-
 		public MTDSQLiteDatabaseService DatabaseService { get; private set; }
 
 		public UserService UserService { get; private set; }
@@ -46,14 +43,17 @@ namespace MTD
 
 			DatabaseService = new MTDSQLiteDatabaseService ();
 			DatabaseService.Open (Application.persistentDataPath);
-			// A new file was opened by no earlier version.
+			// A new file was opened by no earlier version; a save keeps the version that last
+			// opened it in user_data.launch_version.
 			IList<int> previousVersion = new List<int> ();
-			if (!DatabaseService.IsNewDatabase && PlayerPrefs.HasKey (LaunchVersionKey)) {
-				previousVersion = PlayerPrefs.GetString (LaunchVersionKey).Split ('.').Select (int.Parse).ToList ();
+			if (!DatabaseService.IsNewDatabase) {
+				string launchVersion = DatabaseService.Connection.ExecuteScalar<string> ("SELECT launch_version FROM user_data");
+				if (!string.IsNullOrEmpty (launchVersion)) {
+					previousVersion = ApplicationDetails.GetApplicationVersion (launchVersion);
+				}
 			}
 			Debug.Log (DatabaseService.IsNewDatabase ? "New save created" : "Save found, last opened by version " + string.Join (".", previousVersion));
 			DatabaseService.Upgrade (previousVersion);
-			PlayerPrefs.SetString (LaunchVersionKey, Application.version);
 
 			UserService = new UserService ();
 			SC.Register<IUserService> (UserService);
@@ -101,6 +101,8 @@ namespace MTD
 			long refundCoin = 0;
 			long refundGem = 0;
 			UserService.AppUpdateHandle (previousVersion, ref refundCoin, ref refundGem);
+			UserService.UserData.LaunchVersion = MTDApplicationDetails.CurrentDetails.Version;
+			UserDataDao.Save (UserService.UserData);
 			UserService.ResumeUpdateGameTime (UserService.UserData.SignOutTime, DateTime.Now, false);
 			UserService.CommitUnitOfWork ();
 			UserService.CommitDatabase ();
