@@ -111,7 +111,7 @@ namespace MTD.Views
         {
             // Only the main "animation" track unlocks the confirm button; the empty track set on
             // reset does not.
-            if (trackEntry.Animation.Name == "animation")
+            if (trackEntry.Animation.name == "animation")
             {
                 SoundManager.Play("sfx_general_ui_2");
                 ConfirmButton.gameObject.SetActive(true);
