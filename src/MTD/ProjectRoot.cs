@@ -145,6 +145,14 @@ namespace MTD
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
 			var setting = ViewManager.SettingPanelView;
+			// The cheat labels sit on their buttons, and the cheat list holds the labels of the
+			// cheats that have no button field, so a release build hides them all.
+			setting.ToggleHUDCheatText.transform.SetParent (setting.ToggleHUDCheatButton.transform, false);
+			setting.ForceBonusmanText.transform.SetParent (setting.ForceBonusmanButton.transform, false);
+			setting.ForceSalesmanText.transform.SetParent (setting.ForceSalesmanButton.transform, false);
+			setting.CheatIAPText.transform.SetParent (setting.CheatIAPButton.transform, false);
+			setting.ResetText.transform.SetParent (setting.ResetButton.transform, false);
+			setting.CheatObjects = new [] { setting.ForceSalesmanBundleText.gameObject, setting.ForceKnomesText.gameObject };
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
 			}
