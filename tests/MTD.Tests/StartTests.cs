@@ -13,6 +13,7 @@ namespace MTD.Tests
 			Start();
 			Assert.True(Root.Booted && Root.FirstLaunch);
 			Assert.Equal(UserService.MapList.Count, UserService.UserMapList.Count);
+			Assert.Equal(UserService.UserPlayerSkillList.Count, Root.DatabaseService.Connection.Table<MTD.Models.DB.UserPlayerSkill>().Count());
 			long powerStone = UserData.UserPowerStone + 7;
 			UserService.EarnPowerStone(7);
 			UserService.CommitUnitOfWork();

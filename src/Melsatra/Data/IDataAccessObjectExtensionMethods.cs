@@ -17,9 +17,13 @@ namespace Melsatra.Data
 			Connection.Insert(dataAccessObject);
 		}
 
+		/// <summary>
+		/// Writes a row that Create made; an object not created yet writes nothing (the start
+		/// saves a new skill's lock before it creates the skill's row).
+		/// </summary>
 		public static void Save(this IDataAccessObject dataAccessObject)
 		{
-			Connection.InsertOrReplace(dataAccessObject);
+			Connection.Update(dataAccessObject);
 		}
 
 		public static void Remove(this IDataAccessObject dataAccessObject)
