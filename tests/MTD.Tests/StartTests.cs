@@ -45,5 +45,18 @@ namespace MTD.Tests
 			Assert.Equal((int)UserService.GetGeneralConfig(GeneralConfigKey.MaximumEnergyCount), UserData.UserEnergy);
 			Assert.Equal(MTDApplicationDetails.CurrentDetails.Version, UserData.LaunchVersion);
 		}
+
+		[Fact]
+		public void AGameLeftWhileAVisitorCameResumesWithTheWave()
+		{
+			StartAfterTutorial();
+			UserService.UpdateGameAction(GameActionType.WaitForNpc);
+			UserService.CommitUnitOfWork();
+			UserService.CommitDatabase();
+
+			Start();
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+			Assert.NotEmpty(Root.ViewManager.MapView.EnemyViewList);
+		}
 	}
 }

@@ -169,8 +169,9 @@ namespace MTD.Managers
 
         /// <summary>
         /// Continues the saved game: a lost wave or a finished map shows its panel again, a tower
-        /// setup reopens, and a visiting salesman or bonusman or a master selection carries on by
-        /// itself. Otherwise the wave starts.
+        /// setup reopens, and a master selection brings the salesman again. A visit of the
+        /// salesman or bonusman is not saved, so a wave that waited for one starts, as does any
+        /// other.
         /// </summary>
         void ResumeGameAction()
         {
@@ -185,8 +186,9 @@ namespace MTD.Managers
                 case GameActionType.TowerSetup:
                     MainMenuView.EnterTowerSetupMode();
                     break;
-                case GameActionType.WaitForNpc:
                 case GameActionType.WaitForSelection:
+                    // The salesman who brings the power-ups is not saved, so he comes again.
+                    UserService.UpdateSalesmanAction(NpcActionType.Come);
                     break;
                 case GameActionType.WaitForStart:
                     // Set again, so the tutorial view starts the wave's tutorial.
