@@ -956,22 +956,6 @@ namespace MTD.Services
 			UserBonusEarnCoin = 1 + GetUserBonusAmount("Coin");
 		}
 
-		/// <summary>
-		/// Picks by weight; a roll past every weight falls on the last entry.
-		/// </summary>
-		T PickByWeight<T>(List<T> list, Func<T, int> weight)
-		{
-			var random = UnityEngine.Random.value * list.Sum(weight);
-			foreach (var item in list)
-			{
-				if (random <= weight(item))
-				{
-					return item;
-				}
-				random -= weight(item);
-			}
-			return list.LastOrDefault();
-		}
 		#endregion
 
 		#region UserBonusman
@@ -1005,7 +989,7 @@ namespace MTD.Services
 			switch (actionType)
 			{
 				case NpcActionType.Come:
-					var bonus = PickByWeight(BonusList.Where(x => !x.EventOnly).ToList(), x => x.Weight);
+					var bonus = BonusList.Where(x => !x.EventOnly).ToList().PickByWeight(x => x.Weight);
 					UserBonusman.Bonus = bonus;
 					UserBonusman.Amount = bonus != null ? bonus.BaseAmount : 0;
 					UserBonusman.AdsWatched = false;
@@ -1095,7 +1079,7 @@ namespace MTD.Services
 				UserSalesman.SalesmanOffer = null;
 				if (!IsShowSellerBundle() && CurrentMapType != MapType.MasterChallenge)
 				{
-					var offer = PickByWeight(SalesmanOfferList.Where(x => !x.EventOnly).ToList(), x => x.Weight);
+					var offer = SalesmanOfferList.Where(x => !x.EventOnly).ToList().PickByWeight(x => x.Weight);
 					if (offer != null)
 					{
 						UserSalesman.SalesmanOffer = offer;

@@ -1,4 +1,5 @@
 using MTD.Business;
+using MTD.Services;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -261,7 +262,7 @@ namespace MTD.Views
 		{
 			if (ActiveEnemySkill.EnemySkillType == "Summon" || ActiveEnemySkill.EnemySkillType == "SummonForward")
 			{
-				var summonEnemyWave = PickSummonEnemyWave();
+				var summonEnemyWave = SummonEnemyWaveList.PickByWeight(x => x.SummonWeight);
 				if (summonEnemyWave != null)
 				{
 					ViewManager.MapView.SummonEnemy(summonEnemyWave, transform.position, _currentWaypoint, _targetWaypoint, _goDown);
@@ -436,23 +437,6 @@ namespace MTD.Views
 			string enemyType = EnemyWave.EnemyType;
 			return enemyType == "Special" || enemyType == "Ultra" || enemyType == "MiddleLong" || enemyType == "ElementBoss"
 				|| (enemyType == "Hero" && EnemyWave.Attack == 0);
-		}
-
-		/// <summary>
-		/// Weighted pick: with weights 3 and 1 a value below 0.75 picks the first.
-		/// </summary>
-		private EnemyWave PickSummonEnemyWave()
-		{
-			float currentWeight = Random.value * SummonEnemyWaveList.Sum(x => x.SummonWeight);
-			foreach (var enemyWave in SummonEnemyWaveList)
-			{
-				if (currentWeight <= enemyWave.SummonWeight)
-				{
-					return enemyWave;
-				}
-				currentWeight -= enemyWave.SummonWeight;
-			}
-			return null;
 		}
 
 		/// <summary>
