@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using MTD;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,7 +37,7 @@ while ((line = Console.ReadLine()) != null)
 	else if (words[0] == "click" && words.Length == 2)
 	{
 		// A finger on the map where the named object is, e.g. an enemy to cast the selected skill at.
-		GameObject target = Find(words[1]);
+		GameObject target = SceneContent.Find(words[1]);
 		Console.WriteLine(target == null ? "No active object " + words[1] : "Clicked " + words[1]);
 		if (target != null)
 		{
@@ -52,7 +51,7 @@ while ((line = Console.ReadLine()) != null)
 	}
 	else if (words[0] == "tap" && words.Length >= 3)
 	{
-		Console.WriteLine(Tap(words[1], words[2], words.Skip(3).ToArray()));
+		Console.WriteLine(SceneContent.Tap(words[1], words[2], words.Skip(3).ToArray<object>()) ?? "Tapped " + words[1] + "." + words[2]);
 		PlayerLoop.RunFrame(FrameLength);
 	}
 	else
@@ -61,49 +60,6 @@ while ((line = Console.ReadLine()) != null)
 	}
 }
 Application.Quit();
-
-// A name may end in #n for the n-th active object of that name, as the finger picks one of a
-// list's alike elements (e.g. SelectTowerElement(Clone)#2).
-static GameObject Find(string objectName)
-{
-	string[] parts = objectName.Split('#');
-	if (parts.Length == 1)
-	{
-		return GameObject.Find(objectName);
-	}
-	return SceneContent.Objects.Where(g => g.activeInHierarchy && (Path(g.transform) + "/").EndsWith("/" + parts[0] + "/"))
-		.Skip(int.Parse(parts[1]) - 1).FirstOrDefault();
-}
-
-static string Tap(string objectName, string method, string[] args)
-{
-	GameObject target = Find(objectName);
-	if (target == null)
-	{
-		return "No active object " + objectName;
-	}
-	foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
-	{
-		MethodInfo m = script.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-		if (m == null)
-		{
-			continue;
-		}
-		// A hidden button cannot be pressed: OnXButtonClick belongs to the field XButton.
-		if (method.StartsWith("On") && method.EndsWith("Click")
-			&& script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) is Button button
-			&& !button.gameObject.activeInHierarchy)
-		{
-			return "Refused: " + button.name + " is hidden";
-		}
-		object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum
-			? Enum.Parse(p.ParameterType, args[i])
-			: Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-		m.Invoke(script, values);
-		return "Tapped " + objectName + "." + method;
-	}
-	return "No method " + method + " on " + objectName;
-}
 
 static void Show()
 {
@@ -117,12 +73,7 @@ static void Show()
 		Text text = g.GetComponent<Text>();
 		if (text != null && text.enabled && text.text.Length > 0)
 		{
-			Console.WriteLine("  " + Path(g.transform) + ": " + text.text);
+			Console.WriteLine("  " + SceneContent.Path(g.transform) + ": " + text.text);
 		}
 	}
-}
-
-static string Path(Transform t)
-{
-	return t.parent == null ? t.gameObject.name : Path(t.parent) + "/" + t.gameObject.name;
 }

@@ -1,11 +1,13 @@
 // Stand-in for the Unity engine's scene and prefab files: the start builds in code what the scene would
 // hold. A component that comes from the scene or a prefab gets, for each serialized reference (a public
 // field of a GameObject or Component type) that nothing set, a blank child object of the field's name
-// carrying that component; an unset array or list is empty.
+// carrying that component; an unset array or list is empty. The host finds the scene's objects and
+// taps their buttons through it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -27,6 +29,61 @@ namespace UnityEngine
 		public static IEnumerable<GameObject> Objects
 		{
 			get { return GameObject.all.ToList(); }
+		}
+
+		/// <summary>
+		/// The named active object as GameObject.Find takes it, or name#n for the n-th active one
+		/// of that name or path, as the finger picks one of a list's alike elements.
+		/// </summary>
+		public static GameObject Find(string objectName)
+		{
+			string[] parts = objectName.Split('#');
+			if (parts.Length == 1)
+			{
+				return GameObject.Find(objectName);
+			}
+			return Objects.Where(g => g.activeInHierarchy && (Path(g.transform) + "/").EndsWith("/" + parts[0] + "/"))
+				.Skip(int.Parse(parts[1]) - 1).FirstOrDefault();
+		}
+
+		public static string Path(Transform t)
+		{
+			return t.parent == null ? t.gameObject.name : Path(t.parent) + "/" + t.gameObject.name;
+		}
+
+		/// <summary>
+		/// What a finger on a button does: the scene wires the button to its script's public
+		/// handler, so the handler runs on the named active object's script, unless its button
+		/// (XButton for OnXButtonClick) is hidden. Text arguments are read as the handler's
+		/// parameter types. Null when done, else why not.
+		/// </summary>
+		public static string Tap(string objectName, string method, params object[] args)
+		{
+			GameObject target = Find(objectName);
+			if (target == null)
+			{
+				return "No active object " + objectName;
+			}
+			foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
+			{
+				MethodInfo m = script.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+				if (m == null)
+				{
+					continue;
+				}
+				if (method.StartsWith("On") && method.EndsWith("Click")
+					&& script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) is Button button
+					&& !button.gameObject.activeInHierarchy)
+				{
+					return "Refused: " + button.name + " is hidden";
+				}
+				object[] values = m.GetParameters().Select((p, i) => !(args[i] is string text) || p.ParameterType == typeof(string) ? args[i]
+					: p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, text)
+					: Convert.ChangeType(text, p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+				m.Invoke(script, values);
+				return null;
+			}
+			return "No method " + method + " on " + objectName;
 		}
 
 		/// <summary>A prefab: an asset outside the scene, to be copied with Object.Instantiate.</summary>

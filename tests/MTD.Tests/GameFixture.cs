@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Melsatra;
 using MTD.Business;
 using MTD.Services;
@@ -76,34 +75,16 @@ namespace MTD.Tests
 		}
 
 		/// <summary>
-		/// What a finger does: calls the handler on the named active object's script, unless the
-		/// handler's button (XButton for OnXButtonClick) is hidden. False when refused.
+		/// What a finger on a button does, as the host taps. False when refused.
 		/// </summary>
 		public bool Tap(string objectName, string method, params object[] args)
 		{
-			GameObject target = GameObject.Find(objectName);
-			if (target == null)
+			if (SceneContent.Tap(objectName, method, args) != null)
 			{
 				return false;
 			}
-			foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
-			{
-				MethodInfo m = script.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-				if (m == null)
-				{
-					continue;
-				}
-				if (method.StartsWith("On") && method.EndsWith("Click")
-					&& script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) is Button button
-					&& !button.gameObject.activeInHierarchy)
-				{
-					return false;
-				}
-				m.Invoke(script, args);
-				PlayerLoop.RunFrame(1f / 30f);
-				return true;
-			}
-			return false;
+			PlayerLoop.RunFrame(1f / 30f);
+			return true;
 		}
 
 		/// <summary>
