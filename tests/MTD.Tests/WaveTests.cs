@@ -1,120 +1,77 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Melsatra;
-using Melsatra.Data;
 using MTD.Business;
-using MTD.Managers;
-using MTD.Services;
 using MTD.Views;
 using UnityEngine;
-using UnityEngine.U2D;
 using Xunit;
 
 namespace MTD.Tests
 {
 	/// <summary>
-	/// Waves on map 1 after the tutorial, with the map's scene content as the start sets it up.
+	/// Waves on map 1 after the tutorial, through the start.
 	/// </summary>
-	public class WaveTests : IDisposable
+	public class WaveTests : GameFixture
 	{
-		private readonly string _folder = Path.Combine(Path.GetTempPath(), "mtd-wave-" + Guid.NewGuid().ToString("N"));
-		private readonly MTDSQLiteDatabaseService _database = new MTDSQLiteDatabaseService();
-		private readonly UserService _service = new UserService();
-		private readonly ViewManager _viewManager;
-
-		public WaveTests()
+		private MapView MapView
 		{
-			Environment.SetEnvironmentVariable("MTD_DATA_PATH", _folder);
-			_database.Open(_folder);
-			_database.Upgrade(new int[0]);
-			_service.InitUserData();
-			var preload = _service.PreloadAsync();
-			while (preload.MoveNext())
-			{
-			}
-			_service.InitUserMap(); _service.InitUserWave(); _service.InitUserTower(); _service.InitUserTowerSlot(); _service.InitUserObstacle();
-			_service.InitUserEnemy(); _service.InitUserPlayerSkill(); _service.InitUserBonus(); _service.InitUserTutorial();
-			foreach (var userTutorial in _service.UserTutorialDict.Values)
-			{
-				userTutorial.ActionType = TutorialActionType.Finished;
-			}
-
-			SC.Register<IUserService>(_service);
-			SC.Register(new ServerEventService());
-			SC.Register(new TrackEventService());
-			SceneContent.Create<Camera>("MainCamera");
-			SceneContent.Create<Camera>("MapCamera");
-			SC.Register(SceneContent.Create<SoundManager>("SoundManager"));
-			SC.Register(SceneContent.Create<UpdateManager>("UpdateManager"));
-			var characterManager = SceneContent.Create<CharacterManager>("CharacterManager");
-			var effectManager = SceneContent.Create<EffectManager>("EffectManager");
-			var popoverManager = SceneContent.Create<PopoverManager>("PopoverManager");
-			_viewManager = SceneContent.Create<ViewManager>("ViewManager");
-			SC.Register(characterManager);
-			SC.Register(effectManager);
-			SC.Register(popoverManager);
-			SC.Register(_viewManager);
-			_viewManager.UIAtlas = _viewManager.IconAtlas = Resources.Load<SpriteAtlas>("Atlas");
-			_viewManager.MainMenuView.SkillButtonPrefab = SceneContent.Add<PlayerSkillButtonView>(SceneContent.Prefab("SkillButton")).gameObject;
-
-			MapSceneContent.SetUpMap(_viewManager.MapView, _viewManager.TowerListView, popoverManager);
-			MapSceneContent.SetUpPools(_service);
-			characterManager.Init();
-			effectManager.Init();
+			get { return Root.ViewManager.MapView; }
 		}
 
-		public void Dispose()
+		/// <summary>
+		/// A saved game on map 1 after the tutorial, started again once set as the test needs.
+		/// </summary>
+		private void StartWith(System.Action setUp)
 		{
-			Application.Quit();
-			SC.Clear();
-			_database.Close();
-			Directory.Delete(_folder, true);
+			StartAfterTutorial();
+			setUp();
+			UserService.CommitUnitOfWork();
+			UserService.CommitDatabase();
+			Start();
 		}
 
 		private void PlaceTowers(params int[] slots)
 		{
 			foreach (int slot in slots)
 			{
-				_service.AssignTower(_service.UserTowerGroupDictionary[1], _service.UserTowerSlotList.First(x => x.Slot == slot));
+				UserService.AssignTower(UserService.UserTowerGroupDictionary[1], UserService.UserTowerSlotList.First(x => x.Slot == slot));
 			}
 		}
 
 		[Fact]
 		public void TowersShootTheWaveDownAndItIsWon()
 		{
-			PlaceTowers(2, 5);
-			long coin = _service.UserData.UserCoin;
-			_viewManager.Init();
-			Assert.Equal(GameActionType.WaveActive, _service.UserData.ActionType);
+			StartWith(() => PlaceTowers(2, 5));
+			long coin = UserData.UserCoin;
+			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
 
-			PlayerLoop.Run(25f);
+			Wait(25f);
 
-			Assert.Equal(2, _service.UserData.CurrentWave);
-			Assert.True(_service.UserData.UserCoin > coin);
+			Assert.Equal(2, UserData.CurrentWave);
+			Assert.True(UserData.UserCoin > coin);
 		}
 
 		[Fact]
 		public void WithoutTowersAnEnemyStealsTheChestAtExitAndTheWaveIsLost()
 		{
-			_viewManager.Init();
+			StartAfterTutorial();
 
-			PlayerLoop.Run(60f);
+			Wait(60f);
 
-			Assert.Equal(GameActionType.WaveLose, _service.UserData.ActionType);
-			Assert.Equal(1, _service.UserData.CurrentWave);
+			Assert.Equal(GameActionType.WaveLose, UserData.ActionType);
+			Assert.Equal(1, UserData.CurrentWave);
 		}
 
 		[Fact]
 		public void SmallEnemiesGoRoundBlockedObstaclesOthersGoThrough()
 		{
-			foreach (var userObstacle in _service.UserObstacleList)
+			StartWith(() =>
 			{
-				_service.SetUserObstacleHealth(userObstacle, userObstacle.Obstacle.Health);
-			}
-			_viewManager.Init();
-			MapView mapView = _viewManager.MapView;
+				foreach (var userObstacle in UserService.UserObstacleList)
+				{
+					UserService.SetUserObstacleHealth(userObstacle, userObstacle.Obstacle.Health);
+				}
+			});
+			MapView mapView = MapView;
 			Transform waypoint2 = mapView.WaypointDict["Waypoint_2"];
 			Assert.True(mapView.IsBlocked(2));
 
@@ -128,12 +85,12 @@ namespace MTD.Tests
 		[Fact]
 		public void DefenceUpToItsBoundTakesItsShareAndACriticalHitDoubles()
 		{
-			_viewManager.Init();
-			EnemyView enemy = _viewManager.MapView.EnemyViewList.First();
+			StartAfterTutorial();
+			EnemyView enemy = MapView.EnemyViewList.First();
 			var enemyWave = new EnemyWave { EnemyId = enemy.EnemyWave.EnemyId, EnemyType = "Small", Health = 100, Defence = 2f, Speed = 40, Coin = 10 };
-			enemy.Init(enemyWave, _viewManager.MapView.WaypointDict["Entrance_1"]);
-			float share = 1f - _service.GetGeneralConfig(GeneralConfigKey.DefenceUpperBound);
-			long coin = _service.UserData.UserCoin;
+			enemy.Init(enemyWave, MapView.WaypointDict["Entrance_1"]);
+			float share = 1f - UserService.GetGeneralConfig(GeneralConfigKey.DefenceUpperBound);
+			long coin = UserData.UserCoin;
 
 			// Half the health off, then a hit worth less than half that kills only by doubling.
 			enemy.TakeDamage((long)(50 / share), false, false, false, null);
@@ -141,22 +98,22 @@ namespace MTD.Tests
 			enemy.TakeDamage((long)(30 / share), true, false, false, null);
 
 			Assert.True(enemy.IsDead());
-			Assert.True(_service.UserData.UserCoin > coin);
+			Assert.True(UserData.UserCoin > coin);
 		}
 
 		[Fact]
 		public void ASummonerCallsOnlyEnemiesWithWeight()
 		{
-			_viewManager.Init();
-			EnemyView summoner = _viewManager.MapView.EnemyViewList.First();
+			StartAfterTutorial();
+			EnemyView summoner = MapView.EnemyViewList.First();
 			summoner.ActiveEnemySkill = new EnemySkill { EnemySkillType = "Summon" };
-			EnemyWave weighted = _service.GetEnemyWave("SmallExplode", 1, 4, 2);
+			EnemyWave weighted = UserService.GetEnemyWave("SmallExplode", 1, 4, 2);
 			summoner.SummonEnemyWaveList = new List<EnemyWave> { new EnemyWave { EnemyId = 1, SummonWeight = 0 }, weighted };
 			weighted.SummonWeight = 3;
 
 			summoner.UseEnemySkill();
 
-			Assert.Equal(2, _viewManager.MapView.EnemyViewList.Last().EnemyWave.EnemyId);
+			Assert.Equal(2, MapView.EnemyViewList.Last().EnemyWave.EnemyId);
 		}
 	}
 }
