@@ -136,11 +136,11 @@ namespace MTD
 			SC.Register (ViewManager);
 			ViewManager.UIAtlas = ViewManager.IconAtlas = Resources.Load<SpriteAtlas> ("Atlas");
 
-			ViewManager.MainMenuView.SkillButtonPrefab = Prefab<PlayerSkillButtonView> ("SkillButton");
-			ViewManager.AchievementPanelView.AchievementElementPrefab = Prefab<AchievementElementView> ("AchievementElement");
-			ViewManager.CurrencyStorePanelView.StoreElementPrefab = Prefab<CurrencyStoreElementView> ("CurrencyStoreElement");
-			ViewManager.StorePanelView.StoreElementPrefab = Prefab<StoreElementView> ("StoreElement");
-			ViewManager.StorePanelView.StorePackageElementPrefab = Prefab<StorePackageElementView> ("StorePackageElement");
+			ViewManager.MainMenuView.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
+			ViewManager.AchievementPanelView.AchievementElementPrefab = MapSceneContent.CreatePrefab<AchievementElementView> ("AchievementElement").gameObject;
+			ViewManager.CurrencyStorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<CurrencyStoreElementView> ("CurrencyStoreElement").gameObject;
+			ViewManager.StorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<StoreElementView> ("StoreElement").gameObject;
+			ViewManager.StorePanelView.StorePackageElementPrefab = MapSceneContent.CreatePrefab<StorePackageElementView> ("StorePackageElement").gameObject;
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.StorePanelView.StoreElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
@@ -156,17 +156,17 @@ namespace MTD
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
 			}
-			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = Prefab<SelectTowerElementView> ("SelectTowerElement");
+			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = MapSceneContent.CreatePrefab<SelectTowerElementView> ("SelectTowerElement").gameObject;
 			SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ScrollContent", ViewManager.SelectTowerPanelView.transform);
-			ViewManager.TowerGachaPanelView.EvolveElementPrefab = Prefab<TowerGachaEvolveElementView> ("EvolveElement");
+			ViewManager.TowerGachaPanelView.EvolveElementPrefab = MapSceneContent.CreatePrefab<TowerGachaEvolveElementView> ("EvolveElement").gameObject;
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
-			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = Prefab<TowerCollectionElementView> ("TowerCollectionElement");
+			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement").gameObject;
 			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
-			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = Prefab<LeaderboardElementView> ("LeaderboardElement");
-			ViewManager.ServerMailPanelView.ServerMailElementPrefab = Prefab<ServerMailElementView> ("ServerMailElement");
+			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = MapSceneContent.CreatePrefab<LeaderboardElementView> ("LeaderboardElement").gameObject;
+			ViewManager.ServerMailPanelView.ServerMailElementPrefab = MapSceneContent.CreatePrefab<ServerMailElementView> ("ServerMailElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
-			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = Prefab<FBInviteFriendElementView> ("FBInviteFriendElement");
+			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = MapSceneContent.CreatePrefab<FBInviteFriendElementView> ("FBInviteFriendElement").gameObject;
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 
 			foreach (var field in typeof (ViewManager).GetFields ()) {
@@ -175,11 +175,6 @@ namespace MTD
 					panel.gameObject.SetActive (false);
 				}
 			}
-		}
-
-		private static GameObject Prefab<T> (string name) where T : Component
-		{
-			return SceneContent.Add<T> (SceneContent.Prefab (name)).gameObject;
 		}
 
 		private void Update ()

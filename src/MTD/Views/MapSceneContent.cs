@@ -146,7 +146,7 @@ namespace MTD.Views
 		/// <summary>
 		/// A prefab holding the component; a tag gives it a one-unit box collider with that tag.
 		/// </summary>
-		private static T CreatePrefab<T>(string name, string colliderTag) where T : Component
+		public static T CreatePrefab<T>(string name, string colliderTag = null) where T : Component
 		{
 			var prefab = SceneContent.Prefab(name);
 			if (colliderTag != null)
