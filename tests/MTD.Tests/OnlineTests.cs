@@ -102,7 +102,18 @@ namespace MTD.Tests
 			Assert.True(Tap("SpEventMainPanelView", "OnBtnHowToPlayClick"));
 			Assert.Contains("SpEventHowPanelView", Panels());
 
+			// Without stones the summon opens the stone packs; a pack bought with gems gives the
+			// stones the next summon uses.
 			ServerEventService events = SC.Resolve<ServerEventService>();
+			Assert.True(Tap("SpEventMainPanelView", "OnBtnSummonNowClick"));
+			UserData.UserGem = 20;
+			Assert.True(Tap("CurrencyStoreElement(Clone)", "OnBuyButtonClick"));
+			Assert.Equal(10, UserService.GetUserEvent(events.EventId).UltraStoneEarn);
+			Tap("EarnPanelView", "OnConfirmButtonClick");
+			Tap("CurrencyStorePanelView", "OnCloseButtonClick");
+			Assert.True(Tap("SpEventMainPanelView", "OnBtnSummonNowClick"));
+			Assert.True(UserService.GetUserTowerGroupByTowerId(events.TowerId).IsOwned);
+
 			UserService.GetUltraEnemyRate(UserService.GetUserEvent(events.EventId).Event.EnemyRateType, UserData.CurrentMapId).AppearChance = 1f;
 			Root.ViewManager.MapView.StartWave();
 			Assert.Contains(Root.ViewManager.MapView.WaveNodeList, n => n.EnemyWave != null && n.EnemyWave.EnemyId == events.EnemyId);

@@ -381,6 +381,9 @@ namespace MTD.Services
 					UserData.UserMasterCoin += amount;
 					UserDataDao.Save(UserData);
 					break;
+				case "Stone":
+					UpdateUltraStoneAndCaught(SC.Resolve<ServerEventService>().EventId, (int)amount, 0);
+					break;
 			}
 		}
 
