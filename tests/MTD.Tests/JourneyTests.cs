@@ -68,6 +68,8 @@ namespace MTD.Tests
 			Tap(Slot5, "OnUpgradeButtonClick");
 			Assert.Equal(2, tower.Level);
 			Assert.True(UserData.UserCoin < coin);
+			Assert.Contains(UserService.GetTowerUpgrade(tower.Tower.GrowthType, 3).UpgradeCurrencyAmount.ToString(),
+				SceneContent.Objects.Where(g => g.name == "UpgradeCostText" && g.activeInHierarchy).Select(g => g.GetComponent<UnityEngine.UI.Text>().text));
 			Tap(Slot5, "OnRemoveButtonClick");
 			Assert.Equal(0, UserService.UserTowerSlotList.First(x => x.Slot == 5).TowerId);
 			Tap("MainMenuView", "OnCloseEditButtonClick");

@@ -861,8 +861,8 @@ namespace MTD.Services
 					return;
 				}
 				SpendCurrency(nextTowerUpgrade.UpgradeCurrencyType, nextTowerUpgrade.UpgradeCurrencyAmount);
+				UpdateTowerUpgradeInfo(userTower, userTower.Level + 1);
 				userTower.Level++;
-				UpdateTowerUpgradeInfo(userTower, userTower.Level);
 			}
 			else
 			{
