@@ -124,7 +124,7 @@ namespace MTD.Tests
 			UserService.UpdateGameAction(GameActionType.FinishMap);
 			Assert.Contains("FinishMapPanelView", Panels());
 			Assert.True(Tap("FinishMapPanelView", "OnContinueButtonClick"));
-			Assert.Contains("NewSelectMapPanelView", Panels());
+			Assert.False(Tap("NewSelectMapPanelView", "OnCloseButtonClick"));
 
 			Assert.True(Tap("NewSelectMapPanelView", "OnMapButtonClick", 2));
 			Assert.Equal(3, UserData.CurrentMapId);

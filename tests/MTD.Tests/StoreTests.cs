@@ -102,6 +102,8 @@ namespace MTD.Tests
 			Assert.Contains("score:leaderboard_wave_record", System.IO.File.ReadAllText(System.IO.Path.Combine(Folder, "social.txt")));
 			Tap("SettingPanelView", "OnMoreGameButtonClick");
 			Assert.Contains("MoreGamePanelView", Panels());
+			Tap("SettingPanelView", "OnMapSelectButtonClick");
+			Assert.True(Tap("NewSelectMapPanelView", "OnCloseButtonClick"));
 
 			Assert.False(Tap("SettingPanelView", "OnResetButtonClick"));
 			Assert.False(Tap("SettingPanelView", "OnCheatIAPButtonClick"));

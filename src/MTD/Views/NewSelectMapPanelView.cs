@@ -20,10 +20,10 @@ namespace MTD.Views
         /// <summary>
         /// When the panel follows a lost or finished map it cannot be closed without a choice.
         /// </summary>
-        public void Init(bool closable = true)
+        public void Init(bool mustChoose = true)
         {
             RefreshLanguage();
-            CloseButton.gameObject.SetActive(closable);
+            CloseButton.gameObject.SetActive(!mustChoose);
             _mapLevel = UserService.GetMap(UserService.UserData.CurrentMapId).MapLevel;
             UpdateMapList();
         }
