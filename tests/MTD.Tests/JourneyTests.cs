@@ -125,11 +125,17 @@ namespace MTD.Tests
 			Assert.Contains("FinishMapPanelView", Panels());
 			Assert.True(Tap("FinishMapPanelView", "OnContinueButtonClick"));
 			Assert.False(Tap("NewSelectMapPanelView", "OnCloseButtonClick"));
+			TowerView oldView = GameObject.Find(Slot5).GetComponent<TowerView>();
 
 			Assert.True(Tap("NewSelectMapPanelView", "OnMapButtonClick", 2));
 			Assert.Equal(3, UserData.CurrentMapId);
 			Assert.True(ViewManager().IsTowerSetupMode);
 			Assert.DoesNotContain("FinishMapPanelView", Panels());
+			// The views the map choice replaced no longer follow their slots.
+			UserService.GachaTowerPiece("Coin", 0, "Common", 1);
+			Tap(Slot5, "CheckOpenTowerInfo");
+			Assert.True(Tap("SelectTowerElement(Clone)", "OnSelectButtonClick"));
+			Assert.Null(oldView.UserTower);
 		}
 
 		[Fact]

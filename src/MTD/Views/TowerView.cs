@@ -702,6 +702,7 @@ namespace MTD.Views
 		public void OnDestroy()
 		{
 			StopAllCoroutines();
+			ClearDisposables();
 		}
 
 		private void Update()
