@@ -54,6 +54,19 @@ namespace MTD.Tests
 		}
 
 		[Fact]
+		public void TheLastTutorialStepShowsTheHUDButtons()
+		{
+			StartAfterTutorial();
+			UserService.GetUserTutorial(Tutorial.Wave3LikeBubble).ActionType = TutorialActionType.None;
+			UserService.GetUserTutorial(Tutorial.Wave3CloseEdit).ActionType = TutorialActionType.Started;
+			Tap("MainMenuView", "OnOpenEditButtonClick");
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+			Assert.False(Tap("HUDView", "OnSettingButtonClick"));
+			Assert.True(Tap("TutorialView", "OnBubbleButtonClick"));
+			Assert.True(Tap("HUDView", "OnAchievementButtonClick") && Tap("HUDView", "OnSettingButtonClick"));
+		}
+
+		[Fact]
 		public void InEditAPlacedTowerIsUpgradedAndRemoved()
 		{
 			StartAfterTutorial();

@@ -62,7 +62,8 @@ namespace MTD.Views
 
         /// <summary>
         /// A finished step starts the next one of its chain; the last step of a lesson finished
-        /// while a wave waits lets the waiting wave go on with what comes next.
+        /// while a wave waits lets the waiting wave go on with what comes next, and the HUD shows
+        /// the buttons the finished tutorial unlocks.
         /// </summary>
         void OnTutorialChanged(UserTutorial userTutorial)
         {
@@ -75,6 +76,7 @@ namespace MTD.Views
             else if (userTutorial.ActionType == TutorialActionType.Finished)
             {
                 OnGameActionTypeChanged();
+                ViewManager.HUDView.UpdateUIContainer();
             }
             UpdateBubble();
         }
