@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace MTD.Tests
@@ -59,8 +60,10 @@ namespace MTD.Tests
 			long coin = UserData.UserCoin;
 			Assert.True(Tap("MainMenuView", "OnTowerButtonClick"));
 			Assert.StartsWith("Unlocked 1/", Text("UnlockText"));
+			Assert.NotNull(GameObject.Find("NewIcon"));
 			Assert.True(Tap("TowerCollectionElement(Clone)", "OnTowerButtonClick"));
 			Assert.Equal(UserService.GetTowerText("Name", 1), Text("TowerNameText"));
+			Assert.Null(GameObject.Find("NewIcon"));
 			for (int i = 0; i < 6; i++)
 			{
 				Tap("TowerDetailPanelView", "OnUpgradeButtonClick");

@@ -257,12 +257,13 @@ namespace MTD.Services
 				}
 
 				// The level-up check uses an exact match, so PieceCount must start below the
-				// target. Going from 0 to 1 is reported as a new tower.
+				// target. Going from 0 to 1 is a new tower, new until its details are read.
 				if (userTower.PieceCount == userTower.NextTowerGachaLevel.PieceCount)
 				{
 					this.UpdateTowerGachaLevelInfo(userTower, userTower.GachaLevel + 1);
 					userTower.GachaLevel++;
 					userTower.PieceCount = 0;
+					userTower.IsNew = userTower.IsNew || userTower.GachaLevel == 1;
 					isGachaLevelUp = true;
 				}
 				UserTowerDao.Save(userTower);
