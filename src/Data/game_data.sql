@@ -45,7 +45,17 @@ INSERT INTO "enemy_text" ("enemy_text_id", "enemy_id", "enemy_text_type", "text_
 (7, 8, 'Name', 'Lava Titan', NULL, NULL, 'Lava Titan', NULL, NULL, NULL, NULL, NULL, NULL),
 (8, 9, 'Name', 'Gnome Thief', NULL, NULL, 'Gnome Thief', NULL, NULL, NULL, NULL, NULL, NULL),
 (9, 10, 'Name', 'Frost Master', NULL, NULL, 'Frost Master', NULL, NULL, NULL, NULL, NULL, NULL),
-(10, 11, 'Name', 'Storm Knight', NULL, NULL, 'Storm Knight', NULL, NULL, NULL, NULL, NULL, NULL);
+(10, 11, 'Name', 'Storm Knight', NULL, NULL, 'Storm Knight', NULL, NULL, NULL, NULL, NULL, NULL),
+(11, 1, 'Description', 'A small monster. Rocks hold it back.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(12, 2, 'Description', 'Blows itself up on the rock in its way.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(13, 3, 'Description', 'A big monster that walks past the rocks.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(14, 4, 'Description', 'Heals the monsters around it.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(15, 5, 'Description', 'Calls other monsters to the fight.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(16, 7, 'Description', 'Freezes towers and removes them from their slots.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(17, 8, 'Description', 'Slows every tower. Towers cannot defeat it: your element skills must.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(18, 9, 'Description', 'A fast thief that runs past the rocks.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(19, 10, 'Description', 'Stuns and freezes towers and breaks rocks.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(20, 11, 'Description', 'Breaks the rocks in its way.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "enemy_wave" ("enemy_wave_id" integer primary key autoincrement not null, "map_id" integer, "wave" integer, "enemy_id" integer, "enemy_type" varchar, "hero_action_type" varchar, "health" bigint, "defence" float, "speed" float, "attack" bigint, "coin" bigint, "orb_drop_chance" float, "gem_drop_chance" float, "power_stone_drop" integer, "evo_gem_drop" integer, "master_coin" bigint, "summon_weight" integer);
 INSERT INTO "enemy_wave" ("enemy_wave_id", "map_id", "wave", "enemy_id", "enemy_type", "hero_action_type", "health", "defence", "speed", "attack", "coin", "orb_drop_chance", "gem_drop_chance", "power_stone_drop", "evo_gem_drop", "master_coin", "summon_weight") VALUES
 (1, 1, 1, 1, 'Small', '', 100, 0, 40, 5, 10, 0.05, 0.02, 0, 0, 0, 0),
@@ -272,7 +282,10 @@ INSERT INTO "other_text" ("other_text_id", "other_text_type", "reference_id", "t
 (66, 'BonusDescription', 2, 'Coin bonus for a few waves.', NULL, NULL, 'Coin bonus for a few waves.', NULL, NULL, NULL, NULL, NULL, NULL),
 (67, 'BonusDialog', 2, 'Watch a video for a coin bonus?', NULL, NULL, 'Watch a video for a coin bonus?', NULL, NULL, NULL, NULL, NULL, NULL),
 (68, 'BonusDescription', 3, 'Damage bonus for a few waves.', NULL, NULL, 'Damage bonus for a few waves.', NULL, NULL, NULL, NULL, NULL, NULL),
-(69, 'BonusDialog', 3, 'Watch a video for a damage bonus?', NULL, NULL, 'Watch a video for a damage bonus?', NULL, NULL, NULL, NULL, NULL, NULL);
+(69, 'BonusDialog', 3, 'Watch a video for a damage bonus?', NULL, NULL, 'Watch a video for a damage bonus?', NULL, NULL, NULL, NULL, NULL, NULL),
+(76, 'MasterChallengeBuffDialog', 4, 'Pick a master skill to power up.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(77, 'MasterChallengeVideoDialog', 4, 'Watch a video, then pick a master skill to power up.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(78, 'MasterChallengeMonsterDialog', 4, 'Pick a tower to join the fight.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "player_skill" ("player_skill_id" integer primary key autoincrement not null, "order" integer, "icon" varchar, "player_skill_type" varchar, "unlock_wave" integer, "disabled" integer);
 INSERT INTO "player_skill" ("player_skill_id", "order", "icon", "player_skill_type", "unlock_wave", "disabled") VALUES
 (2, 1, 'icon_pskill_2', 'Active', 2, 0),
@@ -448,7 +461,37 @@ INSERT INTO "tower_text" ("tower_text_id", "tower_id", "tower_text_type", "text_
 (17, 9, 'Name', 'Ice Mage', NULL, NULL, 'Ice Mage', NULL, NULL, NULL, NULL, NULL, NULL),
 (18, 9, 'Description', 'Slows its target.', NULL, NULL, 'Slows its target.', NULL, NULL, NULL, NULL, NULL, NULL),
 (19, 33, 'Name', 'Phoenix', NULL, NULL, 'Phoenix', NULL, NULL, NULL, NULL, NULL, NULL),
-(20, 33, 'Description', 'Shoots three arrows at once.', NULL, NULL, 'Shoots three arrows at once.', NULL, NULL, NULL, NULL, NULL, NULL);
+(20, 33, 'Description', 'Shoots three arrows at once.', NULL, NULL, 'Shoots three arrows at once.', NULL, NULL, NULL, NULL, NULL, NULL),
+(21, 1, 'TowerAttackDescription', 'Attack {0}, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(22, 1, 'TowerSkillName', 'Power Shot', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(23, 1, 'TowerSkillDescription', 'Hits its target for {2}% of its attack.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(24, 2, 'TowerAttackDescription', 'Does not attack', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(25, 2, 'TowerSkillName', 'War Drum', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(26, 2, 'TowerSkillDescription', 'Raises the attack of the towers beside it.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(27, 3, 'TowerAttackDescription', 'Attack {0}, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(28, 3, 'TowerSkillName', 'Swift Song', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(29, 3, 'TowerSkillDescription', 'Speeds up the towers beside it.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(30, 4, 'TowerAttackDescription', 'Does not attack', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(31, 4, 'TowerSkillName', 'Ground Slam', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(32, 4, 'TowerSkillDescription', 'Stuns the enemies around its target for {1} s.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(33, 5, 'TowerAttackDescription', 'Attack {0}, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(34, 5, 'TowerSkillName', 'Frost Touch', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(35, 5, 'TowerSkillDescription', 'Freezes its target for {1} s.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(36, 6, 'TowerAttackDescription', 'Attack {0} on the enemies around its target, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(37, 6, 'TowerSkillName', 'Thunderstorm', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(38, 6, 'TowerSkillDescription', 'Hits the enemies around its target for {2}% of its attack.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(39, 7, 'TowerAttackDescription', 'Attack {0}, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(40, 7, 'TowerSkillName', 'Fire Bite', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(41, 7, 'TowerSkillDescription', 'Sets its target on fire for {1} s.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(42, 8, 'TowerAttackDescription', 'Attack {0} on the enemies around its target, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(43, 8, 'TowerSkillName', 'Fire Breath', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(44, 8, 'TowerSkillDescription', 'Sets the enemies around its target on fire for {1} s.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(45, 9, 'TowerAttackDescription', 'Attack {0}, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(46, 9, 'TowerSkillName', 'Frost Bolt', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(47, 9, 'TowerSkillDescription', 'Slows its target for {1} s.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(48, 33, 'TowerAttackDescription', 'Attack {0}, speed {1}, range {2}', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(49, 33, 'TowerSkillName', 'Triple Shot', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(50, 33, 'TowerSkillDescription', 'Shoots three arrows at once.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "tower_upgrade" ("tower_upgrade_id" integer primary key autoincrement not null, "growth_type" varchar, "level" integer, "attack" integer, "buff" integer, "speed" float, "range" float, "impact_radius" float, "critical_chance" float, "upgrade_currency_type" varchar, "upgrade_currency_amount" bigint, "master_coin_amount" bigint);
 INSERT INTO "tower_upgrade" ("tower_upgrade_id", "growth_type", "level", "attack", "buff", "speed", "range", "impact_radius", "critical_chance", "upgrade_currency_type", "upgrade_currency_amount", "master_coin_amount") VALUES
 (1, 'Normal', 1, 10, 1, 1.0, 300, 300, 0.05, 'Coin', 0, 10),
@@ -554,7 +597,14 @@ INSERT INTO "ui_text" ("ui_text_id", "ui_text_name", "text_en", "text_zhtw", "te
 (89, 'UpgradeSkillCoinBubble', 'You have plenty of coins.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
 (90, 'UpgradeSkillLightBulb', 'Skills can be made stronger.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
 (91, 'UpgradeSkillBubble', 'Upgrade a skill in the menu.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
-(92, 'UpgradeSkillLikeBubble', 'Stronger than ever! Here they come!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
+(92, 'UpgradeSkillLikeBubble', 'Stronger than ever! Here they come!', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(93, 'EnergyRefillText', 'Out of energy. Refill it for {0} gems?', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(94, 'YesText', 'Yes', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(95, 'LockedText', '(locked)', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(96, 'FreeText', 'Free', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(97, 'FireText', 'Fire', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(98, 'IceText', 'Ice', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
+(99, 'LightningText', 'Lightning', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "ultra_enemy_rate" ("ultra_enemy_rate_id" integer primary key autoincrement not null, "map_id" integer, "rate_type" integer, "appear_chance" float, "stone_drop_min" integer, "stone_drop_max" integer);
 INSERT INTO "ultra_enemy_rate" ("ultra_enemy_rate_id", "map_id", "rate_type", "appear_chance", "stone_drop_min", "stone_drop_max") VALUES
 (1, 1, 1, 0.3, 1, 3),

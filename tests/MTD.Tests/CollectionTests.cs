@@ -61,6 +61,8 @@ namespace MTD.Tests
 			Assert.StartsWith("Unlocked 1/", Text("UnlockText"));
 			Assert.True(Tap("TowerCollectionElement(Clone)", "OnTowerButtonClick"));
 			Assert.Equal(UserService.GetTowerText("Name", 1), Text("TowerNameText"));
+			Assert.Equal("Power Shot", Text("SkillNameText"));
+			Assert.Equal("Hits its target for 200% of its attack.", Text("SkillDescriptionText"));
 			for (int i = 0; i < 6; i++)
 			{
 				Tap("TowerDetailPanelView", "OnUpgradeButtonClick");
@@ -80,6 +82,7 @@ namespace MTD.Tests
 			Assert.True(Tap("MainMenuView", "OnEnemyButtonClick"));
 			Assert.Equal("1/" + UserService.UserEnemyDict.Count, Text("CountText"));
 			Assert.Equal(UserService.GetEnemyText("Name", met.EnemyId), Text("NameText"));
+			Assert.NotEmpty(Text("DescriptionText"));
 			Assert.False(met.IsNew);
 			Assert.False(Tap("EnemyCollectionPanelView", "OnNextButtonClick"));
 		}

@@ -101,6 +101,7 @@ namespace MTD.Tests
 			StartAfterTutorial();
 			Wait(60f);
 			Tap("LoseWavePanelView", "OnTryAgainButtonClick");
+			Assert.Equal("Free", Text("FreeRetryText"));
 			long gem = UserData.UserGem;
 			Assert.True(Tap("TryAgainPanelView", "OnTryAgainButtonClick"));
 			Assert.Equal(gem, UserData.UserGem);
@@ -128,6 +129,25 @@ namespace MTD.Tests
 			Assert.Equal(3, UserData.CurrentMapId);
 			Assert.True(ViewManager().IsTowerSetupMode);
 			Assert.DoesNotContain("FinishMapPanelView", Panels());
+		}
+
+		[Fact]
+		public void TheMapChoiceMarksLockedMapsAndWithoutEnergyRefillsItForGems()
+		{
+			StartAfterTutorial();
+			Tap("HUDView", "OnSettingButtonClick");
+			Tap("SettingPanelView", "OnMapSelectButtonClick");
+			Assert.Contains("Volcano (locked)", Text("MapListText"));
+			UserService.GetUserMap(1).CompleteCount = 1;
+			UserData.UserEnergy = 0;
+			long gem = UserData.UserGem;
+
+			Assert.True(Tap("NewSelectMapPanelView", "OnMapButtonClick", 2));
+			Assert.Equal("Out of energy. Refill it for 10 gems?", Text("YesNoAlertPanelView/MessageText"));
+			Assert.Equal("Yes", Text("YesNoAlertPanelView/YesText"));
+			Assert.True(Tap("YesNoAlertPanelView", "OnYesButtonClick"));
+			Assert.Equal(gem - 10, UserData.UserGem);
+			Assert.Equal(3, UserData.CurrentMapId);
 		}
 
 		[Fact]

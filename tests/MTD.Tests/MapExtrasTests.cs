@@ -75,6 +75,7 @@ namespace MTD.Tests
 			PlayMapGroup(2);
 			Assert.Equal(MapType.Element, UserService.CurrentMapType);
 			Assert.True(RunUntil(() => Shows("ChooseSkillPanelView")));
+			Assert.Equal("Fire", Text("BossElementText"));
 			long damage = UserData.TotalDamage;
 			ChooseElementSkills();
 			Assert.True(RunUntil(() => Shows("FinishElementMapPanelView"), 10));
@@ -123,6 +124,7 @@ namespace MTD.Tests
 			MapView mapView = Root.ViewManager.MapView;
 			Assert.NotNull(mapView.StaticStandbyMasterChallengeEnemyView);
 			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
+			Assert.Equal("Pick a master skill to power up.", Text("SelectBuffOrTowerView/DialogText"));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			// The meteor, whichever power-up was picked, clears the first wave.
 			UserPlayerSkill meteor = UserService.GetUserPlayerSkill(PlayerSkillId.MasterAOEDamage);
@@ -138,6 +140,7 @@ namespace MTD.Tests
 			}, 60));
 
 			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
+			Assert.Equal("Pick a tower to join the fight.", Text("SelectBuffOrTowerView/DialogText"));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
 			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
