@@ -391,9 +391,9 @@ INSERT INTO "tower" ("tower_id", "tower_type", "gacha_level_bonus_type", "growth
 (3, 'AttBuff', 'Speed', 'Strong', 'Rare', 6, '', 'Lightning', 0),
 (4, 'Special', 'SkillDuration', 'Strong', 'Epic', 3, '', 'Fire', 0),
 (5, 'Normal', 'Attack', 'Strong', 'Legendary', 1, 'Bundle', 'Ice', 0),
-(6, 'Normal', 'Attack', 'Strong', 'Legendary', 1, 'BundleOrFinishMap', 'Lightning', 0),
+(6, 'Normal', 'Attack', 'StrongArea', 'Legendary', 1, 'BundleOrFinishMap', 'Lightning', 0),
 (7, 'Normal', 'Attack', 'Normal', 'Rare', 6, '', 'Fire', 0),
-(8, 'Normal', 'Attack', 'Normal', 'Rare', 6, '', 'Fire', 0),
+(8, 'Normal', 'Attack', 'NormalArea', 'Rare', 6, '', 'Fire', 0),
 (9, 'Normal', 'Attack', 'Strong', 'Epic', 3, 'FinishMap', 'Ice', 0),
 (33, 'Normal', 'Attack', 'Strong', 'Ultra', 0, '', 'Fire', 1);
 CREATE TABLE "tower_gacha_level" ("tower_gacha_level_id" integer primary key autoincrement not null, "rarity" varchar, "level" integer, "piece_count" integer, "normal_multiplier" float, "buff_multiplier" float, "special_multiplier" float);
@@ -494,16 +494,26 @@ INSERT INTO "tower_text" ("tower_text_id", "tower_id", "tower_text_type", "text_
 (50, 33, 'TowerSkillDescription', 'Shoots three arrows at once.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "tower_upgrade" ("tower_upgrade_id" integer primary key autoincrement not null, "growth_type" varchar, "level" integer, "attack" integer, "buff" integer, "speed" float, "range" float, "impact_radius" float, "critical_chance" float, "upgrade_currency_type" varchar, "upgrade_currency_amount" bigint, "master_coin_amount" bigint);
 INSERT INTO "tower_upgrade" ("tower_upgrade_id", "growth_type", "level", "attack", "buff", "speed", "range", "impact_radius", "critical_chance", "upgrade_currency_type", "upgrade_currency_amount", "master_coin_amount") VALUES
-(1, 'Normal', 1, 10, 1, 1.0, 300, 300, 0.05, 'Coin', 0, 10),
-(2, 'Normal', 2, 20, 2, 1.1, 300, 300, 0.05, 'Coin', 200, 20),
-(3, 'Normal', 3, 30, 3, 1.2, 300, 300, 0.05, 'Coin', 300, 30),
-(4, 'Normal', 4, 40, 4, 1.3, 300, 300, 0.05, 'Coin', 400, 40),
-(5, 'Normal', 5, 50, 5, 1.4, 300, 300, 0.05, 'Coin', 500, 50),
-(6, 'Strong', 1, 20, 1, 1.0, 300, 300, 0.05, 'Coin', 0, 10),
-(7, 'Strong', 2, 40, 2, 1.1, 300, 300, 0.05, 'Coin', 400, 20),
-(8, 'Strong', 3, 60, 3, 1.2, 300, 300, 0.05, 'Coin', 600, 30),
-(9, 'Strong', 4, 80, 4, 1.3, 300, 300, 0.05, 'Coin', 800, 40),
-(10, 'Strong', 5, 100, 5, 1.4, 300, 300, 0.05, 'Coin', 1000, 50);
+(1, 'Normal', 1, 10, 1, 1.0, 300, 0, 0.05, 'Coin', 0, 10),
+(2, 'Normal', 2, 20, 2, 1.1, 300, 0, 0.05, 'Coin', 200, 20),
+(3, 'Normal', 3, 30, 3, 1.2, 300, 0, 0.05, 'Coin', 300, 30),
+(4, 'Normal', 4, 40, 4, 1.3, 300, 0, 0.05, 'Coin', 400, 40),
+(5, 'Normal', 5, 50, 5, 1.4, 300, 0, 0.05, 'Coin', 500, 50),
+(6, 'Strong', 1, 20, 1, 1.0, 300, 0, 0.05, 'Coin', 0, 10),
+(7, 'Strong', 2, 40, 2, 1.1, 300, 0, 0.05, 'Coin', 400, 20),
+(8, 'Strong', 3, 60, 3, 1.2, 300, 0, 0.05, 'Coin', 600, 30),
+(9, 'Strong', 4, 80, 4, 1.3, 300, 0, 0.05, 'Coin', 800, 40),
+(10, 'Strong', 5, 100, 5, 1.4, 300, 0, 0.05, 'Coin', 1000, 50),
+(11, 'NormalArea', 1, 10, 1, 1.0, 300, 1, 0.05, 'Coin', 0, 10),
+(12, 'NormalArea', 2, 20, 2, 1.1, 300, 1, 0.05, 'Coin', 200, 20),
+(13, 'NormalArea', 3, 30, 3, 1.2, 300, 1, 0.05, 'Coin', 300, 30),
+(14, 'NormalArea', 4, 40, 4, 1.3, 300, 1, 0.05, 'Coin', 400, 40),
+(15, 'NormalArea', 5, 50, 5, 1.4, 300, 1, 0.05, 'Coin', 500, 50),
+(16, 'StrongArea', 1, 20, 1, 1.0, 300, 1, 0.05, 'Coin', 0, 10),
+(17, 'StrongArea', 2, 40, 2, 1.1, 300, 1, 0.05, 'Coin', 400, 20),
+(18, 'StrongArea', 3, 60, 3, 1.2, 300, 1, 0.05, 'Coin', 600, 30),
+(19, 'StrongArea', 4, 80, 4, 1.3, 300, 1, 0.05, 'Coin', 800, 40),
+(20, 'StrongArea', 5, 100, 5, 1.4, 300, 1, 0.05, 'Coin', 1000, 50);
 CREATE TABLE "ui_text" ("ui_text_id" integer primary key autoincrement not null, "ui_text_name" varchar, "text_en" varchar, "text_zhtw" varchar, "text_zhcn" varchar, "text_fr" varchar, "text_ptbr" varchar, "text_jp" varchar, "text_kr" varchar, "text_thai" varchar, "text_german" varchar, "text_spanish" varchar);
 INSERT INTO "ui_text" ("ui_text_id", "ui_text_name", "text_en", "text_zhtw", "text_zhcn", "text_fr", "text_ptbr", "text_jp", "text_kr", "text_thai", "text_german", "text_spanish") VALUES
 (1, 'BestValueText', 'Best Value', NULL, NULL, 'Meilleure offre', NULL, NULL, NULL, NULL, NULL, NULL),

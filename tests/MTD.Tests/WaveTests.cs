@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MTD.Business;
+using MTD.Managers;
 using MTD.Views;
 using UnityEngine;
 using Xunit;
@@ -44,7 +45,7 @@ namespace MTD.Tests
 			long coin = UserData.UserCoin;
 			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
 
-			Wait(25f);
+			Wait(40f);
 
 			Assert.Equal(2, UserData.CurrentWave);
 			Assert.True(UserData.UserCoin > coin);
@@ -99,6 +100,40 @@ namespace MTD.Tests
 
 			Assert.True(enemy.IsDead());
 			Assert.True(UserData.UserCoin > coin);
+		}
+
+		[Fact]
+		public void ATowerShotHitsItsTargetOrTheEnemiesNearItOnly()
+		{
+			// Tower 1 (Archer) shoots one enemy; tower 6 (Storm Lord) hits an area.
+			StartWith(() =>
+			{
+				PlaceTowers(5);
+				UserService.AssignTower(UserService.UserTowerGroupDictionary[6], UserService.UserTowerSlotList.First(x => x.Slot == 2));
+			});
+			foreach (var (slot, areaHit) in new[] { (5, false), (2, true) })
+			{
+				TowerView tower = GameObject.Find("TowerSlot_" + slot + "/TowerView(Clone)").GetComponent<TowerView>();
+				// The wave's enemies gone; the target at the tower, one beside it and one far away.
+				MapView.EnemyViewList.ForEach(x => x.Die());
+				Vector3[] offsets = { Vector3.zero, new Vector3(30f, 0f), new Vector3(3000f, 0f) };
+				EnemyView[] enemies = new EnemyView[3];
+				for (int i = 0; i < 3; i++)
+				{
+					enemies[i] = Melsatra.SC.Resolve<CharacterManager>().SpawnEnemyView();
+					enemies[i].Init(new EnemyWave { EnemyId = 1, EnemyType = "Small", Health = 1, Speed = 40 }, MapView.WaypointDict["Entrance_1"]);
+					enemies[i].transform.position = tower.FirePoint.position + offsets[i];
+					MapView.EnemyViewList.Add(enemies[i]);
+				}
+
+				tower.UpdateTowerAttackTarget();
+				tower.UseTowerAttack();
+				Wait(0.1f);
+
+				Assert.True(enemies[0].IsDead());
+				Assert.Equal(areaHit, enemies[1].IsDead());
+				Assert.False(enemies[2].IsDead());
+			}
 		}
 
 		[Fact]
