@@ -64,6 +64,8 @@ namespace MTD.Tests
 			Assert.True(Tap("TowerCollectionElement(Clone)", "OnTowerButtonClick"));
 			Assert.Equal(UserService.GetTowerText("Name", 1), Text("TowerNameText"));
 			Assert.Null(GameObject.Find("NewIcon"));
+			Assert.Equal("Power Shot", Text("SkillNameText"));
+			Assert.Equal("Hits its target for 200% of its attack.", Text("SkillDescriptionText"));
 			for (int i = 0; i < 6; i++)
 			{
 				Tap("TowerDetailPanelView", "OnUpgradeButtonClick");
@@ -83,6 +85,7 @@ namespace MTD.Tests
 			Assert.True(Tap("MainMenuView", "OnEnemyButtonClick"));
 			Assert.Equal("1/" + UserService.UserEnemyDict.Count, Text("CountText"));
 			Assert.Equal(UserService.GetEnemyText("Name", met.EnemyId), Text("NameText"));
+			Assert.NotEmpty(Text("DescriptionText"));
 			Assert.False(met.IsNew);
 			Assert.False(Tap("EnemyCollectionPanelView", "OnNextButtonClick"));
 		}
