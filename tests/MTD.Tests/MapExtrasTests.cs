@@ -141,7 +141,7 @@ namespace MTD.Tests
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
 			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
-			Assert.StartsWith("1_", UserData.MasterChallengeResult);
+			Assert.StartsWith(UserService.GetWavePowerups(UserData.CurrentMapId, 1).WaveReward + "_", UserData.MasterChallengeResult);
 			Assert.True(Tap("LoseMasterWavePanelView", "OnBtnTryAgainClick"));
 			Assert.Equal(1, UserData.CurrentWave);
 		}
@@ -160,8 +160,9 @@ namespace MTD.Tests
 			UserService.CompleteWave();
 
 			Assert.True(RunUntil(() => Shows("FinishMasterMapPanelView"), 10));
-			Assert.True(UserData.UserMasterCoin > masterCoin);
-			Assert.StartsWith(UserData.CurrentWave + "_", UserData.MasterChallengeResult);
+			// The complete-wave part is what the cleared waves pay; the payout is the parts' sum.
+			Assert.StartsWith(Enumerable.Range(1, UserData.CurrentWave).Sum(x => UserService.GetWavePowerups(mapId, x).WaveReward) + "_", UserData.MasterChallengeResult);
+			Assert.Equal(masterCoin + UserData.MasterChallengeResult.Split('_').Sum(long.Parse), UserData.UserMasterCoin);
 			Assert.Equal(1, UserService.GetUserMap(mapId).CompleteCount);
 		}
 

@@ -459,15 +459,15 @@ namespace MTD.Services
 		/// <summary>
 		/// Ends the wave as lost. The wave record is left alone: the lose panels compare the
 		/// current wave with it to show a new record, and CheckUpdateWaveRecord raises it. A lost
-		/// MasterChallenge is settled as "wave_loot_bonus": the waves cleared and the coins looted
-		/// in the lost wave are banked as master coins.
+		/// MasterChallenge is settled as "wave_loot_bonus": the cleared waves' WaveReward and the
+		/// coins looted in the lost wave are banked as master coins.
 		/// </summary>
 		public void LoseWave()
 		{
 			UserData.ActionType = "WaveLose";
 			if (CurrentMapType == "MasterChallenge")
 			{
-				int wave = UserData.CurrentWave - 1;
+				long wave = GetMasterWaveReward(UserData.CurrentWave - 1);
 				long loot = UserData.TempMasterCoinForWave;
 				UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", wave, loot, 0);
 				UserData.TempMasterCoinForWave = 0;

@@ -507,15 +507,21 @@ namespace MTD.Services
 
 		/// <summary>
 		/// Writes the result of a finished master challenge as "wave_loot_bonus" like LoseWave
-		/// does (waves, the master coins left), with the cleared waves again as the bonus for
-		/// clearing them all, and pays the total in master coins.
+		/// does (the cleared waves' WaveReward, the master coins left), with the cleared waves as
+		/// the bonus for clearing them all, and pays the total in master coins.
 		/// </summary>
 		void SettleMasterChallengeResult(int completedWaves)
 		{
+			var wave = GetMasterWaveReward(completedWaves);
 			var loot = UserData.TempMasterCoinForWave;
-			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", completedWaves, loot, completedWaves);
+			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", wave, loot, completedWaves);
 			UserData.TempMasterCoinForWave = 0;
-			UserData.UserMasterCoin += completedWaves + loot + completedWaves;
+			UserData.UserMasterCoin += wave + loot + completedWaves;
+		}
+
+		long GetMasterWaveReward(int clearedWaves)
+		{
+			return Enumerable.Range(1, clearedWaves).Select(x => GetWavePowerups(UserData.CurrentMapId, x)).Where(x => x != null).Sum(x => (long)x.WaveReward);
 		}
 
 		public long GetClearWaveEarnOrb()
