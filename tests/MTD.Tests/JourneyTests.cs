@@ -51,6 +51,11 @@ namespace MTD.Tests
 			Tap("MainMenuView", "OnCloseEditButtonClick");
 			Tap("TutorialView", "OnBubbleButtonClick");
 			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
+			// The skill lesson waits for an enemy stepping down at Waypoint_9.
+			Assert.False(UserService.IsTutorialStarted(Tutorial.Wave2ExclamationBubble));
+			bool goDown = true;
+			ViewManager().MapView.GetNextWaypoint(new EnemyWave() { EnemyType = "Small" }, GameObject.Find("Waypoint_9").transform, ref goDown);
+			Assert.True(UserService.IsTutorialStarted(Tutorial.Wave2ExclamationBubble));
 		}
 
 		[Fact]

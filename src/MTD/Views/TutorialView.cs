@@ -37,7 +37,7 @@ namespace MTD.Views
         /// <summary>
         /// A wave that waits for its tutorial starts the first step not yet done; the skill
         /// upgrade lesson waits for wave 11. The skill lesson of wave 2, which an enemy at
-        /// Waypoint_9 starts during that wave, runs in this wave when no enemy went that way:
+        /// Waypoint_9 starts during that wave, runs in a later wave when no enemy went that way:
         /// its cast needs a running wave. With nothing left to do, the wave starts.
         /// </summary>
         void OnGameActionTypeChanged()
@@ -45,7 +45,8 @@ namespace MTD.Views
             if (UserService.UserData.ActionType == GameActionType.WaitForStart)
             {
                 string step = Steps.FirstOrDefault(x => !UserService.IsTutorialFinished(x));
-                if (step != null && Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11)
+                if (step != null && (Chain(step) == "UpgradeSkill" && UserService.UserData.CurrentWave != 11
+                    || step == Tutorial.Wave2ExclamationBubble && UserService.UserData.CurrentWave == 2))
                 {
                     step = null;
                 }
