@@ -73,6 +73,12 @@ namespace MTD.Tests
 			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
 			Assert.Contains("LeaderboardPanelView", Panels());
 			Assert.Equal("12345", Text("ScoreText"));
+
+			// A later map that raises the best of the logged-in player submits it as it ends.
+			UserData.TotalDamage = UserData.ElementNormalMaxDamage = 23456;
+			Root.ViewManager.ShowFinishMapPanel();
+			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
+			Assert.Equal("23456", Text("ScoreText"));
 		}
 
 		[Fact]

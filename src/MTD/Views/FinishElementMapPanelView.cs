@@ -22,6 +22,13 @@ namespace MTD.Views
             RankText.text = $"{UserService.GetUIText("RankText")} {UserService.GetRank(userMap.MapLevel, UserService.UserData.TotalDamage)}";
             var award = UserService.GetRankReward(userMap.MapLevel, UserService.UserData.TotalDamage);
             RewardValueText.text = $"+{award}";
+
+            // A logged-in player's new best goes to its board, as the log-in branch submits it.
+            var maxDamage = userMap.MapLevel == "Hard" ? UserService.UserData.ElementHardMaxDamage : UserService.UserData.ElementNormalMaxDamage;
+            if (FacebookService.IsLoggedIn && maxDamage == UserService.UserData.TotalDamage)
+            {
+                FacebookService.SubmitScore(userMap.MapLevel == "Hard" ? 2 : 1, maxDamage);
+            }
         }
 
         public void OnBtnSelectMapClick()
