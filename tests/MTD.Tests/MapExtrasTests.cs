@@ -151,6 +151,12 @@ namespace MTD.Tests
 		{
 			PlayMapGroup(3);
 			int mapId = UserData.CurrentMapId;
+			// In the challenge a tower fights at its master level, which a master upgrade raises.
+			UserTower tower = UserService.GetUserTower(1);
+			Assert.Equal(1, tower.CorrectLevel);
+			UserData.UserMasterCoin += tower.NextMasterTowerUpgrade.MasterCoinAmount;
+			UserService.UpgradeTowerMaster(tower);
+			Assert.Equal(2, tower.CorrectLevel);
 			while (UserService.GetWaveConfig(UserData.CurrentWave + 1, mapId) != null)
 			{
 				UserData.CurrentWave++;
@@ -164,6 +170,12 @@ namespace MTD.Tests
 			Assert.StartsWith(Enumerable.Range(1, UserData.CurrentWave).Sum(x => UserService.GetWavePowerups(mapId, x).WaveReward) + "_", UserData.MasterChallengeResult);
 			Assert.Equal(masterCoin + UserData.MasterChallengeResult.Split('_').Sum(long.Parse), UserData.UserMasterCoin);
 			Assert.Equal(1, UserService.GetUserMap(mapId).CompleteCount);
+
+			// Out of the challenge it fights at its own level again.
+			Assert.True(Tap("FinishMasterMapPanelView", "OnBtnSelectMapClick"));
+			Assert.True(Tap("NewSelectMapPanelView", "OnMapButtonClick", 1));
+			tower.Level = 3;
+			Assert.Equal(3, tower.CorrectLevel);
 		}
 
 		[Fact]

@@ -795,6 +795,9 @@ namespace MTD.Services
 				}
 				userTower.Tower = tower;
 				userTower.TowerSkill = GetTowerSkill(userTower);
+				// A save in a master challenge resumes it at master level 1.
+				userTower.MasterLevel = 1;
+				userTower.SetInMasterMode(CurrentMapType == MapType.MasterChallenge);
 				UpdateTowerUpgradeInfo(userTower, userTower.Level);
 				UpdateTowerGachaLevelInfo(userTower, userTower.GachaLevel);
 

@@ -567,7 +567,9 @@ namespace MTD.Services
 			foreach (var userTower in UserTowerDict.Values)
 			{
 				userTower.CanSelect = true;
-				userTower.MasterLevel = 0;
+				userTower.MasterLevel = 1;
+				userTower.SetInMasterMode(map.MapType == MapType.MasterChallenge);
+				UpdateTowerMasterUpgradeInfo(userTower);
 			}
 
 			if (map.MapType == MapType.MasterChallenge)
