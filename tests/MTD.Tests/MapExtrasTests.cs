@@ -122,6 +122,8 @@ namespace MTD.Tests
 			PlayMapGroup(3);
 			MapView mapView = Root.ViewManager.MapView;
 			Assert.NotNull(mapView.StaticStandbyMasterChallengeEnemyView);
+			// The boss casts from its hidden skills.
+			Assert.NotEmpty(mapView.StaticStandbyMasterChallengeEnemyView.Enemy.GetHiddenSkill());
 			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			// The meteor, whichever power-up was picked, clears the first wave.

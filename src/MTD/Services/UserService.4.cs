@@ -61,7 +61,10 @@ namespace MTD.Services
 					{
 						// The first visible skill is the one the enemy casts; hidden ones are
 						// read through Enemy.GetHiddenSkill.
-						enemy.EnemySkill = GetEnemySkill(enemy.EnemyId).FirstOrDefault(x => !x.HiddenSkill);
+						foreach (var enemySkill in GetEnemySkill(enemy.EnemyId))
+						{
+							enemy.AddEnemySkill(enemySkill);
+						}
 					}
 				}
 				return _EnemyDict;
