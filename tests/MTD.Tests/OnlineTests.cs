@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Melsatra;
+using MTD.Business;
 using MTD.Services;
 using SQLite;
 using UnityEngine;
@@ -112,6 +113,16 @@ namespace MTD.Tests
 			UserService.GetUltraEnemyRate(UserService.GetUserEvent(events.EventId).Event.EnemyRateType, UserData.CurrentMapId).AppearChance = 1f;
 			Root.ViewManager.MapView.StartWave();
 			Assert.Contains(Root.ViewManager.MapView.WaveNodeList, n => n.EnemyWave != null && n.EnemyWave.EnemyId == events.EnemyId);
+
+			// The salesman's offer of the event's stones can come while it runs, and pays them.
+			((UserService)UserService).SalesmanOfferList.ForEach(x => x.Weight = x.EventOnly ? 1 : 0);
+			UserService.UpdateSalesmanAction(NpcActionType.Come);
+			Root.ViewManager.SalesmanPanelView.Show(true);
+			Root.ViewManager.SalesmanPanelView.Init();
+			int stones = UserService.GetUserEvent(events.EventId).UltraStoneEarn;
+			UserService.EarnCoin(UserService.UserSalesman.CostAmount);
+			Assert.True(Tap("SalesmanPanelView", "OnBuyButtonClick"));
+			Assert.Equal(stones + UserService.UserSalesman.ReceiveAmount, UserService.GetUserEvent(events.EventId).UltraStoneEarn);
 		}
 
 		[Fact]

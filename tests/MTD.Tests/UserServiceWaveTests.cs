@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Melsatra;
 using Melsatra.Data;
 using MTD.Business;
 using MTD.Models;
@@ -23,6 +24,7 @@ namespace MTD.Tests
 			Environment.SetEnvironmentVariable("MTD_DATA_PATH", _folder);
 			_database.Open(_folder);
 			_database.Upgrade(new int[0]);
+			SC.Register(new ServerEventService());
 			_service = Boot();
 		}
 

@@ -1075,7 +1075,8 @@ namespace MTD.Services
 
 		/// <summary>
 		/// On Come the salesman brings a weighted offer: a coin cost in [MinCoinCost,
-		/// MaxCoinCost] for cost / CoinConversionRate of the offer's currency. He brings none
+		/// MaxCoinCost] for cost / CoinConversionRate of the offer's currency; an event-only offer
+		/// (the event's stones) only while an event runs, tagged with its id. He brings none
 		/// (the seller bundle) on the seller-bundle wave and on a MasterChallenge map (the wave
 		/// power-ups). Cooldown after a visit starts the wave that waited for him.
 		/// </summary>
@@ -1090,9 +1091,12 @@ namespace MTD.Services
 				UserSalesman.SalesmanOffer = null;
 				if (!IsShowSellerBundle() && CurrentMapType != MapType.MasterChallenge)
 				{
-					var offer = SalesmanOfferList.Where(x => !x.EventOnly).ToList().PickByWeight(x => x.Weight);
+					var serverEventService = SC.Resolve<ServerEventService>();
+					var eventRuns = serverEventService.EventOn && !serverEventService.IsEventWaitingStart();
+					var offer = SalesmanOfferList.Where(x => !x.EventOnly || eventRuns).ToList().PickByWeight(x => x.Weight);
 					if (offer != null)
 					{
+						offer.EventId = offer.EventOnly ? serverEventService.EventId : 0;
 						UserSalesman.SalesmanOffer = offer;
 						UserSalesman.CostAmount = UnityEngine.Random.Range((int)offer.MinCoinCost, (int)offer.MaxCoinCost + 1);
 						UserSalesman.ReceiveAmount = Math.Max(1, UserSalesman.CostAmount / Math.Max(1, offer.CoinConversionRate));
