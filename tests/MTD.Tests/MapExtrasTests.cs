@@ -123,6 +123,8 @@ namespace MTD.Tests
 			PlayMapGroup(3);
 			MapView mapView = Root.ViewManager.MapView;
 			Assert.NotNull(mapView.StaticStandbyMasterChallengeEnemyView);
+			// The boss casts from its hidden skills.
+			Assert.NotEmpty(mapView.StaticStandbyMasterChallengeEnemyView.Enemy.GetHiddenSkill());
 			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
 			Assert.Equal("Pick a master skill to power up.", Text("SelectBuffOrTowerView/DialogText"));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
@@ -144,7 +146,7 @@ namespace MTD.Tests
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
 			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
-			Assert.StartsWith("1_", UserData.MasterChallengeResult);
+			Assert.StartsWith(UserService.GetWavePowerups(UserData.CurrentMapId, 1).WaveReward + "_", UserData.MasterChallengeResult);
 			Assert.True(Tap("LoseMasterWavePanelView", "OnBtnTryAgainClick"));
 			Assert.Equal(1, UserData.CurrentWave);
 		}
@@ -154,6 +156,12 @@ namespace MTD.Tests
 		{
 			PlayMapGroup(3);
 			int mapId = UserData.CurrentMapId;
+			// In the challenge a tower fights at its master level, which a master upgrade raises.
+			UserTower tower = UserService.GetUserTower(1);
+			Assert.Equal(1, tower.CorrectLevel);
+			UserData.UserMasterCoin += tower.NextMasterTowerUpgrade.MasterCoinAmount;
+			UserService.UpgradeTowerMaster(tower);
+			Assert.Equal(2, tower.CorrectLevel);
 			while (UserService.GetWaveConfig(UserData.CurrentWave + 1, mapId) != null)
 			{
 				UserData.CurrentWave++;
@@ -163,9 +171,16 @@ namespace MTD.Tests
 			UserService.CompleteWave();
 
 			Assert.True(RunUntil(() => Shows("FinishMasterMapPanelView"), 10));
-			Assert.True(UserData.UserMasterCoin > masterCoin);
-			Assert.StartsWith(UserData.CurrentWave + "_", UserData.MasterChallengeResult);
+			// The complete-wave part is what the cleared waves pay; the payout is the parts' sum.
+			Assert.StartsWith(Enumerable.Range(1, UserData.CurrentWave).Sum(x => UserService.GetWavePowerups(mapId, x).WaveReward) + "_", UserData.MasterChallengeResult);
+			Assert.Equal(masterCoin + UserData.MasterChallengeResult.Split('_').Sum(long.Parse), UserData.UserMasterCoin);
 			Assert.Equal(1, UserService.GetUserMap(mapId).CompleteCount);
+
+			// Out of the challenge it fights at its own level again.
+			Assert.True(Tap("FinishMasterMapPanelView", "OnBtnSelectMapClick"));
+			Assert.True(Tap("NewSelectMapPanelView", "OnMapButtonClick", 1));
+			tower.Level = 3;
+			Assert.Equal(3, tower.CorrectLevel);
 		}
 
 		[Fact]

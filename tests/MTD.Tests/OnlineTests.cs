@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Melsatra;
+using MTD.Business;
 using MTD.Services;
 using SQLite;
 using UnityEngine;
@@ -73,6 +74,12 @@ namespace MTD.Tests
 			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
 			Assert.Contains("LeaderboardPanelView", Panels());
 			Assert.Equal("12345", Text("ScoreText"));
+
+			// A later map that raises the best of the logged-in player submits it as it ends.
+			UserData.TotalDamage = UserData.ElementNormalMaxDamage = 23456;
+			Root.ViewManager.ShowFinishMapPanel();
+			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
+			Assert.Equal("23456", Text("ScoreText"));
 		}
 
 		[Fact]
@@ -117,6 +124,16 @@ namespace MTD.Tests
 			UserService.GetUltraEnemyRate(UserService.GetUserEvent(events.EventId).Event.EnemyRateType, UserData.CurrentMapId).AppearChance = 1f;
 			Root.ViewManager.MapView.StartWave();
 			Assert.Contains(Root.ViewManager.MapView.WaveNodeList, n => n.EnemyWave != null && n.EnemyWave.EnemyId == events.EnemyId);
+
+			// The salesman's offer of the event's stones can come while it runs, and pays them.
+			((UserService)UserService).SalesmanOfferList.ForEach(x => x.Weight = x.EventOnly ? 1 : 0);
+			UserService.UpdateSalesmanAction(NpcActionType.Come);
+			Root.ViewManager.SalesmanPanelView.Show(true);
+			Root.ViewManager.SalesmanPanelView.Init();
+			int stones = UserService.GetUserEvent(events.EventId).UltraStoneEarn;
+			UserService.EarnCoin(UserService.UserSalesman.CostAmount);
+			Assert.True(Tap("SalesmanPanelView", "OnBuyButtonClick"));
+			Assert.Equal(stones + UserService.UserSalesman.ReceiveAmount, UserService.GetUserEvent(events.EventId).UltraStoneEarn);
 		}
 
 		[Fact]

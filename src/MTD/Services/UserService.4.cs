@@ -61,7 +61,10 @@ namespace MTD.Services
 					{
 						// The first visible skill is the one the enemy casts; hidden ones are
 						// read through Enemy.GetHiddenSkill.
-						enemy.EnemySkill = GetEnemySkill(enemy.EnemyId).FirstOrDefault(x => !x.HiddenSkill);
+						foreach (var enemySkill in GetEnemySkill(enemy.EnemyId))
+						{
+							enemy.AddEnemySkill(enemySkill);
+						}
 					}
 				}
 				return _EnemyDict;
@@ -507,15 +510,21 @@ namespace MTD.Services
 
 		/// <summary>
 		/// Writes the result of a finished master challenge as "wave_loot_bonus" like LoseWave
-		/// does (waves, the master coins left), with the cleared waves again as the bonus for
-		/// clearing them all, and pays the total in master coins.
+		/// does (the cleared waves' WaveReward, the master coins left), with the cleared waves as
+		/// the bonus for clearing them all, and pays the total in master coins.
 		/// </summary>
 		void SettleMasterChallengeResult(int completedWaves)
 		{
+			var wave = GetMasterWaveReward(completedWaves);
 			var loot = UserData.TempMasterCoinForWave;
-			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", completedWaves, loot, completedWaves);
+			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", wave, loot, completedWaves);
 			UserData.TempMasterCoinForWave = 0;
-			UserData.UserMasterCoin += completedWaves + loot + completedWaves;
+			UserData.UserMasterCoin += wave + loot + completedWaves;
+		}
+
+		long GetMasterWaveReward(int clearedWaves)
+		{
+			return Enumerable.Range(1, clearedWaves).Select(x => GetWavePowerups(UserData.CurrentMapId, x)).Where(x => x != null).Sum(x => (long)x.WaveReward);
 		}
 
 		public long GetClearWaveEarnOrb()
@@ -561,7 +570,9 @@ namespace MTD.Services
 			foreach (var userTower in UserTowerDict.Values)
 			{
 				userTower.CanSelect = true;
-				userTower.MasterLevel = 0;
+				userTower.MasterLevel = 1;
+				userTower.SetInMasterMode(map.MapType == MapType.MasterChallenge);
+				UpdateTowerMasterUpgradeInfo(userTower);
 			}
 
 			if (map.MapType == MapType.MasterChallenge)
@@ -1064,7 +1075,8 @@ namespace MTD.Services
 
 		/// <summary>
 		/// On Come the salesman brings a weighted offer: a coin cost in [MinCoinCost,
-		/// MaxCoinCost] for cost / CoinConversionRate of the offer's currency. He brings none
+		/// MaxCoinCost] for cost / CoinConversionRate of the offer's currency; an event-only offer
+		/// (the event's stones) only while an event runs, tagged with its id. He brings none
 		/// (the seller bundle) on the seller-bundle wave and on a MasterChallenge map (the wave
 		/// power-ups). Cooldown after a visit starts the wave that waited for him.
 		/// </summary>
@@ -1079,9 +1091,12 @@ namespace MTD.Services
 				UserSalesman.SalesmanOffer = null;
 				if (!IsShowSellerBundle() && CurrentMapType != MapType.MasterChallenge)
 				{
-					var offer = SalesmanOfferList.Where(x => !x.EventOnly).ToList().PickByWeight(x => x.Weight);
+					var serverEventService = SC.Resolve<ServerEventService>();
+					var eventRuns = serverEventService.EventOn && !serverEventService.IsEventWaitingStart();
+					var offer = SalesmanOfferList.Where(x => !x.EventOnly || eventRuns).ToList().PickByWeight(x => x.Weight);
 					if (offer != null)
 					{
+						offer.EventId = offer.EventOnly ? serverEventService.EventId : 0;
 						UserSalesman.SalesmanOffer = offer;
 						UserSalesman.CostAmount = UnityEngine.Random.Range((int)offer.MinCoinCost, (int)offer.MaxCoinCost + 1);
 						UserSalesman.ReceiveAmount = Math.Max(1, UserSalesman.CostAmount / Math.Max(1, offer.CoinConversionRate));
