@@ -58,7 +58,7 @@ INSERT INTO "enemy_text" ("enemy_text_id", "enemy_id", "enemy_text_type", "text_
 (20, 11, 'Description', 'Breaks the rocks in its way.', NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 CREATE TABLE "enemy_wave" ("enemy_wave_id" integer primary key autoincrement not null, "map_id" integer, "wave" integer, "enemy_id" integer, "enemy_type" varchar, "hero_action_type" varchar, "health" bigint, "defence" float, "speed" float, "attack" bigint, "coin" bigint, "orb_drop_chance" float, "gem_drop_chance" float, "power_stone_drop" integer, "evo_gem_drop" integer, "master_coin" bigint, "summon_weight" integer);
 INSERT INTO "enemy_wave" ("enemy_wave_id", "map_id", "wave", "enemy_id", "enemy_type", "hero_action_type", "health", "defence", "speed", "attack", "coin", "orb_drop_chance", "gem_drop_chance", "power_stone_drop", "evo_gem_drop", "master_coin", "summon_weight") VALUES
-(1, 1, 1, 1, 'Small', '', 100, 0, 40, 5, 10, 0.05, 0.02, 0, 0, 0, 0),
+(1, 1, 1, 1, 'Small', '', 50, 0, 40, 5, 10, 0.05, 0.02, 0, 0, 0, 0),
 (2, 1, 1, 9, 'Ultra', '', 100, 0, 80, 5, 10, 0.05, 0.02, 0, 0, 0, 0),
 (3, 1, 2, 1, 'Small', '', 100, 0, 40, 5, 10, 0.05, 0.02, 0, 0, 0, 0),
 (4, 1, 2, 9, 'Ultra', '', 100, 0, 80, 5, 10, 0.05, 0.02, 0, 0, 0, 0),
