@@ -11,6 +11,7 @@ using MTD.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.U2D;
+using UnityEngine.UI;
 
 namespace MTD
 {
@@ -162,6 +163,7 @@ namespace MTD
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement").gameObject;
+			ViewManager.EvolveTowerOverlayView.MarkList = Entries<Image> (ViewManager.EvolveTowerOverlayView.transform, "Mark", 5);
 			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = MapSceneContent.CreatePrefab<LeaderboardElementView> ("LeaderboardElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = MapSceneContent.CreatePrefab<ServerMailElementView> ("ServerMailElement").gameObject;
@@ -175,6 +177,18 @@ namespace MTD
 					panel.gameObject.SetActive (false);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The blank entries name1..nameN under the parent, for a view's list field.
+		/// </summary>
+		private static List<T> Entries<T> (Transform parent, string name, int count) where T : Component
+		{
+			var entries = new List<T> ();
+			for (int i = 1; i <= count; i++) {
+				entries.Add (SceneContent.Create<T> (name + i, parent));
+			}
+			return entries;
 		}
 
 		private void Update ()

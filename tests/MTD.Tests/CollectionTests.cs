@@ -45,7 +45,9 @@ namespace MTD.Tests
 			Assert.Equal(2, UserService.GetUserTowerGroup(7).EvolutionLevel);
 			Assert.Equal(0, UserData.UserEvolutionStone);
 			Wait(5f);
+			Assert.Equal(UserService.GetTowerText("Name", UserService.GetUserTowerGroup(7).CurrentUserTower.TowerId), Text("EvolveTowerOverlayView/TowerNameText"));
 			Assert.True(Tap("EvolveTowerOverlayView", "OnConfirmButtonClick"));
+			Assert.DoesNotContain("EvolveTowerOverlayView", Panels());
 			Assert.Contains("TowerGachaPanelView", Panels());
 		}
 
