@@ -157,13 +157,29 @@ namespace MTD
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
 			}
-			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = MapSceneContent.CreatePrefab<SelectTowerElementView> ("SelectTowerElement").gameObject;
+			var selectTowerElement = MapSceneContent.CreatePrefab<SelectTowerElementView> ("SelectTowerElement");
+			selectTowerElement.SkillLevelStarList = Entries<Image> (selectTowerElement.transform, "Star", GachaStars);
+			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = selectTowerElement.gameObject;
 			SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ScrollContent", ViewManager.SelectTowerPanelView.transform);
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = MapSceneContent.CreatePrefab<TowerGachaEvolveElementView> ("EvolveElement").gameObject;
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
-			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement").gameObject;
+			var collectionElement = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement");
+			collectionElement.SkillLevelStarList = Entries<Image> (collectionElement.SkillLevelContainer.transform, "Star", GachaStars);
+			collectionElement.UltraSkillLevelStarList = Entries<Image> (collectionElement.UltraLevelContainer.transform, "Star", GachaStars);
+			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = collectionElement.gameObject;
+			var detail = ViewManager.TowerDetailPanelView;
+			detail.GachaLevelStarList = Entries<Image> (detail.transform, "Star", GachaStars);
+			var spEvent = ViewManager.SpEventMainPanelView;
+			spEvent.ImageStars = Entries<Image> (spEvent.OwnedTowerContainer.transform, "Star", GachaStars);
+			spEvent.ImageUnknownGlitter = Entries<Image> (spEvent.UnknownTowerContainer.transform, "Glitter", 4).ToArray ();
+			spEvent.ImageKnownGlitter = Entries<Image> (spEvent.OwnedTowerContainer.transform, "Glitter", 4).ToArray ();
 			ViewManager.EvolveTowerOverlayView.MarkList = Entries<Image> (ViewManager.EvolveTowerOverlayView.transform, "Mark", 5);
+			ViewManager.SelectBuffOrTowerView.ChoiceTextList = Entries<Text> (ViewManager.SelectBuffOrTowerView.transform, "ChoiceText", 3);
+			ViewManager.SelectBuffOrTowerView.ChoiceIconList = Entries<Image> (ViewManager.SelectBuffOrTowerView.transform, "ChoiceIcon", 3);
+			ViewManager.ChooseSkillPanelView.SlotIconList = Entries<Image> (ViewManager.ChooseSkillPanelView.transform, "SlotIcon", ChooseSkillPanelView.SlotCount);
+			ViewManager.RateUsPanelView.StarList = Entries<Image> (ViewManager.RateUsPanelView.transform, "Star", 5);
+			ViewManager.ElementEffectPanelView.EffectList = Entries<Image> (ViewManager.ElementEffectPanelView.transform, "EnemyEffect", 1).ConvertAll (x => x.gameObject);
 			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = MapSceneContent.CreatePrefab<LeaderboardElementView> ("LeaderboardElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = MapSceneContent.CreatePrefab<ServerMailElementView> ("ServerMailElement").gameObject;
@@ -178,6 +194,11 @@ namespace MTD
 				}
 			}
 		}
+
+		/// <summary>
+		/// The most gacha levels a tower has, one star each.
+		/// </summary>
+		private const int GachaStars = 3;
 
 		/// <summary>
 		/// The blank entries name1..nameN under the parent, for a view's list field.

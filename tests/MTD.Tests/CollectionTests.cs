@@ -61,8 +61,11 @@ namespace MTD.Tests
 			long coin = UserData.UserCoin;
 			Assert.True(Tap("MainMenuView", "OnTowerButtonClick"));
 			Assert.StartsWith("Unlocked 1/", Text("UnlockText"));
+			// One star a gacha level, on the tile and in the details.
+			Assert.True(Shows("SkillLevelContainer/Star1") && !Shows("SkillLevelContainer/Star2"));
 			Assert.True(Tap("TowerCollectionElement(Clone)", "OnTowerButtonClick"));
 			Assert.Equal(UserService.GetTowerText("Name", 1), Text("TowerNameText"));
+			Assert.True(Shows("TowerDetailPanelView/Star1") && !Shows("TowerDetailPanelView/Star2"));
 			for (int i = 0; i < 6; i++)
 			{
 				Tap("TowerDetailPanelView", "OnUpgradeButtonClick");

@@ -97,6 +97,14 @@ namespace MTD.Tests
 		}
 
 		/// <summary>
+		/// Whether an active object of that name or path shows.
+		/// </summary>
+		public static bool Shows(string name)
+		{
+			return GameObject.Find(name) != null;
+		}
+
+		/// <summary>
 		/// The text shown by the active object of that name.
 		/// </summary>
 		public string Text(string objectName)

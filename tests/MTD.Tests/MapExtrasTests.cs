@@ -38,11 +38,6 @@ namespace MTD.Tests
 			return done();
 		}
 
-		private static bool Shows(string name)
-		{
-			return GameObject.Find(name) != null;
-		}
-
 		/// <summary>
 		/// Taps the skill's HUD button, then the map where the enemy is.
 		/// </summary>
@@ -123,6 +118,7 @@ namespace MTD.Tests
 			MapView mapView = Root.ViewManager.MapView;
 			Assert.NotNull(mapView.StaticStandbyMasterChallengeEnemyView);
 			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
+			Assert.Contains(Text("ChoiceText3"), UserService.PlayerSkillList.Select(x => UserService.GetOtherText(OtherTextType.PlayerSkillName, x.PlayerSkillId)));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			// The meteor, whichever power-up was picked, clears the first wave.
 			UserPlayerSkill meteor = UserService.GetUserPlayerSkill(PlayerSkillId.MasterAOEDamage);
