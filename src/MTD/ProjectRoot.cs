@@ -137,7 +137,11 @@ namespace MTD
 			SC.Register (ViewManager);
 			ViewManager.UIAtlas = ViewManager.IconAtlas = Resources.Load<SpriteAtlas> ("Atlas");
 
-			ViewManager.MainMenuView.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
+			var menu = ViewManager.MainMenuView;
+			menu.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
+			// Each skill grid sits in its HUD.
+			menu.SkillButtonGird.transform.SetParent (menu.HUDContainer.transform, false);
+			menu.MasterSkillButtonGird.transform.SetParent (menu.HUDMasterContainer.transform, false);
 			ViewManager.AchievementPanelView.AchievementElementPrefab = MapSceneContent.CreatePrefab<AchievementElementView> ("AchievementElement").gameObject;
 			ViewManager.CurrencyStorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<CurrencyStoreElementView> ("CurrencyStoreElement").gameObject;
 			ViewManager.StorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<StoreElementView> ("StoreElement").gameObject;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MTD.Business;
 using MTD.Views;
@@ -39,12 +40,17 @@ namespace MTD.Tests
 		}
 
 		/// <summary>
-		/// Taps the skill's HUD button, then the map where the enemy is.
+		/// Taps the skill's shown HUD button, then the map where the enemy is.
 		/// </summary>
 		private void Cast(int playerSkillId, EnemyView enemy)
 		{
-			SceneContent.Objects.Select(g => g.GetComponent<PlayerSkillButtonView>()).First(x => x != null && x.UserPlayerSkill.PlayerSkillId == playerSkillId).OnSkillButtonClick();
+			SkillButtons().First(x => x.UserPlayerSkill.PlayerSkillId == playerSkillId).OnSkillButtonClick();
 			Input.Click(enemy.transform.position);
+		}
+
+		private static IEnumerable<PlayerSkillButtonView> SkillButtons()
+		{
+			return SceneContent.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<PlayerSkillButtonView>()).Where(x => x != null);
 		}
 
 		private void PlaceTowerOnSlot5()
@@ -120,6 +126,8 @@ namespace MTD.Tests
 			Assert.True(RunUntil(() => Shows("SelectBuffOrTowerView"), 30));
 			Assert.Contains(Text("ChoiceText3"), UserService.PlayerSkillList.Select(x => UserService.GetOtherText(OtherTextType.PlayerSkillName, x.PlayerSkillId)));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
+			// Only the master skills' buttons show on its HUD.
+			Assert.All(SkillButtons(), x => Assert.Equal(PlayerSkillType.MasterActive, x.UserPlayerSkill.PlayerSkill.PlayerSkillType));
 			// The meteor, whichever power-up was picked, clears the first wave.
 			UserPlayerSkill meteor = UserService.GetUserPlayerSkill(PlayerSkillId.MasterAOEDamage);
 			UserService.UpgradeUserPlayerSkill(meteor, false);
