@@ -188,6 +188,9 @@ namespace MTD
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = MapSceneContent.CreatePrefab<LeaderboardElementView> ("LeaderboardElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = MapSceneContent.CreatePrefab<ServerMailElementView> ("ServerMailElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
+			// Released rows are parked out of sight.
+			ViewManager.ServerMailPanelView.CacheElementObject.gameObject.SetActive (false);
+			ViewManager.LeaderboardPanelView.Cache.SetActive (false);
 			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = MapSceneContent.CreatePrefab<FBInviteFriendElementView> ("FBInviteFriendElement").gameObject;
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 

@@ -65,6 +65,9 @@ namespace MTD.Tests
 		public void RankingAfterAnElementMapSubmitsTheDamageToTheFacebookBoard()
 		{
 			StartAfterTutorial();
+			// Eleven rivals below the player: eleven rows around the player, then the top ten.
+			File.WriteAllText(Path.Combine(Folder, "facebook.json"), "{\"Scores\":[" + string.Join(",", Enumerable.Range(1, 11)
+				.Select(i => "{\"Mode\":1,\"UserId\":\"r" + i + "\",\"Name\":\"R\",\"Value\":" + i + ",\"ProfileUrl\":\"file:///r.png\"}")) + "]}");
 			UserData.CurrentMapId = UserService.MapList.First(m => m.MapType == "Element" && m.MapLevel == "Normal").MapId;
 			UserData.TotalDamage = 12345;
 			Root.ViewManager.ShowFinishMapPanel();
@@ -73,6 +76,8 @@ namespace MTD.Tests
 			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
 			Assert.Contains("LeaderboardPanelView", Panels());
 			Assert.Equal("12345", Text("ScoreText"));
+			Tap("LeaderboardPanelView", "OnBtnTopRankClick");
+			Assert.Equal(10, SceneContent.Objects.Count(g => g.activeInHierarchy && g.name == "LeaderboardElement(Clone)"));
 		}
 
 		[Fact]
@@ -88,6 +93,7 @@ namespace MTD.Tests
 			Assert.Equal("Gift", Text("MailTitleText"));
 			Assert.True(Tap("ServerMailElement(Clone)", "OnRewardButtonClick"));
 			Assert.Equal(gem + 100, UserData.UserGem);
+			Assert.Null(Text("MailTitleText"));
 			Assert.Equal("[]", File.ReadAllText(Path.Combine(Folder, "mail_mtd.json")));
 		}
 
