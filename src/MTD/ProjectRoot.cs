@@ -69,7 +69,12 @@ namespace MTD
 			notificationService.Init (UserService, "mtd");
 			SC.Register (new IAPService ());
 			SC.Register (new CloudService ());
-			SC.Register (new SocialService ());
+			var socialService = new SocialService ();
+			SC.Register (socialService);
+			// A player who signed in is signed in again.
+			if (socialService.CanInitAtBegin ()) {
+				socialService.Init ();
+			}
 			SC.Register (new AppsFlyerService ());
 			SC.Register (new FacebookService ());
 			SC.Register (new TrackEventService ());

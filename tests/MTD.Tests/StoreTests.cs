@@ -81,7 +81,7 @@ namespace MTD.Tests
 		}
 
 		[Fact]
-		public void SettingsToggleSoundChangeLanguageSignInAndKeepCheatsHidden()
+		public void SettingsToggleSoundChangeLanguageSignInForTheNextStartsAndKeepCheatsHidden()
 		{
 			StartAfterTutorial();
 			Tap("HUDView", "OnSettingButtonClick");
@@ -105,6 +105,9 @@ namespace MTD.Tests
 
 			Assert.False(Tap("SettingPanelView", "OnResetButtonClick"));
 			Assert.False(Tap("SettingPanelView", "OnCheatIAPButtonClick"));
+
+			Start();
+			Assert.True(Melsatra.SC.Resolve<MTD.Services.SocialService>().Inited);
 		}
 	}
 }
