@@ -144,9 +144,15 @@ namespace MTD
 
 			var menu = ViewManager.MainMenuView;
 			menu.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
-			// Each skill grid sits in its HUD.
+			// Each skill grid sits in its HUD; the menu's tabs and close, the edit's close and the
+			// set-up's confirm sit in their containers.
 			menu.SkillButtonGird.transform.SetParent (menu.HUDContainer.transform, false);
 			menu.MasterSkillButtonGird.transform.SetParent (menu.HUDMasterContainer.transform, false);
+			foreach (var handler in new [] { "OnPlayerButtonClick", "OnTowerButtonClick", "OnEnemyButtonClick", "OnStoreButtonClick", "OnCloseMenuButtonClick" }) {
+				Wire (menu.MenuContainer.transform, handler);
+			}
+			Wire (menu.EditContainer.transform, "OnCloseEditButtonClick");
+			Wire (menu.TowerSetupContainer.transform, "OnTowerSetupConfirmButtonClick");
 			ViewManager.AchievementPanelView.AchievementElementPrefab = MapSceneContent.CreatePrefab<AchievementElementView> ("AchievementElement").gameObject;
 			ViewManager.CurrencyStorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<CurrencyStoreElementView> ("CurrencyStoreElement").gameObject;
 			ViewManager.StorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<StoreElementView> ("StoreElement").gameObject;
@@ -155,14 +161,15 @@ namespace MTD
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
 			var setting = ViewManager.SettingPanelView;
-			// The cheat labels sit on their buttons, and the cheat list holds the labels of the
+			// The cheat labels sit on their buttons, and the cheat list holds the buttons of the
 			// cheats that have no button field, so a release build hides them all.
 			setting.ToggleHUDCheatText.transform.SetParent (setting.ToggleHUDCheatButton.transform, false);
 			setting.ForceBonusmanText.transform.SetParent (setting.ForceBonusmanButton.transform, false);
 			setting.ForceSalesmanText.transform.SetParent (setting.ForceSalesmanButton.transform, false);
 			setting.CheatIAPText.transform.SetParent (setting.CheatIAPButton.transform, false);
 			setting.ResetText.transform.SetParent (setting.ResetButton.transform, false);
-			setting.CheatObjects = new [] { setting.ForceSalesmanBundleText.gameObject, setting.ForceKnomesText.gameObject };
+			setting.CheatObjects = new [] { Wire (setting.transform, "OnForceSalesmanBundleButtonClick", setting.ForceSalesmanBundleText), Wire (setting.transform, "OnForceKnomesButtonClick", setting.ForceKnomesText),
+				Wire (setting.transform, "OnEarnPowerStoneButtonClick"), Wire (setting.transform, "OnEarnEvolutionStoneButtonClick") };
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
 			}
@@ -173,16 +180,26 @@ namespace MTD
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = MapSceneContent.CreatePrefab<TowerGachaEvolveElementView> ("EvolveElement").gameObject;
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
+			var gacha = ViewManager.TowerGachaPanelView;
+			// The summon tab holds the summons, the rare one in its container until unlocked; the
+			// evolve tab holds the grid.
+			gacha.OrbGachaRareContainer.transform.SetParent (gacha.SummonActiveContainer.transform, false);
+			Wire (gacha.SummonActiveContainer.transform, "OnOrbGachaButtonClick", gacha.OrbGachaBackground, gacha.OrbGachaCostText);
+			Wire (gacha.OrbGachaRareContainer.transform, "OnOrbGachaRareButtonClick", gacha.OrbGachaRareBackground, gacha.OrbGachaRareCostText);
+			Wire (gacha.SummonActiveContainer.transform, "OnGemGachaEpicButtonClick", gacha.GemGachaEpicCostText);
+			gacha.Grid.transform.SetParent (gacha.EvolveActiveContainer.transform, false);
 			var collectionElement = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement");
 			collectionElement.SkillLevelStarList = Entries<Image> (collectionElement.SkillLevelContainer.transform, "Star", GachaStars);
 			collectionElement.UltraSkillLevelStarList = Entries<Image> (collectionElement.UltraLevelContainer.transform, "Star", GachaStars);
 			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = collectionElement.gameObject;
 			var detail = ViewManager.TowerDetailPanelView;
 			detail.GachaLevelStarList = Entries<Image> (detail.transform, "Star", GachaStars);
+			Wire (detail.ImageEvolveBg.transform, "OnBtnEvolveClick");
 			var spEvent = ViewManager.SpEventMainPanelView;
 			spEvent.ImageStars = Entries<Image> (spEvent.OwnedTowerContainer.transform, "Star", GachaStars);
 			spEvent.ImageUnknownGlitter = Entries<Image> (spEvent.UnknownTowerContainer.transform, "Glitter", 4).ToArray ();
 			spEvent.ImageKnownGlitter = Entries<Image> (spEvent.OwnedTowerContainer.transform, "Glitter", 4).ToArray ();
+			spEvent.BtnSummon.onClickHandler = "OnBtnSummonNowClick";
 			ViewManager.EvolveTowerOverlayView.MarkList = Entries<Image> (ViewManager.EvolveTowerOverlayView.transform, "Mark", 5);
 			ViewManager.SelectBuffOrTowerView.ChoiceTextList = Entries<Text> (ViewManager.SelectBuffOrTowerView.transform, "ChoiceText", 3);
 			ViewManager.SelectBuffOrTowerView.ChoiceIconList = Entries<Image> (ViewManager.SelectBuffOrTowerView.transform, "ChoiceIcon", 3);
@@ -196,7 +213,9 @@ namespace MTD
 			// Released rows are parked out of sight.
 			ViewManager.ServerMailPanelView.CacheElementObject.gameObject.SetActive (false);
 			ViewManager.LeaderboardPanelView.Cache.SetActive (false);
-			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = MapSceneContent.CreatePrefab<FBInviteFriendElementView> ("FBInviteFriendElement").gameObject;
+			var inviteElement = MapSceneContent.CreatePrefab<FBInviteFriendElementView> ("FBInviteFriendElement");
+			inviteElement.BtnClaim.AddComponent<Button> ().onClickHandler = "BtnClick";
+			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = inviteElement.gameObject;
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 
 			foreach (var field in typeof (ViewManager).GetFields ()) {
@@ -222,6 +241,20 @@ namespace MTD
 				entries.Add (SceneContent.Create<T> (name + i, parent));
 			}
 			return entries;
+		}
+
+		/// <summary>
+		/// A button under the parent that calls a handler whose name names no field of its script
+		/// (XButton for OnXButtonClick), with its labels on it.
+		/// </summary>
+		private static GameObject Wire (Transform parent, string handler, params Component[] labels)
+		{
+			var button = SceneContent.Create<Button> (handler.Substring (2, handler.Length - 7), parent);
+			button.onClickHandler = handler;
+			foreach (var label in labels) {
+				label.transform.SetParent (button.transform, false);
+			}
+			return button.gameObject;
 		}
 
 		private void Update ()

@@ -72,13 +72,17 @@ namespace UnityEngine
 			return copy;
 		}
 
-		// Copies what Unity serializes (public fields and the enabled flag); references into the
-		// copied hierarchy point at the copies.
+		// Copies what Unity serializes (public fields, the enabled flag and a button's wiring);
+		// references into the copied hierarchy point at the copies.
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
 		{
 			if (from is Behaviour b)
 			{
 				((Behaviour)to).enabledField = b.enabledField;
+			}
+			if (from is UI.Button button)
+			{
+				((UI.Button)to).onClickHandler = button.onClickHandler;
 			}
 			foreach (FieldInfo f in SceneContent.SerializedFields(from.GetType()))
 			{

@@ -53,9 +53,10 @@ namespace UnityEngine
 
 		/// <summary>
 		/// What a finger on a button does: the scene wires the button to its script's public
-		/// handler, so the handler runs on the named active object's script, unless its button
-		/// (XButton for OnXButtonClick) is hidden. Text arguments are read as the handler's
-		/// parameter types. Null when done, else why not.
+		/// handler, so the handler runs on the named active object's script, unless its button, or
+		/// an object above it, is hidden: the button under the object wired to the handler, else
+		/// the script's field named for it (XButton for OnXButtonClick). Text arguments are read as
+		/// the handler's parameter types. Null when done, else why not.
 		/// </summary>
 		public static string Tap(string objectName, string method, params object[] args)
 		{
@@ -71,9 +72,11 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				if (method.StartsWith("On") && method.EndsWith("Click")
-					&& script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) is Button button
-					&& !button.gameObject.activeInHierarchy)
+				// Its button: the one the scene wires to it, else the field named for it.
+				GameObject button = Tree(target).FirstOrDefault(g => g.GetComponent<Button>()?.onClickHandler == method);
+				object named = method.StartsWith("On") && method.EndsWith("Click") ? script.GetType().GetField(method.Substring(2, method.Length - 7))?.GetValue(script) : null;
+				button = button ?? named as GameObject ?? (named as Component)?.gameObject;
+				if (button != null && !button.activeInHierarchy)
 				{
 					return "Refused: " + button.name + " is hidden";
 				}
@@ -84,6 +87,11 @@ namespace UnityEngine
 				return null;
 			}
 			return "No method " + method + " on " + objectName;
+		}
+
+		static IEnumerable<GameObject> Tree(GameObject g)
+		{
+			return new[] { g }.Concat(g.transform.children.SelectMany(t => Tree(t.gameObject)));
 		}
 
 		/// <summary>A prefab: an asset outside the scene, to be copied with Object.Instantiate.</summary>

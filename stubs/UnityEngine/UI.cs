@@ -38,6 +38,9 @@ namespace UnityEngine.UI
 
 	public sealed class Button : MonoBehaviour
 	{
+		// The scene's wiring where the handler's name does not name the button (XButton for
+		// OnXButtonClick): the public handler, on the script of its object or above, a click calls.
+		public string onClickHandler;
 	}
 
 	public sealed class ScrollRect : MonoBehaviour

@@ -11,11 +11,16 @@ namespace MTD.Tests
 			StartAfterTutorial();
 			UserService.EarnCurrency("Gem", 100);
 			UserService.EarnCurrency("Orb", 30);
-			// Wave 5 done unlocks the rare orb summon.
-			UserService.GetUserWave(1, 5).CompleteCount = 1;
 			long orb = UserData.UserOrb, gem = UserData.UserGem;
+			Assert.False(Tap("MainMenuView", "OnTowerButtonClick"));
+			Tap("MainMenuView", "OnOpenMenuButtonClick");
 			Assert.True(Tap("MainMenuView", "OnTowerButtonClick"));
 			Assert.True(Tap("TowerCollectionPanelView", "OnGachaButtonClick"));
+			// Wave 5 done unlocks the rare orb summon.
+			Assert.False(Tap("TowerGachaPanelView", "OnOrbGachaRareButtonClick"));
+			Tap("TowerGachaPanelView", "OnCloseButtonClick");
+			UserService.GetUserWave(1, 5).CompleteCount = 1;
+			Tap("TowerCollectionPanelView", "OnGachaButtonClick");
 			Assert.True(Tap("TowerGachaPanelView", "OnOrbGachaButtonClick"));
 			Assert.Equal(orb - 10, UserData.UserOrb);
 			Assert.Contains("AlertPanelView", Panels());
@@ -37,9 +42,12 @@ namespace MTD.Tests
 			UserService.GachaTowerPiece("Coin", 0, "Common", 7);
 			UserService.EarnCurrency("EvoGem", 100);
 			Tap("TowerGachaPanelView", "OnCloseButtonClick");
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+			Tap("MainMenuView", "OnOpenMenuButtonClick");
 			Tap("MainMenuView", "OnTowerButtonClick");
 			Tap("TowerCollectionPanelView", "OnGachaButtonClick");
 			Assert.True(Tap("TowerGachaPanelView", "OnBtnEvolveClick"));
+			Assert.False(Tap("TowerGachaPanelView", "OnOrbGachaButtonClick"));
 			Assert.True(Tap("EvolveElement(Clone)", "OnBtnSelfClick"));
 			Assert.True(Tap("TowerDetailPanelView", "OnBtnEvolveClick"));
 			Assert.Equal(2, UserService.GetUserTowerGroup(7).EvolutionLevel);
@@ -59,13 +67,15 @@ namespace MTD.Tests
 			UserService.EarnCurrency("Coin", 2000);
 			UserService.EarnPowerStone(10);
 			long coin = UserData.UserCoin;
+			Tap("MainMenuView", "OnOpenMenuButtonClick");
 			Assert.True(Tap("MainMenuView", "OnTowerButtonClick"));
 			Assert.StartsWith("Unlocked 1/", Text("UnlockText"));
-			// One star a gacha level, on the tile and in the details.
+			// One star a gacha level, on the tile and in the details; no evolution for this tower.
 			Assert.True(Shows("SkillLevelContainer/Star1") && !Shows("SkillLevelContainer/Star2"));
 			Assert.True(Tap("TowerCollectionElement(Clone)", "OnTowerButtonClick"));
 			Assert.Equal(UserService.GetTowerText("Name", 1), Text("TowerNameText"));
 			Assert.True(Shows("TowerDetailPanelView/Star1") && !Shows("TowerDetailPanelView/Star2"));
+			Assert.False(Tap("TowerDetailPanelView", "OnBtnEvolveClick"));
 			for (int i = 0; i < 6; i++)
 			{
 				Tap("TowerDetailPanelView", "OnUpgradeButtonClick");
@@ -82,6 +92,7 @@ namespace MTD.Tests
 			Wait(3f);
 			var met = UserService.UserEnemyDict.Values.Single(x => x.IsUnlocked);
 			Assert.True(met.IsNew);
+			Tap("MainMenuView", "OnOpenMenuButtonClick");
 			Assert.True(Tap("MainMenuView", "OnEnemyButtonClick"));
 			Assert.Equal("1/" + UserService.UserEnemyDict.Count, Text("CountText"));
 			Assert.Equal(UserService.GetEnemyText("Name", met.EnemyId), Text("NameText"));

@@ -50,6 +50,8 @@ namespace MTD.Tests
 			long coin = UserData.UserCoin;
 			Tap("FBInviteFriendPanelView", "OnCloseButtonClick");
 			Tap("HUDView", "OnInviteButtonClick");
+			// One accepted invite claims the first tier only.
+			Assert.False(Tap("FBInviteFriendElement(Clone)#2", "BtnClick"));
 			Assert.True(Tap("FBInviteFriendElement(Clone)", "BtnClick"));
 			Assert.Equal(coin + UserService.GetUserFriendInvite(1).FriendInvite.RewardAmount, UserData.UserCoin);
 			Assert.Equal(2, UserService.GetUserFriendInvite(1).State);
@@ -112,6 +114,14 @@ namespace MTD.Tests
 			UserService.GetUltraEnemyRate(UserService.GetUserEvent(events.EventId).Event.EnemyRateType, UserData.CurrentMapId).AppearChance = 1f;
 			Root.ViewManager.MapView.StartWave();
 			Assert.Contains(Root.ViewManager.MapView.WaveNodeList, n => n.EnemyWave != null && n.EnemyWave.EnemyId == events.EnemyId);
+
+			// The event tower at its last gacha level offers no summon.
+			for (int i = 0; i < 6; i++)
+			{
+				UserService.GachaTowerPiece("Coin", 0, "Ultra", events.TowerId);
+			}
+			Root.ViewManager.SpEventMainPanelView.Init();
+			Assert.False(Tap("SpEventMainPanelView", "OnBtnSummonNowClick"));
 		}
 
 		[Fact]

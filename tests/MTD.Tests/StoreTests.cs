@@ -103,8 +103,8 @@ namespace MTD.Tests
 			Tap("SettingPanelView", "OnMoreGameButtonClick");
 			Assert.Contains("MoreGamePanelView", Panels());
 
-			Assert.False(Tap("SettingPanelView", "OnResetButtonClick"));
-			Assert.False(Tap("SettingPanelView", "OnCheatIAPButtonClick"));
+			Assert.False(Tap("SettingPanelView", "OnResetButtonClick") || Tap("SettingPanelView", "OnCheatIAPButtonClick")
+				|| Tap("SettingPanelView", "OnEarnPowerStoneButtonClick") || Tap("SettingPanelView", "OnEarnEvolutionStoneButtonClick"));
 
 			Start();
 			Assert.True(Melsatra.SC.Resolve<MTD.Services.SocialService>().Inited);
