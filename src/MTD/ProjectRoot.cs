@@ -11,6 +11,7 @@ using MTD.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.U2D;
+using UnityEngine.UI;
 
 namespace MTD
 {
@@ -68,7 +69,12 @@ namespace MTD
 			notificationService.Init (UserService, "mtd");
 			SC.Register (new IAPService ());
 			SC.Register (new CloudService ());
-			SC.Register (new SocialService ());
+			var socialService = new SocialService ();
+			SC.Register (socialService);
+			// A player who signed in is signed in again.
+			if (socialService.CanInitAtBegin ()) {
+				socialService.Init ();
+			}
 			SC.Register (new AppsFlyerService ());
 			SC.Register (new FacebookService ());
 			SC.Register (new TrackEventService ());
@@ -136,7 +142,17 @@ namespace MTD
 			SC.Register (ViewManager);
 			ViewManager.UIAtlas = ViewManager.IconAtlas = Resources.Load<SpriteAtlas> ("Atlas");
 
-			ViewManager.MainMenuView.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
+			var menu = ViewManager.MainMenuView;
+			menu.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
+			// Each skill grid sits in its HUD; the menu's tabs and close, the edit's close and the
+			// set-up's confirm sit in their containers.
+			menu.SkillButtonGird.transform.SetParent (menu.HUDContainer.transform, false);
+			menu.MasterSkillButtonGird.transform.SetParent (menu.HUDMasterContainer.transform, false);
+			foreach (var handler in new [] { "OnPlayerButtonClick", "OnTowerButtonClick", "OnEnemyButtonClick", "OnStoreButtonClick", "OnCloseMenuButtonClick" }) {
+				Wire (menu.MenuContainer.transform, handler);
+			}
+			Wire (menu.EditContainer.transform, "OnCloseEditButtonClick");
+			Wire (menu.TowerSetupContainer.transform, "OnTowerSetupConfirmButtonClick");
 			ViewManager.AchievementPanelView.AchievementElementPrefab = MapSceneContent.CreatePrefab<AchievementElementView> ("AchievementElement").gameObject;
 			ViewManager.CurrencyStorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<CurrencyStoreElementView> ("CurrencyStoreElement").gameObject;
 			ViewManager.StorePanelView.StoreElementPrefab = MapSceneContent.CreatePrefab<StoreElementView> ("StoreElement").gameObject;
@@ -145,28 +161,61 @@ namespace MTD
 			SceneContent.Add<UnityEngine.UI.VerticalLayoutGroup> (ViewManager.AchievementPanelView.AchievementElementGrid.gameObject);
 			SceneContent.Add<UnityEngine.UI.ScrollRect> (ViewManager.AchievementPanelView.gameObject);
 			var setting = ViewManager.SettingPanelView;
-			// The cheat labels sit on their buttons, and the cheat list holds the labels of the
+			// The cheat labels sit on their buttons, and the cheat list holds the buttons of the
 			// cheats that have no button field, so a release build hides them all.
 			setting.ToggleHUDCheatText.transform.SetParent (setting.ToggleHUDCheatButton.transform, false);
 			setting.ForceBonusmanText.transform.SetParent (setting.ForceBonusmanButton.transform, false);
 			setting.ForceSalesmanText.transform.SetParent (setting.ForceSalesmanButton.transform, false);
 			setting.CheatIAPText.transform.SetParent (setting.CheatIAPButton.transform, false);
 			setting.ResetText.transform.SetParent (setting.ResetButton.transform, false);
-			setting.CheatObjects = new [] { setting.ForceSalesmanBundleText.gameObject, setting.ForceKnomesText.gameObject };
+			setting.CheatObjects = new [] { Wire (setting.transform, "OnForceSalesmanBundleButtonClick", setting.ForceSalesmanBundleText), Wire (setting.transform, "OnForceKnomesButtonClick", setting.ForceKnomesText),
+				Wire (setting.transform, "OnEarnPowerStoneButtonClick"), Wire (setting.transform, "OnEarnEvolutionStoneButtonClick") };
 			foreach (var text in new [] { setting.ENText, setting.ZHTWText, setting.ZHCNText, setting.FRText, setting.PTBRText, setting.JPText, setting.KRText, setting.ThaiText, setting.GermanText, setting.SpanishText }) {
 				SceneContent.Add<UnityEngine.UI.Outline> (text.gameObject);
 			}
-			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = MapSceneContent.CreatePrefab<SelectTowerElementView> ("SelectTowerElement").gameObject;
+			var selectTowerElement = MapSceneContent.CreatePrefab<SelectTowerElementView> ("SelectTowerElement");
+			selectTowerElement.SkillLevelStarList = Entries<Image> (selectTowerElement.transform, "Star", GachaStars);
+			ViewManager.SelectTowerPanelView.SelectTowerElementPrefab = selectTowerElement.gameObject;
 			SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ScrollContent", ViewManager.SelectTowerPanelView.transform);
 			ViewManager.TowerGachaPanelView.EvolveElementPrefab = MapSceneContent.CreatePrefab<TowerGachaEvolveElementView> ("EvolveElement").gameObject;
 			ViewManager.TowerGachaPanelView.OrbGachaCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
 			ViewManager.TowerGachaPanelView.OrbGachaRareCostText.gameObject.AddComponent<UnityEngine.UI.Outline> ();
-			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement").gameObject;
+			var gacha = ViewManager.TowerGachaPanelView;
+			// The summon tab holds the summons, the rare one in its container until unlocked; the
+			// evolve tab holds the grid.
+			gacha.OrbGachaRareContainer.transform.SetParent (gacha.SummonActiveContainer.transform, false);
+			Wire (gacha.SummonActiveContainer.transform, "OnOrbGachaButtonClick", gacha.OrbGachaBackground, gacha.OrbGachaCostText);
+			Wire (gacha.OrbGachaRareContainer.transform, "OnOrbGachaRareButtonClick", gacha.OrbGachaRareBackground, gacha.OrbGachaRareCostText);
+			Wire (gacha.SummonActiveContainer.transform, "OnGemGachaEpicButtonClick", gacha.GemGachaEpicCostText);
+			gacha.Grid.transform.SetParent (gacha.EvolveActiveContainer.transform, false);
+			var collectionElement = MapSceneContent.CreatePrefab<TowerCollectionElementView> ("TowerCollectionElement");
+			collectionElement.SkillLevelStarList = Entries<Image> (collectionElement.SkillLevelContainer.transform, "Star", GachaStars);
+			collectionElement.UltraSkillLevelStarList = Entries<Image> (collectionElement.UltraLevelContainer.transform, "Star", GachaStars);
+			ViewManager.TowerCollectionPanelView.TowerCollectionElementPrefab = collectionElement.gameObject;
+			var detail = ViewManager.TowerDetailPanelView;
+			detail.GachaLevelStarList = Entries<Image> (detail.transform, "Star", GachaStars);
+			Wire (detail.ImageEvolveBg.transform, "OnBtnEvolveClick");
+			var spEvent = ViewManager.SpEventMainPanelView;
+			spEvent.ImageStars = Entries<Image> (spEvent.OwnedTowerContainer.transform, "Star", GachaStars);
+			spEvent.ImageUnknownGlitter = Entries<Image> (spEvent.UnknownTowerContainer.transform, "Glitter", 4).ToArray ();
+			spEvent.ImageKnownGlitter = Entries<Image> (spEvent.OwnedTowerContainer.transform, "Glitter", 4).ToArray ();
+			spEvent.BtnSummon.onClickHandler = "OnBtnSummonNowClick";
+			ViewManager.EvolveTowerOverlayView.MarkList = Entries<Image> (ViewManager.EvolveTowerOverlayView.transform, "Mark", 5);
+			ViewManager.SelectBuffOrTowerView.ChoiceTextList = Entries<Text> (ViewManager.SelectBuffOrTowerView.transform, "ChoiceText", 3);
+			ViewManager.SelectBuffOrTowerView.ChoiceIconList = Entries<Image> (ViewManager.SelectBuffOrTowerView.transform, "ChoiceIcon", 3);
+			ViewManager.ChooseSkillPanelView.SlotIconList = Entries<Image> (ViewManager.ChooseSkillPanelView.transform, "SlotIcon", ChooseSkillPanelView.SlotCount);
+			ViewManager.RateUsPanelView.StarList = Entries<Image> (ViewManager.RateUsPanelView.transform, "Star", 5);
+			ViewManager.ElementEffectPanelView.EffectList = Entries<Image> (ViewManager.ElementEffectPanelView.transform, "EnemyEffect", 1).ConvertAll (x => x.gameObject);
 			ViewManager.TowerCollectionPanelView.ScrollGrid.gameObject.AddComponent<UnityEngine.UI.VerticalLayoutGroup> ();
 			ViewManager.LeaderboardPanelView.LeaderboardElementViewPerfab = MapSceneContent.CreatePrefab<LeaderboardElementView> ("LeaderboardElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementPrefab = MapSceneContent.CreatePrefab<ServerMailElementView> ("ServerMailElement").gameObject;
 			ViewManager.ServerMailPanelView.ServerMailElementGrid = SceneContent.Create<UnityEngine.UI.VerticalLayoutGroup> ("ServerMailElementGrid", ViewManager.ServerMailPanelView.transform);
-			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = MapSceneContent.CreatePrefab<FBInviteFriendElementView> ("FBInviteFriendElement").gameObject;
+			// Released rows are parked out of sight.
+			ViewManager.ServerMailPanelView.CacheElementObject.gameObject.SetActive (false);
+			ViewManager.LeaderboardPanelView.Cache.SetActive (false);
+			var inviteElement = MapSceneContent.CreatePrefab<FBInviteFriendElementView> ("FBInviteFriendElement");
+			inviteElement.BtnClaim.AddComponent<Button> ().onClickHandler = "BtnClick";
+			ViewManager.FBInviteFriendPanelView.FBInviteFriendElementPrefab = inviteElement.gameObject;
 			MapSceneContent.SetUpMap (ViewManager.MapView, ViewManager.TowerListView, popoverManager);
 
 			foreach (var field in typeof (ViewManager).GetFields ()) {
@@ -175,6 +224,37 @@ namespace MTD
 					panel.gameObject.SetActive (false);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The most gacha levels a tower has, one star each.
+		/// </summary>
+		private const int GachaStars = 3;
+
+		/// <summary>
+		/// The blank entries name1..nameN under the parent, for a view's list field.
+		/// </summary>
+		private static List<T> Entries<T> (Transform parent, string name, int count) where T : Component
+		{
+			var entries = new List<T> ();
+			for (int i = 1; i <= count; i++) {
+				entries.Add (SceneContent.Create<T> (name + i, parent));
+			}
+			return entries;
+		}
+
+		/// <summary>
+		/// A button under the parent that calls a handler whose name names no field of its script
+		/// (XButton for OnXButtonClick), with its labels on it.
+		/// </summary>
+		private static GameObject Wire (Transform parent, string handler, params Component[] labels)
+		{
+			var button = SceneContent.Create<Button> (handler.Substring (2, handler.Length - 7), parent);
+			button.onClickHandler = handler;
+			foreach (var label in labels) {
+				label.transform.SetParent (button.transform, false);
+			}
+			return button.gameObject;
 		}
 
 		private void Update ()

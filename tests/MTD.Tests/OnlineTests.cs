@@ -51,6 +51,8 @@ namespace MTD.Tests
 			long coin = UserData.UserCoin;
 			Tap("FBInviteFriendPanelView", "OnCloseButtonClick");
 			Tap("HUDView", "OnInviteButtonClick");
+			// One accepted invite claims the first tier only.
+			Assert.False(Tap("FBInviteFriendElement(Clone)#2", "BtnClick"));
 			Assert.True(Tap("FBInviteFriendElement(Clone)", "BtnClick"));
 			Assert.Equal(coin + UserService.GetUserFriendInvite(1).FriendInvite.RewardAmount, UserData.UserCoin);
 			Assert.Equal(2, UserService.GetUserFriendInvite(1).State);
@@ -66,6 +68,9 @@ namespace MTD.Tests
 		public void RankingAfterAnElementMapSubmitsTheDamageToTheFacebookBoard()
 		{
 			StartAfterTutorial();
+			// Eleven rivals below the player: eleven rows around the player, then the top ten.
+			File.WriteAllText(Path.Combine(Folder, "facebook.json"), "{\"Scores\":[" + string.Join(",", Enumerable.Range(1, 11)
+				.Select(i => "{\"Mode\":1,\"UserId\":\"r" + i + "\",\"Name\":\"R\",\"Value\":" + i + ",\"ProfileUrl\":\"file:///r.png\"}")) + "]}");
 			UserData.CurrentMapId = UserService.MapList.First(m => m.MapType == "Element" && m.MapLevel == "Normal").MapId;
 			UserData.TotalDamage = 12345;
 			Root.ViewManager.ShowFinishMapPanel();
@@ -74,6 +79,8 @@ namespace MTD.Tests
 			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
 			Assert.Contains("LeaderboardPanelView", Panels());
 			Assert.Equal("12345", Text("ScoreText"));
+			Tap("LeaderboardPanelView", "OnBtnTopRankClick");
+			Assert.Equal(10, SceneContent.Objects.Count(g => g.activeInHierarchy && g.name == "LeaderboardElement(Clone)"));
 
 			// A later map that raises the best of the logged-in player submits it as it ends.
 			UserData.TotalDamage = UserData.ElementNormalMaxDamage = 23456;
@@ -95,6 +102,7 @@ namespace MTD.Tests
 			Assert.Equal("Gift", Text("MailTitleText"));
 			Assert.True(Tap("ServerMailElement(Clone)", "OnRewardButtonClick"));
 			Assert.Equal(gem + 100, UserData.UserGem);
+			Assert.Null(Text("MailTitleText"));
 			Assert.Equal("[]", File.ReadAllText(Path.Combine(Folder, "mail_mtd.json")));
 		}
 
@@ -134,6 +142,13 @@ namespace MTD.Tests
 			UserService.EarnCoin(UserService.UserSalesman.CostAmount);
 			Assert.True(Tap("SalesmanPanelView", "OnBuyButtonClick"));
 			Assert.Equal(stones + UserService.UserSalesman.ReceiveAmount, UserService.GetUserEvent(events.EventId).UltraStoneEarn);
+			// The event tower at its last gacha level offers no summon.
+			for (int i = 0; i < 6; i++)
+			{
+				UserService.GachaTowerPiece("Coin", 0, "Ultra", events.TowerId);
+			}
+			Root.ViewManager.SpEventMainPanelView.Init();
+			Assert.False(Tap("SpEventMainPanelView", "OnBtnSummonNowClick"));
 		}
 
 		[Fact]

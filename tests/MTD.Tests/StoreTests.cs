@@ -81,7 +81,7 @@ namespace MTD.Tests
 		}
 
 		[Fact]
-		public void SettingsToggleSoundChangeLanguageSignInAndKeepCheatsHidden()
+		public void SettingsToggleSoundChangeLanguageSignInForTheNextStartsAndKeepCheatsHidden()
 		{
 			StartAfterTutorial();
 			Tap("HUDView", "OnSettingButtonClick");
@@ -105,8 +105,11 @@ namespace MTD.Tests
 			Tap("SettingPanelView", "OnMapSelectButtonClick");
 			Assert.True(Tap("NewSelectMapPanelView", "OnCloseButtonClick"));
 
-			Assert.False(Tap("SettingPanelView", "OnResetButtonClick"));
-			Assert.False(Tap("SettingPanelView", "OnCheatIAPButtonClick"));
+			Assert.False(Tap("SettingPanelView", "OnResetButtonClick") || Tap("SettingPanelView", "OnCheatIAPButtonClick")
+				|| Tap("SettingPanelView", "OnEarnPowerStoneButtonClick") || Tap("SettingPanelView", "OnEarnEvolutionStoneButtonClick"));
+
+			Start();
+			Assert.True(Melsatra.SC.Resolve<MTD.Services.SocialService>().Inited);
 		}
 	}
 }
