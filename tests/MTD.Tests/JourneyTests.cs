@@ -62,10 +62,10 @@ namespace MTD.Tests
 		public void TheLastTutorialStepShowsTheHUDButtons()
 		{
 			StartAfterTutorial();
+			Tap("MainMenuView", "OnOpenEditButtonClick");
 			UserService.GetUserTutorial(Tutorial.Wave3LikeBubble).ActionType = TutorialActionType.None;
 			UserService.GetUserTutorial(Tutorial.Wave3CloseEdit).ActionType = TutorialActionType.Started;
-			Tap("MainMenuView", "OnOpenEditButtonClick");
-			Tap("MainMenuView", "OnCloseEditButtonClick");
+			Assert.True(Tap("MainMenuView", "OnCloseEditButtonClick"));
 			Assert.False(Tap("HUDView", "OnSettingButtonClick"));
 			Assert.True(Tap("TutorialView", "OnBubbleButtonClick"));
 			Assert.True(Tap("HUDView", "OnAchievementButtonClick") && Tap("HUDView", "OnSettingButtonClick"));

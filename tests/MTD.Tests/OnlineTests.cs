@@ -79,14 +79,13 @@ namespace MTD.Tests
 			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
 			Assert.Contains("LeaderboardPanelView", Panels());
 			Assert.Equal("12345", Text("ScoreText"));
-			Tap("LeaderboardPanelView", "OnBtnTopRankClick");
-			Assert.Equal(10, SceneContent.Objects.Count(g => g.activeInHierarchy && g.name == "LeaderboardElement(Clone)"));
-
 			// A later map that raises the best of the logged-in player submits it as it ends.
 			UserData.TotalDamage = UserData.ElementNormalMaxDamage = 23456;
 			Root.ViewManager.ShowFinishMapPanel();
 			Tap("FinishElementMapPanelView", "OnBtnRankingClick");
 			Assert.Equal("23456", Text("ScoreText"));
+			Tap("LeaderboardPanelView", "OnBtnTopRankClick");
+			Assert.Equal(10, SceneContent.Objects.Count(g => g.activeInHierarchy && g.name == "LeaderboardElement(Clone)"));
 		}
 
 		[Fact]
