@@ -163,9 +163,13 @@ namespace MTD.Tests
 			// In the challenge a tower fights at its master level, which a master upgrade raises.
 			UserTower tower = UserService.GetUserTower(1);
 			Assert.Equal(1, tower.CorrectLevel);
+			// The cost label follows the master level and reads the next upgrade then.
+			int nextShown = 0;
+			tower.PropertyChanged += (s, e) => nextShown = tower.NextMasterTowerUpgrade.Level;
 			UserData.UserMasterCoin += tower.NextMasterTowerUpgrade.MasterCoinAmount;
 			UserService.UpgradeTowerMaster(tower);
 			Assert.Equal(2, tower.CorrectLevel);
+			Assert.Equal(3, nextShown);
 			while (UserService.GetWaveConfig(UserData.CurrentWave + 1, mapId) != null)
 			{
 				UserData.CurrentWave++;

@@ -888,13 +888,13 @@ namespace MTD.Services
 		{
 			userTower.CurrentTowerUpgrade = GetTowerUpgrade(userTower.Tower.GrowthType, level);
 			userTower.NextTowerUpgrade = GetTowerUpgrade(userTower.Tower.GrowthType, level + 1);
-			UpdateTowerMasterUpgradeInfo(userTower);
+			UpdateTowerMasterUpgradeInfo(userTower, Math.Max(userTower.MasterLevel, 1));
 		}
 
-		void UpdateTowerMasterUpgradeInfo(UserTower userTower)
+		void UpdateTowerMasterUpgradeInfo(UserTower userTower, int masterLevel)
 		{
-			userTower.CurrentMasterTowerUpgrade = GetTowerUpgrade(userTower.Tower.GrowthType, Math.Max(userTower.MasterLevel, 1));
-			userTower.NextMasterTowerUpgrade = GetTowerUpgrade(userTower.Tower.GrowthType, Math.Max(userTower.MasterLevel, 1) + 1);
+			userTower.CurrentMasterTowerUpgrade = GetTowerUpgrade(userTower.Tower.GrowthType, masterLevel);
+			userTower.NextMasterTowerUpgrade = GetTowerUpgrade(userTower.Tower.GrowthType, masterLevel + 1);
 		}
 
 		public void UpdateTowerGachaLevelInfo(UserTower userTower, int gachaLevel)
@@ -1225,8 +1225,9 @@ namespace MTD.Services
 				return;
 			}
 			SpendCurrency("MasterCoin", next.MasterCoinAmount);
-			userTower.MasterLevel = Math.Max(userTower.MasterLevel, 1) + 1;
-			UpdateTowerMasterUpgradeInfo(userTower);
+			int masterLevel = Math.Max(userTower.MasterLevel, 1) + 1;
+			UpdateTowerMasterUpgradeInfo(userTower, masterLevel);
+			userTower.MasterLevel = masterLevel;
 		}
 
 		public bool TowerMasterHaveNextLevel(UserTowerGroup utg)

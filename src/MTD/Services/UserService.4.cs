@@ -572,7 +572,7 @@ namespace MTD.Services
 				userTower.CanSelect = true;
 				userTower.MasterLevel = 1;
 				userTower.SetInMasterMode(map.MapType == MapType.MasterChallenge);
-				UpdateTowerMasterUpgradeInfo(userTower);
+				UpdateTowerMasterUpgradeInfo(userTower, 1);
 			}
 
 			if (map.MapType == MapType.MasterChallenge)
