@@ -194,7 +194,8 @@ namespace MTD.Tests
 		[Fact]
 		public void TheSalesmanAfterWaveFiveTradesCoinsForHisOffer()
 		{
-			// A saved game at wave 5 of map 1 with an upgraded tower on slot 5.
+			// A saved game at wave 5 of map 1 with an upgraded tower on slot 5 and an area tower
+			// on slot 2.
 			StartAfterTutorial();
 			PlaceTowerOnSlot5();
 			Tap("MainMenuView", "OnOpenEditButtonClick");
@@ -203,6 +204,7 @@ namespace MTD.Tests
 				Tap("TowerSlot_5/TowerView(Clone)", "OnUpgradeButtonClick");
 			}
 			Tap("MainMenuView", "OnCloseEditButtonClick");
+			UserService.AssignTower(UserService.UserTowerGroupDictionary[6], UserService.UserTowerSlotList.First(x => x.Slot == 2));
 			UserData.CurrentWave = 5;
 			UserService.CommitUnitOfWork();
 			UserService.CommitDatabase();
