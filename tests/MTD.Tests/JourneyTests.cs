@@ -36,9 +36,12 @@ namespace MTD.Tests
 			Assert.Equal(1, UserService.UserTowerSlotList.First(x => x.Slot == 5).TowerId);
 			Assert.True(Tap("MainMenuView", "OnCloseEditButtonClick"));
 			Tap("TutorialView", "OnBubbleButtonClick");
+			// Wave 2's lesson waits for wave 2.
+			Assert.False(UserService.IsTutorialStarted(Tutorial.Wave2Bubble));
 			Wait(40f);
 
 			Assert.Equal(2, UserData.CurrentWave);
+			Assert.Equal(UserService.GetUIText(Tutorial.Wave2Bubble), Text("BubbleText"));
 			for (int i = 0; i < 3; i++)
 			{
 				Tap("TutorialView", "OnBubbleButtonClick");

@@ -116,6 +116,11 @@ namespace MTD.Tests
 			Wait(4f);
 			Assert.Equal(SkillActionType.Cooldown, skill.ActionType);
 			Assert.True(enemy.IsDead());
+			// The cooldown goes on after edit hid the HUD.
+			Tap("MainMenuView", "OnOpenEditButtonClick");
+			Tap("MainMenuView", "OnCloseEditButtonClick");
+			Wait(skill.CurrentPlayerSkillUpgrade.CooldownTime);
+			Assert.Equal(SkillActionType.Idle, skill.ActionType);
 		}
 
 		[Fact]

@@ -20,6 +20,7 @@ namespace MTD.Views
         public GameObject LockedIcon;
 
         bool _blocked;
+        float _cooldownRemain;
 
         public UserPlayerSkill UserPlayerSkill { get; set; }
 
@@ -44,6 +45,19 @@ namespace MTD.Views
             CooldownMask.fillAmount = 0;
             if (UserPlayerSkill.ActionType == SkillActionType.Cooldown)
             {
+                _cooldownRemain = UserPlayerSkill.CurrentPlayerSkillUpgrade.CooldownTime;
+                StartCoroutine(Cooldown());
+            }
+        }
+
+        /// <summary>
+        /// A hidden button's cooldown stops with its coroutine (the HUD is hidden in edit and in
+        /// the menu); shown again, it goes on from where it stood.
+        /// </summary>
+        public void OnEnable()
+        {
+            if (UserPlayerSkill != null && UserPlayerSkill.ActionType == SkillActionType.Cooldown)
+            {
                 StartCoroutine(Cooldown());
             }
         }
@@ -54,12 +68,11 @@ namespace MTD.Views
         IEnumerator Cooldown()
         {
             float total = UserPlayerSkill.CurrentPlayerSkillUpgrade.CooldownTime;
-            float remain = total;
-            while (remain > 0)
+            while (_cooldownRemain > 0)
             {
-                CooldownMask.fillAmount = remain / total;
+                CooldownMask.fillAmount = _cooldownRemain / total;
                 yield return null;
-                remain -= Time.deltaTime;
+                _cooldownRemain -= Time.deltaTime;
             }
             CooldownMask.fillAmount = 0;
             UserService.UpdatePlayerSkill(UserPlayerSkill);

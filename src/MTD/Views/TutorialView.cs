@@ -63,8 +63,9 @@ namespace MTD.Views
 
         /// <summary>
         /// A finished step starts the next one of its chain; the last step of a lesson finished
-        /// while a wave waits lets the waiting wave go on with what comes next, and the HUD shows
-        /// the buttons the finished tutorial unlocks.
+        /// while a wave waits lets the waiting wave go on with what comes next (a like bubble's
+        /// wave is started by UserService once the step is finished), and the HUD shows the
+        /// buttons the finished tutorial unlocks.
         /// </summary>
         void OnTutorialChanged(UserTutorial userTutorial)
         {
@@ -76,7 +77,10 @@ namespace MTD.Views
             }
             else if (userTutorial.ActionType == TutorialActionType.Finished)
             {
-                OnGameActionTypeChanged();
+                if (!userTutorial.TutorialName.EndsWith("LikeBubble"))
+                {
+                    OnGameActionTypeChanged();
+                }
                 ViewManager.HUDView.UpdateUIContainer();
             }
             UpdateBubble();
