@@ -144,10 +144,24 @@ namespace MTD
 
 			var menu = ViewManager.MainMenuView;
 			menu.SkillButtonPrefab = MapSceneContent.CreatePrefab<PlayerSkillButtonView> ("SkillButton").gameObject;
-			// Each skill grid sits in its HUD; the menu's tabs and close, the edit's close and the
-			// set-up's confirm sit in their containers.
-			menu.SkillButtonGird.transform.SetParent (menu.HUDContainer.transform, false);
+			// Each skill grid sits in its HUD, the normal one in the skill container the tutorial
+			// shows; the balances and the edit text sit in the containers that show them; the
+			// menu's tabs and close, the edit's close and the set-up's confirm sit in their
+			// containers.
+			menu.SkillContainer.transform.SetParent (menu.HUDContainer.transform, false);
+			menu.SkillButtonGird.transform.SetParent (menu.SkillContainer.transform, false);
 			menu.MasterSkillButtonGird.transform.SetParent (menu.HUDMasterContainer.transform, false);
+			menu.CoinText.transform.SetParent (menu.CoinContainer.transform, false);
+			menu.MasterCoinText.transform.SetParent (menu.MasterCoinContainer.transform, false);
+			menu.PowerStoneText.transform.SetParent (menu.PowerStoneContainer.transform, false);
+			menu.PowerStoneContainer.SetActive (false);
+			menu.EditModeDescriptionText.transform.SetParent (menu.EditContainer.transform, false);
+			// The banners hold their texts and are hidden until shown.
+			var overlay = ViewManager.TransitionOverlayView;
+			overlay.CompleteWaveText.transform.SetParent (overlay.CompleteWaveOverlay.transform, false);
+			overlay.HeroNameText.transform.SetParent (overlay.HeroAttackOverlay.transform, false);
+			overlay.CompleteWaveOverlay.gameObject.SetActive (false);
+			overlay.HeroAttackOverlay.gameObject.SetActive (false);
 			foreach (var handler in new [] { "OnPlayerButtonClick", "OnTowerButtonClick", "OnEnemyButtonClick", "OnStoreButtonClick", "OnCloseMenuButtonClick" }) {
 				Wire (menu.MenuContainer.transform, handler);
 			}

@@ -42,6 +42,9 @@ namespace MTD.Tests
 
 			Assert.Equal(2, UserData.CurrentWave);
 			Assert.Equal(UserService.GetUIText(Tutorial.Wave2Bubble), Text("BubbleText"));
+			// No banner text is left over, and the skills wait for their lesson.
+			Assert.False(Shows("CompleteWaveText"));
+			Assert.False(Tap("SkillButton(Clone)", "OnSkillButtonClick"));
 			for (int i = 0; i < 3; i++)
 			{
 				Tap("TutorialView", "OnBubbleButtonClick");
@@ -49,8 +52,9 @@ namespace MTD.Tests
 			Assert.True(Tap("MainMenuView", "OnOpenEditButtonClick"));
 			while (UserService.IsTutorialStarted(Tutorial.Wave2UpgradeButton))
 			{
-				Tap(Slot5, "OnUpgradeButtonClick");
+				Assert.True(Tap("TowerPopover(Clone)#5", "OnUpgradeButtonClick"));
 			}
+			Assert.Equal(130, UserData.UserCoin);
 			Tap("MainMenuView", "OnCloseEditButtonClick");
 			Tap("TutorialView", "OnBubbleButtonClick");
 			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
@@ -88,6 +92,8 @@ namespace MTD.Tests
 
 			Tap(Slot5, "OnUpgradeButtonClick");
 			Assert.Equal(2, tower.Level);
+			// MAX and Remove show on no slot below the top level outside the set-up.
+			Assert.False(Shows("LevelMaxText") || Shows("RemoveText"));
 			Assert.True(UserData.UserCoin < coin);
 			Assert.Contains(UserService.GetTowerUpgrade(tower.Tower.GrowthType, 3).UpgradeCurrencyAmount.ToString(),
 				SceneContent.Objects.Where(g => g.name == "UpgradeCostText" && g.activeInHierarchy).Select(g => g.GetComponent<UnityEngine.UI.Text>().text));
@@ -96,6 +102,7 @@ namespace MTD.Tests
 			Tap("MainMenuView", "OnCloseEditButtonClick");
 			Wait(1f);
 			Assert.Equal(1f, Time.timeScale);
+			Assert.False(Shows("EditModeDescriptionText"));
 		}
 
 		/// <summary>
@@ -114,6 +121,10 @@ namespace MTD.Tests
 			Assert.True(Tap("TimeWarpPanelView", "OnHalfProgressButtonClick"));
 			Assert.True(ViewManager().IsTowerSetupMode);
 			Assert.DoesNotContain("LoseWavePanelView", Panels());
+			// The set-up's overlay keeps the menu and edit out of reach until its confirm.
+			Tap("MainMenuView", "OnOpenMenuButtonClick");
+			Tap("MainMenuView", "OnOpenEditButtonClick");
+			Assert.True(ViewManager().IsTowerSetupMode);
 			Assert.True(Tap("MainMenuView", "OnTowerSetupConfirmButtonClick"));
 			Assert.Equal(GameActionType.WaveActive, UserData.ActionType);
 		}
@@ -158,6 +169,9 @@ namespace MTD.Tests
 			Tap(Slot5, "CheckOpenTowerInfo");
 			Assert.True(Tap("SelectTowerElement(Clone)", "OnSelectButtonClick"));
 			Assert.Null(oldView.UserTower);
+			// The confirm closes the tower's card on its way back to the HUD.
+			Assert.True(Tap("MainMenuView", "OnTowerSetupConfirmButtonClick"));
+			Assert.False(Shows("TowerInfoView"));
 		}
 
 		[Fact]

@@ -135,7 +135,8 @@ namespace MTD.Tests
 			Assert.Equal("Pick a master skill to power up.", Text("SelectBuffOrTowerView/DialogText"));
 			Assert.Contains(Text("ChoiceText3"), UserService.PlayerSkillList.Select(x => UserService.GetOtherText(OtherTextType.PlayerSkillName, x.PlayerSkillId)));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
-			// Only the master skills' buttons show on its HUD.
+			// Only the master skills' buttons and balance show on its HUD.
+			Assert.False(Shows("CoinText"));
 			Assert.All(SkillButtons(), x => Assert.Equal(PlayerSkillType.MasterActive, x.UserPlayerSkill.PlayerSkill.PlayerSkillType));
 			// The meteor, whichever power-up was picked, clears the first wave.
 			UserPlayerSkill meteor = UserService.GetUserPlayerSkill(PlayerSkillId.MasterAOEDamage);
@@ -155,6 +156,7 @@ namespace MTD.Tests
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
 			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
+			Assert.Equal("Wave 1 complete!", Text("TextCompleteWaveTitle"));
 			Assert.StartsWith(UserService.GetWavePowerups(UserData.CurrentMapId, 1).WaveReward + "_", UserData.MasterChallengeResult);
 			Assert.True(Tap("LoseMasterWavePanelView", "OnBtnTryAgainClick"));
 			Assert.Equal(1, UserData.CurrentWave);

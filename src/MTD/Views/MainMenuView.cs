@@ -268,8 +268,9 @@ namespace MTD.Views
 
         public void OnOpenMenuButtonClick()
         {
-            // The menu cannot be opened after a lost wave.
-            if(UserService.UserData.ActionType == GameActionType.WaveLose)
+            // The menu cannot be opened after a lost wave, nor in the tower set-up, whose overlay
+            // covers the HUD until its confirm.
+            if(UserService.UserData.ActionType == GameActionType.WaveLose || ViewManager.IsTowerSetupMode)
             {
                 return;
             }
@@ -295,8 +296,8 @@ namespace MTD.Views
 
         public void OnOpenEditButtonClick()
         {
-            // Edit mode cannot be opened after a lost wave.
-            if (UserService.UserData.ActionType == GameActionType.WaveLose)
+            // Edit mode cannot be opened after a lost wave, nor in the tower set-up.
+            if (UserService.UserData.ActionType == GameActionType.WaveLose || ViewManager.IsTowerSetupMode)
             {
                 return;
             }
@@ -496,6 +497,8 @@ namespace MTD.Views
         public void OnTowerSetupConfirmButtonClick()
         {
             SoundManager.PlayButtonClose();
+            // As when edit closes, the tower info panel does not stay open over the HUD.
+            ViewManager.CloseTowerInfoPanel();
             ToggleMenuContainerToHUD();
             ViewManager.TowerListView.ShowTowerPopover(false);
             ViewManager.TowerListView.RefreshTowerBuff();

@@ -64,11 +64,11 @@ namespace MTD.Views
         }
 
         /// <summary>
-        /// Banner of a cleared wave with the orbs it pays.
+        /// Banner of a cleared wave, before the wave moves on.
         /// </summary>
         public void ShowCompleteWaveOverlay(Action callback)
         {
-            CompleteWaveText.text = UserService.GetUIText("CompleteWaveText").Replace("[AMOUNT]", UserService.GetClearWaveEarnOrb().ToString());
+            CompleteWaveText.text = UserService.GetUIText("CompleteWaveText").Replace("[AMOUNT]", UserService.UserData.CurrentWave.ToString());
             ShowBanner(CompleteWaveOverlay, callback);
         }
 
