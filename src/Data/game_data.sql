@@ -519,7 +519,7 @@ INSERT INTO "ui_text" ("ui_text_id", "ui_text_name", "text_en", "text_zhtw", "te
 (1, 'BestValueText', 'Best Value', NULL, NULL, 'Meilleure offre', NULL, NULL, NULL, NULL, NULL, NULL),
 (2, 'BundlePurchaseSuccessText', 'Purchase complete!', NULL, NULL, 'Purchase complete!', NULL, NULL, NULL, NULL, NULL, NULL),
 (3, 'CoinsText', 'Coins', NULL, NULL, 'Pièces', NULL, NULL, NULL, NULL, NULL, NULL),
-(4, 'CompleteWaveText', 'Wave [AMOUNT] complete!', NULL, NULL, 'Vague [AMOUNT] terminée !', NULL, NULL, NULL, NULL, NULL, NULL),
+(4, 'CompleteWaveText', 'Waves cleared: [AMOUNT]', NULL, NULL, 'Vagues terminées : [AMOUNT]', NULL, NULL, NULL, NULL, NULL, NULL),
 (5, 'ConnectedText', 'Connected', NULL, NULL, 'Connected', NULL, NULL, NULL, NULL, NULL, NULL),
 (6, 'CurrentSaveText', 'Current save', NULL, NULL, 'Current save', NULL, NULL, NULL, NULL, NULL, NULL),
 (7, 'DamageText', 'Damage', NULL, NULL, 'Dégâts', NULL, NULL, NULL, NULL, NULL, NULL),

@@ -156,7 +156,7 @@ namespace MTD.Tests
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
 			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
-			Assert.Equal("Wave 1 complete!", Text("TextCompleteWaveTitle"));
+			Assert.Equal("Waves cleared: 1", Text("TextCompleteWaveTitle"));
 			Assert.StartsWith(UserService.GetWavePowerups(UserData.CurrentMapId, 1).WaveReward + "_", UserData.MasterChallengeResult);
 			Assert.True(Tap("LoseMasterWavePanelView", "OnBtnTryAgainClick"));
 			Assert.Equal(1, UserData.CurrentWave);
