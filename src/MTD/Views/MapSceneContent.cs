@@ -79,7 +79,7 @@ namespace MTD.Views
 			towerListView.TowerViewPrefab = CreatePrefab<TowerView>("TowerView", "Tower").gameObject;
 			var towerPopover = CreatePrefab<TowerPopover>("TowerPopover", null);
 			towerPopover.UpgradeCostText.gameObject.AddComponent<Outline>();
-			// The labels sit on what shows them: the cost on its button, MAX in its container.
+			// The labels sit on what shows them: the cost and Remove on their buttons, MAX in its container.
 			towerPopover.UpgradeCostText.transform.SetParent(towerPopover.UpgradeButton.transform, false);
 			towerPopover.LevelMaxText.transform.SetParent(towerPopover.MaxContainer.transform, false);
 			towerPopover.RemoveText.transform.SetParent(towerPopover.RemoveButton.transform, false);
