@@ -126,13 +126,13 @@ public class TowerSkillEffect : MonoBehaviour
 
             if (_target != null)
             {
-                // Unlike TowerAttack, _fromRight here is true when the target lies to the right of
-                // the tower.
-                _fromRight = _target.transform.position.x > transform.position.x;
+                // As in TowerAttack, _fromRight is true when the target lies to the left of the
+                // tower, so the hit comes from its right.
+                _fromRight = _target.transform.position.x < transform.position.x;
             }
             else
             {
-                _fromRight = _targetPosition.x > transform.position.x;
+                _fromRight = _targetPosition.x < transform.position.x;
             }
             
             _updateSortingOrderCountdown = 0.2f * (400f / travelSpeed);
@@ -203,9 +203,12 @@ public class TowerSkillEffect : MonoBehaviour
             if (_target != null && _target.CanTarget())
             {
                 TriggerSkillEffect(_target);
-                // The impact effect is attached to the enemy here, regardless of
-                // ImpactEffectOnEnemies.
-                _target.AttachImpactEffect(impactEffect, _target.transform, null);
+                // The impact effect is attached to the enemy here, unless TriggerSkillEffect
+                // already did for ImpactEffectOnEnemies.
+                if (!ImpactEffectOnEnemies)
+                {
+                    _target.AttachImpactEffect(impactEffect, _target.transform, null);
+                }
             }
             else
             {

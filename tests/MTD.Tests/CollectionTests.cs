@@ -88,6 +88,14 @@ namespace MTD.Tests
 			Assert.Equal(coin - 1400, UserData.UserCoin);
 			Assert.Equal(0, UserData.UserPowerStone);
 			Assert.Equal(UserService.GetUIText("LevelText") + " 6", Text("TowerLevelText"));
+
+			// An Ultra tower's bar fills with the stones its label counts.
+			UserService.GachaTowerPiece("Coin", 0, "Ultra", 33);
+			var ultra = UserService.GetUserTowerGroupByTowerId(33);
+			ultra.UltraCurrency = 1;
+			Root.ViewManager.TowerDetailPanelView.Init(ultra);
+			Assert.Equal("1/2", Text("TowerDetailPanelView/GachaLevelText"));
+			Assert.Equal(0.5f, Root.ViewManager.TowerDetailPanelView.GachaLevelProgress.fillAmount);
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Melsatra.Data;
 using MTD.Models.DB;
 using Xunit;
@@ -65,6 +66,25 @@ namespace MTD.Tests
 			Assert.Equal(3, userData.UserEnergy);
 			Assert.Equal(7, userData.UserEvolutionStoneNew);
 			Assert.Equal(7, Upgraded(1, 12).UserEvolutionStoneNew);
+		}
+
+		[Fact]
+		public void ARowRemovedFromTheSaveCanBeCreatedAgain()
+		{
+			MTD.Models.UserTowerGroupDao.GetAll().ToList();
+			MTD.Models.UserFriendInviteDao.GetAll().ToList();
+			var group = new MTD.Business.UserTowerGroup { TowerGroupId = 7, EvolutionLevel = 1 };
+			var invite = new MTD.Business.UserFriendInvite { InviteAmount = 3 };
+			MTD.Models.UserTowerGroupDao.Create(group);
+			MTD.Models.UserFriendInviteDao.Create(invite);
+			MTD.Models.UserTowerGroupDao.Remove(group);
+			MTD.Models.UserFriendInviteDao.Remove(invite);
+
+			MTD.Models.UserTowerGroupDao.Create(group);
+			MTD.Models.UserFriendInviteDao.Create(invite);
+
+			Assert.Equal(1, _database.Connection.Table<UserTowerGroup>().Count());
+			Assert.Equal(1, _database.Connection.Table<UserFriendInvite>().Count());
 		}
 
 		[Fact]

@@ -155,6 +155,13 @@ namespace MTD.Tests
 			Assert.Equal("Pick a tower to join the fight.", Text("SelectBuffOrTowerView/DialogText"));
 			Tap("SelectBuffOrTowerView", "OnSelectButtonClick", 0);
 			Assert.True(RunUntil(() => mapView.EnemyViewList.Any(x => x is MasterChallengeHeroView), 60));
+			// Held in another clip as its cooldown runs out, the hero casts at its next walk.
+			MasterChallengeHeroView hero = mapView.EnemyViewList.OfType<MasterChallengeHeroView>().First();
+			hero.EnemyAnimator.PlayAnimation("Stunned", true);
+			Wait(6f);
+			hero.EnemyAnimator.PlayAnimation("Walk", true);
+			Wait(0.1f);
+			Assert.Equal("SkillAttack", hero.EnemyAnimator.CurrentAnimation);
 			Assert.True(RunUntil(() => Shows("LoseMasterWavePanelView"), 120));
 			Assert.Equal("Waves cleared: 1", Text("TextCompleteWaveTitle"));
 			Assert.StartsWith(UserService.GetWavePowerups(UserData.CurrentMapId, 1).WaveReward + "_", UserData.MasterChallengeResult);

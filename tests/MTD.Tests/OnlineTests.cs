@@ -51,7 +51,8 @@ namespace MTD.Tests
 			long coin = UserData.UserCoin;
 			Tap("FBInviteFriendPanelView", "OnCloseButtonClick");
 			Tap("HUDView", "OnInviteButtonClick");
-			// One accepted invite claims the first tier only.
+			// One accepted invite of the last tier's 20, and it claims the first tier only.
+			Assert.Equal("1/20", Text("TextInvitedCount"));
 			Assert.False(Tap("FBInviteFriendElement(Clone)#2", "BtnClick"));
 			Assert.True(Tap("FBInviteFriendElement(Clone)", "BtnClick"));
 			Assert.Equal(coin + UserService.GetUserFriendInvite(1).FriendInvite.RewardAmount, UserData.UserCoin);

@@ -92,6 +92,14 @@ namespace MTD.Tests
 		}
 
 		[Fact]
+		public void ASummonWithAnEmptyPoolGivesTheCurrencyBack()
+		{
+			// No first-stage Epic or Legendary tower here.
+			Assert.Empty(_service.GachaTowerPiece("Gem", 20, "Epic"));
+			Assert.Equal(50, _service.UserData.UserGem);
+		}
+
+		[Fact]
 		public void TowerUpgradePaysCoinsThenPowerStonesUpToTheMaximum()
 		{
 			var tower = _service.GetUserTower(1);

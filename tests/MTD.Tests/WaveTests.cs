@@ -52,6 +52,18 @@ namespace MTD.Tests
 		}
 
 		[Fact]
+		public void AnEnemyWithoutARowForTheWaveIsLeftOutOfIt()
+		{
+			StartAfterTutorial();
+			// Enemy 4 has an enemy_wave row in wave 3 only.
+			UserService.GetWaveConfig(1, 1).EnemySequence = "3-1,1-4";
+
+			MapView.ParseEnemySequence();
+
+			Assert.Equal(3, Assert.Single(MapView.WaveNodeList).EnemyCount);
+		}
+
+		[Fact]
 		public void WithoutTowersAnEnemyStealsTheChestAtExitAndTheWaveIsLost()
 		{
 			StartAfterTutorial();

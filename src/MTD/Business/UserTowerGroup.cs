@@ -109,7 +109,11 @@ public class UserTowerGroup: INotifyPropertyChanged, ITowerGroup
         get
         {
             UserTower userTower = CurrentUserTower;
-            return userTower.IsNew;
+            if (null != userTower)
+            {
+                return userTower.IsNew;
+            }
+            return false;
         }
         set
         {

@@ -177,9 +177,20 @@ namespace MTD.Services
 					}
 				}
 
+				// An empty pool (every tower of the rarity held back) gives nothing, and the
+				// currency spent above goes back.
+				if (filteredTowerList.Count == 0)
+				{
+					if (currencyAmount > 0 && currencyType != "Stone")
+					{
+						EarnCurrency(currencyType, currencyAmount);
+					}
+					return new List<GachaInfo>();
+				}
+
 				// Weighted pick. With weights 10, 30 and 60 the sum is 100; a roll of 35 passes
-				// the first (35 > 10, leaving 25) and lands on the second (25 ≤ 30). An empty
-				// pool, or a roll that runs past every weight, leaves userTower null.
+				// the first (35 > 10, leaving 25) and lands on the second (25 ≤ 30). A roll that
+				// float rounding carries past every weight takes the last tower.
 				var sumOfWeight = filteredTowerList.Sum(x => x.GachaWeight);
 				var random = UnityEngine.Random.value * sumOfWeight;
 				foreach (var item in filteredTowerList)
@@ -190,6 +201,10 @@ namespace MTD.Services
 						break;
 					}
 					random -= item.GachaWeight;
+				}
+				if (userTower == null)
+				{
+					userTower = GetUserTower(filteredTowerList.Last().TowerId);
 				}
 			}
 

@@ -24,6 +24,8 @@ namespace MTD.Views
 
 				public StoreProduct StoreProduct { get; set; }
 
+				private GameObject _glitterObject;
+
         /// <summary>
         /// showBestvalue is not read; the flag shown comes only from storeProduct.FlagType.
         /// </summary>
@@ -34,8 +36,8 @@ namespace MTD.Views
         		ProductIcon.SetNativeSize();
 
 						// Each product can have its own glitter prefab, named by product id, with
-						// Glitter101 as the fallback. A new effect is instantiated on every Init
-						// call.
+						// Glitter101 as the fallback. The effect of an earlier Init is destroyed
+						// first, so a reused card keeps one.
 						GameObject glitterObj = Resources.Load("Views/UI/StoreProduct/Glitter" + StoreProduct.StoreProductId.ToString()) as GameObject;
 
 						if (glitterObj == null)
@@ -43,7 +45,12 @@ namespace MTD.Views
           	glitterObj = Resources.Load("Views/UI/StoreProduct/Glitter101") as GameObject;
           }
 
+          if (_glitterObject != null)
+          {
+          	Destroy(_glitterObject);
+          }
           GameObject glitterObject = Instantiate(glitterObj);
+          _glitterObject = glitterObject;
           // Without the zeroed position and unit scale, the effect would keep the offset and scale
           // it had under its old parent.
           glitterObject.GetComponent<RectTransform>().SetParent(ProductIcon.transform);
@@ -55,6 +62,7 @@ namespace MTD.Views
 		      		case "BestValue":
 		      		{
 		      				ProductFlag.gameObject.SetActive (true);
+		      				ProductFlagText.gameObject.SetActive (true);
 		            	ProductFlag.sprite = ViewManager.UIAtlas.GetSprite ("shop_flag_green");
 			            	ProductFlagText.text = UserService.GetUIText("BestValueText");
 		      				break;
@@ -62,6 +70,7 @@ namespace MTD.Views
 		      		case "Popular":
 		      		{
 		      				ProductFlag.gameObject.SetActive (true);
+		      				ProductFlagText.gameObject.SetActive (true);
 		            	ProductFlag.sprite = ViewManager.UIAtlas.GetSprite ("shop_flag_yellow");
 			            	ProductFlagText.text = UserService.GetUIText("PopularText");
 		      				break;

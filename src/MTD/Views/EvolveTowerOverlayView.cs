@@ -255,7 +255,7 @@ namespace MTD.Views
             RotateBg.GetComponent<RectTransform>().SetAsLastSibling();
             TowerIcon.GetComponent<RectTransform>().SetAsLastSibling();
 
-            RotateBg.color = new Color(1, 1, 1, 0);
+            RotateBg.color = new Color(1, 1, 1, 1);
 
             ConfirmButton.gameObject.SetActive(true);
             ConfirmButton.alpha = 1f;

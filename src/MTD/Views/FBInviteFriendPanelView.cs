@@ -205,12 +205,14 @@ namespace MTD.Views
                 }
             }
             var invitedCount = FacebookService.AcceptedInviteCount;
-            // The count is capped at the row count so the bar never goes past full; with 20 rows
+            // The goal is the last row's invite amount, as tiers can skip amounts (1, 3, 5, ...).
+            // The count is capped at it so the bar never goes past full; with a last tier of 20
             // and 25 accepted it shows 20/20. With no rows the fill divides by zero.
-            if (invitedCount > ElementList.Count)
-                invitedCount = ElementList.Count;
-            ImageInviteBar.fillAmount = ((float)invitedCount) / ElementList.Count;
-            TextInvitedCount.text = string.Format("{0}/{1}", invitedCount, ElementList.Count);
+            var inviteGoal = ElementList.Count > 0 ? ElementList[ElementList.Count - 1].InviteAmount : 0;
+            if (invitedCount > inviteGoal)
+                invitedCount = inviteGoal;
+            ImageInviteBar.fillAmount = ((float)invitedCount) / inviteGoal;
+            TextInvitedCount.text = string.Format("{0}/{1}", invitedCount, inviteGoal);
         }
 
         AppsFlyerService _appsFlyerService;

@@ -663,6 +663,12 @@ namespace MTD.Views
                     {
                         Enemy _Enemy = UserService.GetEnemy(int.Parse(_Parts.Last()));
                         _WaveNode.EnemyWave = UserService.GetEnemyWave(_Enemy.EnemyType, UserData.CurrentMapId, UserData.CurrentWave, _Enemy.EnemyId);
+                        // An enemy with no enemy_wave row for this map and wave spawns nothing, so
+                        // its node is dropped below.
+                        if (_WaveNode.EnemyWave == null)
+                        {
+                            _WaveNode.EnemyCount = 0;
+                        }
 
                         if (_WaveNode.EnemyWave != null &&
                             _WaveNode.EnemyWave.EnemyType == "Hero")
@@ -676,7 +682,7 @@ namespace MTD.Views
                             }
                         }
 
-						if (_WaveNode.EnemyWave.EnemyType == "Hero")
+						if (_WaveNode.EnemyWave != null && _WaveNode.EnemyWave.EnemyType == "Hero")
 						{
 							// Only attacking heroes with a non-zero orb drop chance count toward
 							// the collectable hero total.
@@ -685,7 +691,7 @@ namespace MTD.Views
 								HeroEnemyCount += _WaveNode.EnemyCount;
 							}
 						}
-						if (_WaveNode.EnemyWave.EnemyType == "Special")
+						if (_WaveNode.EnemyWave != null && _WaveNode.EnemyWave.EnemyType == "Special")
 						{
 							SpecialEnemyCount += _WaveNode.EnemyCount;
 						}

@@ -133,20 +133,20 @@ namespace MTD.Views
 			if (_enemySkillCooldown > 0.0f)
 			{
 				_enemySkillCooldown -= Time.deltaTime;
+			}
 
-				if (_enemySkillCooldown <= 0)
+			if (_enemySkillCooldown <= 0)
+			{
+				// If the cooldown expires mid-attack, the skill waits for the next Idle or Walk
+				// frame.
+				if (EnemyAnimator.CurrentAnimation == GetAnimationName("Idle") || EnemyAnimator.CurrentAnimation == GetAnimationName("Walk"))
 				{
-					// If the cooldown expires mid-attack, the skill is not retried later: the
-					// cooldown is now at or below zero, so this branch is never reached again.
-					if (EnemyAnimator.CurrentAnimation == GetAnimationName("Idle") || EnemyAnimator.CurrentAnimation == GetAnimationName("Walk"))
-					{
-						EnemyAnimator.StopAnimation();
-						EnemyAnimator.PlayAnimation(GetAnimationName("SkillAttack"));
-						// Walk is appended so the hero resumes moving after the skill.
-						EnemyAnimator.AppendAnimation(GetAnimationName("Walk"), true);
-						_skillUsed = true;
-						return true;
-					}
+					EnemyAnimator.StopAnimation();
+					EnemyAnimator.PlayAnimation(GetAnimationName("SkillAttack"));
+					// Walk is appended so the hero resumes moving after the skill.
+					EnemyAnimator.AppendAnimation(GetAnimationName("Walk"), true);
+					_skillUsed = true;
+					return true;
 				}
 			}
 			return false;

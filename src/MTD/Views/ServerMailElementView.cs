@@ -23,8 +23,7 @@ namespace MTD.Views
             MailTitleText.text = MailInfo.Title;
             MailMessageText.text = MailInfo.Message;
 
-            // With no rewards the icon is left as it was, which can be a stale icon on a reused
-            // pooled row.
+            // With no rewards the icon is hidden, so a reused pooled row keeps no stale icon.
             if (MailInfo.RewardList.Count > 0)
             {
                 var reward = MailInfo.RewardList[0];
@@ -68,6 +67,10 @@ namespace MTD.Views
                         MailCurrencyIcon.gameObject.SetActive(false);
                         break;
                 }
+            }
+            else
+            {
+                MailCurrencyIcon.gameObject.SetActive(false);
             }
             // Runs after the text is set so the scroll area fits the new content.
             UpdateScrollRect();

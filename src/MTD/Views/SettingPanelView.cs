@@ -109,10 +109,9 @@ namespace MTD.Views
 			// an earlier visit never counts toward the second.
 			_resetCount = 0;
 			ResetText.text = "Reset Game!";
-			// PlayerPrefs.GetFloat returns 0 when the key is missing, so with no saved value both
-			// channels start muted.
-			_musicVolume = PlayerPrefs.GetFloat("music_volume");
-			_soundVolume = PlayerPrefs.GetFloat("sound_volume");
+			// With no saved value both channels start on.
+			_musicVolume = PlayerPrefs.GetFloat("music_volume", 1f);
+			_soundVolume = PlayerPrefs.GetFloat("sound_volume", 1f);
 			// These calls write the loaded volumes back to PlayerPrefs and push them into
 			// SoundManager, so the panel and the audio state agree from the start.
 			UpdateMusicVolume ();

@@ -219,6 +219,12 @@ namespace MTD.Views
                         BtnOkay.gameObject.SetActive(true);
                     }
                     _isSummoning = false;
+                    // The event that ended during the animation closes the panel now, as Update
+                    // sees no further change of the remain time.
+                    if (_isEventStarted && _lastEventRemainTime <= 0)
+                    {
+                        OnCloseButtonClick();
+                    }
                 });
             }
         }

@@ -175,6 +175,7 @@ namespace MTD.Views
 
             if (towerCollectionElementView != null)
             {
+                towerCollectionElementView.ClearDisposables();
                 towerCollectionElementView.Resubscribe();
             }
         }

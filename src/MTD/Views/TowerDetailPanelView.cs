@@ -117,17 +117,15 @@ namespace MTD.Views
             {
                 if (_userTowerGroup.Rarity == "Ultra")
                 {
-                    // Ultra progress counts UltraCurrency, not pieces, but the bar still fills
-                    // from CurrentPieceCount unless the currency is above the target.
+                    // Ultra progress counts UltraCurrency, not pieces, and the bar is full once
+                    // the currency is above the target.
                     GachaLevelText.text = string.Format("{0}/{1}", _userTowerGroup.UltraCurrency, _userTowerGroup.NextPieceCount);
-                    // Strictly greater: a currency exactly equal to NextPieceCount takes the
-                    // piece-count ratio path.
                     if(_userTowerGroup.UltraCurrency > _userTowerGroup.NextPieceCount)
                     {
                         GachaLevelProgress.fillAmount = 1;
                     } else
                     {
-                        GachaLevelProgress.fillAmount = (float)_userTowerGroup.CurrentPieceCount / (float)_userTowerGroup.NextPieceCount;
+                        GachaLevelProgress.fillAmount = (float)_userTowerGroup.UltraCurrency / (float)_userTowerGroup.NextPieceCount;
                     }
                 }
                 else

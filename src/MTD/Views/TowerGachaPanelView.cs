@@ -215,19 +215,19 @@ namespace MTD.Views
                 Melsatra.SC.TryResolve<IUserService>(out userService);
                 var ca = userService.GetUserTowerGroup(towerIdA);
                 var cb = userService.GetUserTowerGroup(towerIdB);
-                if (ca.HaveEvolution)
+                if (ca.HaveEvolution && !cb.HaveEvolution)
                 {
                     return -1;
                 }
-                if (cb.HaveEvolution)
+                if (cb.HaveEvolution && !ca.HaveEvolution)
                 {
                     return 1;
                 }
-                if (userService.CanEvolve(ca))
+                if (userService.CanEvolve(ca) && !userService.CanEvolve(cb))
                 {
                     return -1;
                 }
-                if (userService.CanEvolve(cb))
+                if (userService.CanEvolve(cb) && !userService.CanEvolve(ca))
                 {
                     return 1;
                 }

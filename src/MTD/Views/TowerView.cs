@@ -218,7 +218,7 @@ namespace MTD.Views
 				// Rows of three slots get draw orders 10 apart, so lower rows draw over higher
 				// ones. Example: slot 4 gives 500 + 1 * 10 = 510. Projectiles use this value plus
 				// or minus 1.
-				_towerRenderer.sortingOrder = 500 + (UserTowerSlot.Slot / 3 * 10);
+				_towerRenderer.sortingOrder = 500 + ((UserTowerSlot.Slot - 1) / 3 * 10);
 
 				// Short initial delay before the first attack or skill after placement.
 				_skillCooldown = 1f;
@@ -1020,10 +1020,11 @@ namespace MTD.Views
 				SoundManager.PlayTowerSkillSound(UserTower);
 				TowerSkillEffect towerSkillEffect = EffectManager.SpawnTowerSkill("Tower" + UserTower.TowerId.ToString() + "Skill", FirePoint, _facingRight, _facingBack);
 
-				//straight attack from same slot use same line
+				//straight attack from same slot use same line; a target gone since the skill began
+				//leaves its last known position
 				if (count == 1)
 				{
-					_upperLine = _skillTarget.GetPosition().y > transform.position.y;
+					_upperLine = (_skillTarget != null ? _skillTarget.GetPosition() : _skillTargetPosition).y > transform.position.y;
 				}
 
 				bool upperLine = _upperLine;
