@@ -14,7 +14,8 @@ namespace MTD.Services
 		/// <summary>
 		/// Runs one tower summon and returns its result as a single-entry list. Currency is spent
 		/// first, then a tower is chosen, raised to the group's current evolution stage, and either
-		/// given a piece or, when it has no next gacha level, turned into a coin refund.
+		/// given a piece or, when it has no next gacha level, turned into a coin refund. A random
+		/// summon with no tower to draw gives the currency back and returns an empty list.
 		/// </summary>
 		public List<GachaInfo> GachaTowerPiece(string currencyType, long currencyAmount, string rarity = "Common", int specificTowerId = 0)
 		{
