@@ -53,12 +53,12 @@ public class UserPlayerSkill: INotifyPropertyChanged
 	{
         switch ( this.PlayerSkillId )
         {
-            case 23:
-            case 24:
-            case 25:
-            case 2:
-            case 3:
-            case 16:
+            case Business.PlayerSkillId.MasterAOEDamage:
+            case Business.PlayerSkillId.MasterAOEFreeze:
+            case Business.PlayerSkillId.MasterAOEIgnoreDefence:
+            case Business.PlayerSkillId.AOEDamage:
+            case Business.PlayerSkillId.AOEFreeze:
+            case Business.PlayerSkillId.AOEIgnoreDefence:
                 return true;
             default:
                 return false;
