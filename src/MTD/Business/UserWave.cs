@@ -94,16 +94,16 @@ namespace MTD.Business
                     var strInts = BanListStr.Split(',');
                     foreach(var strInt in strInts)
                     {
-                        int index = 0;
-                        // An entry that fails to parse leaves index at 0 and is dropped by the
+                        int towerId = 0;
+                        // An entry that fails to parse leaves towerId at 0 and is dropped by the
                         // check below.
-                        int.TryParse(strInt, out index);
+                        int.TryParse(strInt, out towerId);
 
                         // Only positive values are kept, so zero, negative and unparsable entries
                         // never enter the list.
-                        if(index > 0)
+                        if(towerId > 0)
                         {
-                            _banList.Add(index);
+                            _banList.Add(towerId);
                         }
                     }
                 }
