@@ -372,12 +372,12 @@ namespace MTD.Views
                 // row 2, and 13-16 is row 3. Dividing by 4 and stepping back one on exact
                 // multiples maps each index to its row. For example, i=5 gives 5/4=1, so row 1;
                 // i=8 gives 8/4=2, and since 8%4==0 the row becomes 1. Both cover j=5..8.
-                int _slot = i / 4;
+                int _row = i / 4;
                 if (i % 4 == 0)
-                    _slot--;
+                    _row--;
 
                 List<Transform> _list = new List<Transform>();
-                for (int j = 1 + _slot * 4; j <= (_slot + 1) * 4; j++)
+                for (int j = 1 + _row * 4; j <= (_row + 1) * 4; j++)
                 {
                     if (enemyWave.EnemyType == "Small" || enemyWave.EnemyType == "SmallExplode")
                     {
