@@ -233,7 +233,7 @@ namespace MTD.Views
 		/// <summary>
 		/// An attack on the obstacle in the way, on the attack clip's "attack" event.
 		/// </summary>
-		public void UserEnemyAttack()
+		public void UseEnemyAttack()
 		{
 			if (_targetObstacle != null && !_targetObstacle.IsDead())
 			{
@@ -278,7 +278,7 @@ namespace MTD.Views
 			switch (eventName)
 			{
 				case "attack":
-					UserEnemyAttack();
+					UseEnemyAttack();
 					break;
 				case "explode":
 					Explode();

@@ -32,7 +32,7 @@ namespace MTD.Views
 			switch (eventName)
 			{
 				case "attack":
-					UserEnemyAttack();
+					UseEnemyAttack();
 					break;
 				case "explode":
 					Explode();
