@@ -27,7 +27,7 @@ namespace MTD.Views
 			_targetWaypoint = ViewManager.MapView.GetNextWaypoint(EnemyWave, _currentWaypoint, ref _goDown);
 		}
 
-		protected virtual void PlayerSkillAttackAnimation()
+		protected virtual void PlaySkillAttackAnimation()
 		{
 			EnemyAnimator.PlayAnimation("SkillAttack");
 			EnemyAnimator.AppendAnimation("Idle", true);
@@ -51,7 +51,7 @@ namespace MTD.Views
 					// it fires as soon as one exists.
 					if (!UserService.IsTargetEnemySkill(ActiveEnemySkill.EnemySkillType) || _targetTowerView != null)
 					{
-						PlayerSkillAttackAnimation();
+						PlaySkillAttackAnimation();
 						_enemySkillCooldown = 1.0f / ActiveEnemySkill.StandbySpeed;
 						return true;
 					}

@@ -71,7 +71,7 @@ namespace MTD.Views
             return base.UpdateActiveEnemySkill();
         }
 
-        protected override void PlayerSkillAttackAnimation()
+        protected override void PlaySkillAttackAnimation()
         {
             EnemyAnimator.PlayAnimation(StaticEnemyAnimationType.AttackFrozen);
             EnemyAnimator.AppendAnimation("Idle", true);

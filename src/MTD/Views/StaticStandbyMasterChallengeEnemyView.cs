@@ -39,7 +39,7 @@ namespace MTD.Views
 
 		#region override method
 
-		protected override void PlayerSkillAttackAnimation()
+		protected override void PlaySkillAttackAnimation()
 		{
 			((SkeletonAnimator)EnemyAnimator).PlayAnimation("CastSpell", false);
 			EnemyAnimator.AppendAnimation("Idle", true);
