@@ -41,7 +41,7 @@ namespace MTD.Views
 
 		protected override void PlaySkillAttackAnimation()
 		{
-			((SkeletonAnimator)EnemyAnimator).PlayAnimation("CastSpell", false);
+			EnemyAnimator.PlayAnimation("CastSpell", false);
 			EnemyAnimator.AppendAnimation("Idle", true);
 		}
 
