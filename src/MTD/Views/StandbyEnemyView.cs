@@ -103,11 +103,10 @@ namespace MTD.Views
 								return;
 							}
 
-							// Weighted pick: with weights 1 and 3 and value 0.5, currentWeight is
+							// Weighted pick: with weights 1 and 3 and Random.value 0.5, currentWeight is
 							// 2, skips the first (2 > 1), leaving 1, and picks the second.
 							var totalWeight = SummonEnemyWaveList.Sum(x => x.SummonWeight);
-							var value = Random.value;
-							var currentWeight = value * totalWeight;
+							var currentWeight = Random.value * totalWeight;
 
 							EnemyWave summonEnemyWave = null;
 							foreach (var enemyWave in SummonEnemyWaveList)
