@@ -27,7 +27,7 @@ namespace MTD.Views
 			_targetWaypoint = ViewManager.MapView.GetNextWaypoint(EnemyWave, _currentWaypoint, ref _goDown);
 		}
 
-		protected virtual void PlayerSkillAttackAnimation()
+		protected virtual void PlaySkillAttackAnimation()
 		{
 			EnemyAnimator.PlayAnimation("SkillAttack");
 			EnemyAnimator.AppendAnimation("Idle", true);
@@ -51,7 +51,7 @@ namespace MTD.Views
 					// it fires as soon as one exists.
 					if (!UserService.IsTargetEnemySkill(ActiveEnemySkill.EnemySkillType) || _targetTowerView != null)
 					{
-						PlayerSkillAttackAnimation();
+						PlaySkillAttackAnimation();
 						_enemySkillCooldown = 1.0f / ActiveEnemySkill.StandbySpeed;
 						return true;
 					}
@@ -103,11 +103,10 @@ namespace MTD.Views
 								return;
 							}
 
-							// Weighted pick: with weights 1 and 3 and value 0.5, currentWeight is
+							// Weighted pick: with weights 1 and 3 and Random.value 0.5, currentWeight is
 							// 2, skips the first (2 > 1), leaving 1, and picks the second.
 							var totalWeight = SummonEnemyWaveList.Sum(x => x.SummonWeight);
-							var value = Random.value;
-							var currentWeight = value * totalWeight;
+							var currentWeight = Random.value * totalWeight;
 
 							EnemyWave summonEnemyWave = null;
 							foreach (var enemyWave in SummonEnemyWaveList)
