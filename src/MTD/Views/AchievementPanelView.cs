@@ -62,9 +62,9 @@ namespace MTD.Views
             GameObject achievementView = GameObject.Instantiate(AchievementElementPrefab) as GameObject;
             achievementView.transform.SetParent(AchievementElementGrid.transform);
             achievementView.transform.localScale = Vector3.one;
-            AchievementElementView soldierElementView = achievementView.GetComponent<AchievementElementView>();
-            soldierElementView.Init(userAchievement);
-            return soldierElementView;
+            AchievementElementView achievementElementView = achievementView.GetComponent<AchievementElementView>();
+            achievementElementView.Init(userAchievement);
+            return achievementElementView;
         }
 
         public override void Close()

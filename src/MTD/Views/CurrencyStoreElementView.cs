@@ -38,18 +38,18 @@ namespace MTD.Views
 						// Each product can have its own glitter prefab, named by product id, with
 						// Glitter101 as the fallback. The effect of an earlier Init is destroyed
 						// first, so a reused card keeps one.
-						GameObject glitterObj = Resources.Load("Views/UI/StoreProduct/Glitter" + StoreProduct.StoreProductId.ToString()) as GameObject;
+						GameObject glitterPrefab = Resources.Load("Views/UI/StoreProduct/Glitter" + StoreProduct.StoreProductId.ToString()) as GameObject;
 
-						if (glitterObj == null)
+						if (glitterPrefab == null)
           {
-          	glitterObj = Resources.Load("Views/UI/StoreProduct/Glitter101") as GameObject;
+          	glitterPrefab = Resources.Load("Views/UI/StoreProduct/Glitter101") as GameObject;
           }
 
           if (_glitterObject != null)
           {
           	Destroy(_glitterObject);
           }
-          GameObject glitterObject = Instantiate(glitterObj);
+          GameObject glitterObject = Instantiate(glitterPrefab);
           _glitterObject = glitterObject;
           // Without the zeroed position and unit scale, the effect would keep the offset and scale
           // it had under its old parent.

@@ -92,9 +92,9 @@ namespace MTD.Views
                     var inviteInfo = UserService.GetUserFriendInvite(i);
                     if (inviteInfo != null && inviteInfo.FriendInvite != null)
                     {
-                        var obj = Instantiate(FBInviteFriendElementPrefab);
-                        obj.transform.SetParent(GridLayout.transform, false);
-                        var element = obj.GetComponent<FBInviteFriendElementView>();
+                        var elementObject = Instantiate(FBInviteFriendElementPrefab);
+                        elementObject.transform.SetParent(GridLayout.transform, false);
+                        var element = elementObject.GetComponent<FBInviteFriendElementView>();
                         element.Init(inviteInfo, FacebookService.AcceptedInviteCount, ClaimCB);
                         ElementList.Add(element);
 

@@ -17,17 +17,17 @@ namespace MTD.Views
         public override void Init()
         {
             base.Init();
-            var userMap = UserService.GetMap(UserService.UserData.CurrentMapId);
+            var map = UserService.GetMap(UserService.UserData.CurrentMapId);
             DamageText.text = $"{UserService.GetUIText("DamageText")}: {Converters.ShortDamageNumber(UserService.UserData.TotalDamage)}";
-            RankText.text = $"{UserService.GetUIText("RankText")} {UserService.GetRank(userMap.MapLevel, UserService.UserData.TotalDamage)}";
-            var award = UserService.GetRankReward(userMap.MapLevel, UserService.UserData.TotalDamage);
+            RankText.text = $"{UserService.GetUIText("RankText")} {UserService.GetRank(map.MapLevel, UserService.UserData.TotalDamage)}";
+            var award = UserService.GetRankReward(map.MapLevel, UserService.UserData.TotalDamage);
             RewardValueText.text = $"+{award}";
 
             // A logged-in player's new best goes to its board, as the log-in branch submits it.
-            var maxDamage = userMap.MapLevel == "Hard" ? UserService.UserData.ElementHardMaxDamage : UserService.UserData.ElementNormalMaxDamage;
+            var maxDamage = map.MapLevel == "Hard" ? UserService.UserData.ElementHardMaxDamage : UserService.UserData.ElementNormalMaxDamage;
             if (FacebookService.IsLoggedIn && maxDamage == UserService.UserData.TotalDamage)
             {
-                FacebookService.SubmitScore(userMap.MapLevel == "Hard" ? 2 : 1, maxDamage);
+                FacebookService.SubmitScore(map.MapLevel == "Hard" ? 2 : 1, maxDamage);
             }
         }
 
@@ -50,15 +50,15 @@ namespace MTD.Views
                 {
                     if (FacebookService.IsLoggedIn)
                     {
-                        var userMap = UserService.GetMap(UserService.UserData.CurrentMapId);
+                        var map = UserService.GetMap(UserService.UserData.CurrentMapId);
 
                         // Only Element maps submit a score; Hard uses board 2, every other level
                         // board 1.
-                        if (userMap.MapType == "Element")
+                        if (map.MapType == "Element")
                         {
                             var mode = 0;
 
-                            if(userMap.MapLevel == "Hard")
+                            if(map.MapLevel == "Hard")
                             {
                                 mode = 2;
                             }

@@ -25,22 +25,22 @@ namespace MTD.Views
             var bonusAmount = 0;
             // Expects "wave_loot_bonus", e.g. "120_30_15" gives a final of 165; missing or
             // unparsable parts count as 0 and extra parts are ignored.
-            var buf = UserService.UserData.MasterChallengeResult.Split((new char[] { '_' }));
+            var resultParts = UserService.UserData.MasterChallengeResult.Split((new char[] { '_' }));
 
-            for (var i = 0; i < buf.Length; i++)
+            for (var i = 0; i < resultParts.Length; i++)
             {
                 switch(i)
                 {
                     case 0:
-                        int.TryParse(buf[i], out completeWaveAmount);
+                        int.TryParse(resultParts[i], out completeWaveAmount);
                         break;
 
                     case 1:
-                        int.TryParse(buf[i], out lootAmount);
+                        int.TryParse(resultParts[i], out lootAmount);
                         break;
 
                     case 2:
-                        int.TryParse(buf[i], out bonusAmount);
+                        int.TryParse(resultParts[i], out bonusAmount);
                         break;
                 }
             }

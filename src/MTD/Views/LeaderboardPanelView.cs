@@ -90,13 +90,13 @@ namespace MTD.Views
             }
         }
 
-        public void Init(Business.Map m)
+        public void Init(Business.Map map)
         {
             ViewManager.ShowLoadingText(true);
-            string levelTextKey = (m.MapLevel == "Normal") ? "NormalMapText" : "HardMapText";
-            TitleText.text = string.Format("{0} : {1}", UserService.GetEnemyText("Name", m.BossEnemyId), UserService.GetUIText(levelTextKey));
+            string levelTextKey = (map.MapLevel == "Normal") ? "NormalMapText" : "HardMapText";
+            TitleText.text = string.Format("{0} : {1}", UserService.GetEnemyText("Name", map.BossEnemyId), UserService.GetUIText(levelTextKey));
             // Rank type 1 is used for Normal maps and 2 for every other level.
-            int rankType = m.MapLevel == "Normal" ? 1 : 2;
+            int rankType = map.MapLevel == "Normal" ? 1 : 2;
             FacebookService.GetRank(rankType, delegate (bool success, List<Melsatra.SocialPlatformService.FacebookService.FBRankInfo> topList, List<Melsatra.SocialPlatformService.FacebookService.FBRankInfo> userList, int currentRank)
             {
                 ViewManager.ShowLoadingText(false);
