@@ -79,8 +79,7 @@ namespace MTD.Views
                         FacebookService.IsFoundSave = false;
                         // The running game is shut down before the database is overwritten, and
                         // the scene reload then starts from the restored data.
-                        var comp = GameObject.Find("ProjectRoot").GetComponent<ProjectRoot>();
-                        comp.QuitGame();
+                        GameObject.Find("ProjectRoot").GetComponent<ProjectRoot>().QuitGame();
                         CommonCloud.RestoreDatabaseFromCloud(_data.Data);
                         SceneManager.LoadScene("MainScene");
                     }

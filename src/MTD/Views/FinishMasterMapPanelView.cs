@@ -63,8 +63,7 @@ namespace MTD.Views
         private void OnUpdateEnergy()
         {
             var maxEnergy = UserService.GetGeneralConfig("MaximumEnergyCount");
-            var value = string.Format("{0}/{1}", UserService.UserData.UserEnergy, maxEnergy);
-            TextEnergy.text = value;
+            TextEnergy.text = string.Format("{0}/{1}", UserService.UserData.UserEnergy, maxEnergy);
         }
 
         public void OnBtnTryAgainClick()

@@ -103,8 +103,7 @@ namespace MTD.Views
 
         private void OnUpdateEnergy()
         {
-            string finalScore = string.Format("{0}/{1}", UserService.UserData.UserEnergy, UserService.GetGeneralConfig("MaximumEnergyCount"));
-            TextEnergy.text = finalScore;
+            TextEnergy.text = string.Format("{0}/{1}", UserService.UserData.UserEnergy, UserService.GetGeneralConfig("MaximumEnergyCount"));
         }
 
         public void OnBtnTryAgainClick()
