@@ -59,7 +59,7 @@ namespace MTD.Views
 
         public AchievementElementView CreateElementView(UserAchievement userAchievement)
         {
-            GameObject achievementView = GameObject.Instantiate(AchievementElementPrefab) as GameObject;
+            GameObject achievementView = GameObject.Instantiate(AchievementElementPrefab);
             achievementView.transform.SetParent(AchievementElementGrid.transform);
             achievementView.transform.localScale = Vector3.one;
             AchievementElementView achievementElementView = achievementView.GetComponent<AchievementElementView>();

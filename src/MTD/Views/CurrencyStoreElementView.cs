@@ -96,7 +96,7 @@ namespace MTD.Views
 						  case "PowerStone":
 						  case "EvoGem":
 						  {
-						  	  StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", (int.Parse (StoreProduct.StoreProductId.ToString ())));
+						  	  StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", StoreProduct.StoreProductId);
 							  	  CurrencyIcon.sprite = ViewManager.UIAtlas.GetSprite(
 																															MTD.Business.CurrencyIcon.GetIconName(StoreProduct.ProductType));
 									CurrencyText.text = Converters.ShortenNumberText((long)StoreProduct.Amount);
@@ -105,7 +105,7 @@ namespace MTD.Views
 						  }
 						  case "Stone":
 						  {
-									StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", (int.Parse (StoreProduct.StoreProductId.ToString ())));
+									StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", StoreProduct.StoreProductId);
 										// Stone packs follow the current server event. The icon
 										// comes from that event tower's group, and the product is
 										// tagged with the event id so the purchase path credits

@@ -66,7 +66,7 @@ namespace MTD.Views
             }
             else
             {
-                GameObject go = Instantiate(LeaderboardElementViewPerfab) as GameObject;
+                GameObject go = Instantiate(LeaderboardElementViewPerfab);
                 return go.GetComponent<LeaderboardElementView>();
             }
         }
