@@ -59,12 +59,12 @@ namespace MTD.Views
 
         public AchievementElementView CreateElementView(UserAchievement userAchievement)
         {
-            GameObject achievementView = GameObject.Instantiate(AchievementElementPrefab) as GameObject;
+            GameObject achievementView = GameObject.Instantiate(AchievementElementPrefab);
             achievementView.transform.SetParent(AchievementElementGrid.transform);
             achievementView.transform.localScale = Vector3.one;
-            AchievementElementView soldierElementView = achievementView.GetComponent<AchievementElementView>();
-            soldierElementView.Init(userAchievement);
-            return soldierElementView;
+            AchievementElementView achievementElementView = achievementView.GetComponent<AchievementElementView>();
+            achievementElementView.Init(userAchievement);
+            return achievementElementView;
         }
 
         public override void Close()

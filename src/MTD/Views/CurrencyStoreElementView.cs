@@ -38,18 +38,18 @@ namespace MTD.Views
 						// Each product can have its own glitter prefab, named by product id, with
 						// Glitter101 as the fallback. The effect of an earlier Init is destroyed
 						// first, so a reused card keeps one.
-						GameObject glitterObj = Resources.Load("Views/UI/StoreProduct/Glitter" + StoreProduct.StoreProductId.ToString()) as GameObject;
+						GameObject glitterPrefab = Resources.Load("Views/UI/StoreProduct/Glitter" + StoreProduct.StoreProductId.ToString()) as GameObject;
 
-						if (glitterObj == null)
+						if (glitterPrefab == null)
           {
-          	glitterObj = Resources.Load("Views/UI/StoreProduct/Glitter101") as GameObject;
+          	glitterPrefab = Resources.Load("Views/UI/StoreProduct/Glitter101") as GameObject;
           }
 
           if (_glitterObject != null)
           {
           	Destroy(_glitterObject);
           }
-          GameObject glitterObject = Instantiate(glitterObj);
+          GameObject glitterObject = Instantiate(glitterPrefab);
           _glitterObject = glitterObject;
           // Without the zeroed position and unit scale, the effect would keep the offset and scale
           // it had under its old parent.
@@ -96,7 +96,7 @@ namespace MTD.Views
 						  case "PowerStone":
 						  case "EvoGem":
 						  {
-						  	  StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", (int.Parse (StoreProduct.StoreProductId.ToString ())));
+						  	  StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", StoreProduct.StoreProductId);
 							  	  CurrencyIcon.sprite = ViewManager.UIAtlas.GetSprite(
 																															MTD.Business.CurrencyIcon.GetIconName(StoreProduct.ProductType));
 									CurrencyText.text = Converters.ShortenNumberText((long)StoreProduct.Amount);
@@ -105,7 +105,7 @@ namespace MTD.Views
 						  }
 						  case "Stone":
 						  {
-									StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", (int.Parse (StoreProduct.StoreProductId.ToString ())));
+									StoreProductNameText.text = UserService.GetOtherText ("StoreProductName", StoreProduct.StoreProductId);
 										// Stone packs follow the current server event. The icon
 										// comes from that event tower's group, and the product is
 										// tagged with the event id so the purchase path credits
