@@ -44,7 +44,7 @@ namespace MTD.Views
 
         private bool _isEventStarted;
         private long _lastEventRemainTime;
-        private UserTowerGroup _userGroupTower;
+        private UserTowerGroup _userTowerGroup;
         private bool _isSummoning = false;
 
         /// <summary>
@@ -68,14 +68,14 @@ namespace MTD.Views
         public void Init(Action cb = null)
         {
             _cb = cb;
-            _userGroupTower = UserService.GetUserTowerGroupByTowerId(ServerEventService.TowerId);
-            ImageUnknownTower.sprite = ImageKnownTower.sprite = ViewManager.GetTowerRawSprite(_userGroupTower);
-            ImageUltraStone1.sprite = ImageUltraStone2.sprite = ViewManager.UIAtlas.GetSprite(_userGroupTower.UltraStoneSpriteName);
-            UnknownTowerContainer.gameObject.SetActive(!_userGroupTower.IsOwned);
-            OwnedTowerContainer.gameObject.SetActive(_userGroupTower.IsOwned);
-            if (_userGroupTower.IsOwned)
+            _userTowerGroup = UserService.GetUserTowerGroupByTowerId(ServerEventService.TowerId);
+            ImageUnknownTower.sprite = ImageKnownTower.sprite = ViewManager.GetTowerRawSprite(_userTowerGroup);
+            ImageUltraStone1.sprite = ImageUltraStone2.sprite = ViewManager.UIAtlas.GetSprite(_userTowerGroup.UltraStoneSpriteName);
+            UnknownTowerContainer.gameObject.SetActive(!_userTowerGroup.IsOwned);
+            OwnedTowerContainer.gameObject.SetActive(_userTowerGroup.IsOwned);
+            if (_userTowerGroup.IsOwned)
             {
-                ViewManager.UpdateGachaLevelStarList(_userGroupTower.GachaLevel, ImageStars);
+                ViewManager.UpdateGachaLevelStarList(_userTowerGroup.GachaLevel, ImageStars);
             }
             // The waiting container shows the time until the start; the started container shows
             // the time until the end.
@@ -83,7 +83,7 @@ namespace MTD.Views
             _lastEventRemainTime = ServerEventService.GetEventRemainTime();
             SpStartedContainer.gameObject.SetActive(_isEventStarted);
             SpWaitingContainer.gameObject.SetActive(!_isEventStarted);
-            BtnSummon.gameObject.SetActive(_isEventStarted && _userGroupTower.HasNextGachaLevel);
+            BtnSummon.gameObject.SetActive(_isEventStarted && _userTowerGroup.HasNextGachaLevel);
             // Exactly one of Summon and Okay is visible; Okay takes over when the event has not
             // started or the tower has no next gacha level.
             BtnOkay.gameObject.SetActive(!BtnSummon.gameObject.activeSelf);
@@ -91,8 +91,8 @@ namespace MTD.Views
             UpdateRemainTime();
             // Refreshes the cost and the stone count whenever UltraCurrency changes, for example
             // after a purchase from the currency store.
-            AddDisposable(PropertyWeakSubscription.Subscribe(_userGroupTower,
-                () => _userGroupTower.UltraCurrency,
+            AddDisposable(PropertyWeakSubscription.Subscribe(_userTowerGroup,
+                () => _userTowerGroup.UltraCurrency,
                 UpdateSummonAmountAndRemain));
             RestartAnimation();
             RefreshLanguage();
@@ -100,11 +100,11 @@ namespace MTD.Views
 
         private void UpdateSummonAmountAndRemain()
         {
-            if (_userGroupTower.HasNextGachaLevel)
+            if (_userTowerGroup.HasNextGachaLevel)
             {
-                SummonAmountText.text = _userGroupTower.NextPieceCount.ToString();
+                SummonAmountText.text = _userTowerGroup.NextPieceCount.ToString();
             }
-            UltraStoneValueText.text = string.Format(UserService.GetUIText("UltraStoneValueText"), _userGroupTower.UltraCurrency);
+            UltraStoneValueText.text = string.Format(UserService.GetUIText("UltraStoneValueText"), _userTowerGroup.UltraCurrency);
         }
 
         private void UpdateRemainTime()
@@ -134,7 +134,7 @@ namespace MTD.Views
                     _isEventStarted = true;
                     SpStartedContainer.gameObject.SetActive(_isEventStarted);
                     SpWaitingContainer.gameObject.SetActive(!_isEventStarted);
-                    BtnSummon.gameObject.SetActive(_isEventStarted && _userGroupTower.HasNextGachaLevel);
+                    BtnSummon.gameObject.SetActive(_isEventStarted && _userTowerGroup.HasNextGachaLevel);
                     BtnOkay.gameObject.SetActive(!BtnSummon.gameObject.activeSelf);
                 }
                 _lastEventRemainTime = ServerEventService.GetEventRemainTime();
@@ -169,9 +169,9 @@ namespace MTD.Views
             {
                 // The callback is cleared before it is invoked, so a Close triggered from inside
                 // it does not run it twice.
-                var __cb = _cb;
+                var cb = _cb;
                 _cb = null;
-                __cb();
+                cb();
             }
         }
 
@@ -186,15 +186,15 @@ namespace MTD.Views
             // Reset here so a click with too few stones cannot leave the flag set and block the
             // auto-close in Update.
             _isSummoning = false;
-            if (_userGroupTower.UltraCurrency < _userGroupTower.NextPieceCount)
+            if (_userTowerGroup.UltraCurrency < _userTowerGroup.NextPieceCount)
             {
                 ViewManager.CurrencyStorePanelView.Show(true);
-                ViewManager.CurrencyStorePanelView.Init("Stone", _userGroupTower.NextPieceCount);
+                ViewManager.CurrencyStorePanelView.Init("Stone", _userTowerGroup.NextPieceCount);
             }
             else
             {
                 _isSummoning = true;
-                var result = UserService.GachaTowerPiece("Stone", _userGroupTower.NextPieceCount, "Ultra", _userGroupTower.CurrentUserTower.TowerId);
+                var result = UserService.GachaTowerPiece("Stone", _userTowerGroup.NextPieceCount, "Ultra", _userTowerGroup.CurrentUserTower.TowerId);
                 // The event id is padded to two digits, so event 7 is tracked as "eventsummon_07".
                 var eventName = string.Format("eventsummon_{0:00}", ServerEventService.EventId);
                 TrackEventService.TrackEvent(eventName);
@@ -206,14 +206,14 @@ namespace MTD.Views
                     // unknown.
                     if (UnknownTowerContainer.gameObject.activeSelf)
                     {
-                        UnknownTowerContainer.gameObject.SetActive(!_userGroupTower.IsOwned);
-                        OwnedTowerContainer.gameObject.SetActive(_userGroupTower.IsOwned);
+                        UnknownTowerContainer.gameObject.SetActive(!_userTowerGroup.IsOwned);
+                        OwnedTowerContainer.gameObject.SetActive(_userTowerGroup.IsOwned);
                     }
-                    ImageUnknownTower.sprite = ImageKnownTower.sprite = ViewManager.GetTowerRawSprite(_userGroupTower);
-                    ViewManager.UpdateGachaLevelStarList(_userGroupTower.GachaLevel, ImageStars);
+                    ImageUnknownTower.sprite = ImageKnownTower.sprite = ViewManager.GetTowerRawSprite(_userTowerGroup);
+                    ViewManager.UpdateGachaLevelStarList(_userTowerGroup.GachaLevel, ImageStars);
                     UpdateSummonAmountAndRemain();
 
-                    if (!_userGroupTower.HasNextGachaLevel)
+                    if (!_userTowerGroup.HasNextGachaLevel)
                     {
                         BtnSummon.gameObject.SetActive(false);
                         BtnOkay.gameObject.SetActive(true);
@@ -236,7 +236,7 @@ namespace MTD.Views
             // Incremental loops add 90 degrees every 2 seconds, a steady 45 degrees per second;
             // SetUpdate(true) keeps it running while the game is paused.
             TweenerList.Add(ImageGlow.transform.DORotate(new Vector3(0.0f, 0.0f, 90.0f), 2.0f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental).SetUpdate(true));
-            if (!_userGroupTower.IsOwned)
+            if (!_userTowerGroup.IsOwned)
             {
                 for (int i = 0; i < ImageUnknownGlitter.Length; i++)
                 {
@@ -259,7 +259,7 @@ namespace MTD.Views
         public void OnBtnMonsterDetailClick()
         {
             ViewManager.TowerDetailPanelView.Show(true);
-            ViewManager.TowerDetailPanelView.Init(_userGroupTower, true, true);
+            ViewManager.TowerDetailPanelView.Init(_userTowerGroup, true, true);
         }
 
         public void OnBtnOkayClick()
