@@ -98,9 +98,9 @@ namespace MTD.Views
                 UserService.CheckFinishTutorial("Wave3OrbButton");
                 UserService.CheckStartTutorial("Wave3Gacha");
             }
-            foreach (var p in ParticleAnimationList)
+            foreach (var particle in ParticleAnimationList)
             {
-                p.gameObject.SetActive(showPanelContainer);
+                particle.gameObject.SetActive(showPanelContainer);
             }
 
             // Grid tiles are created only on the first Init. Later calls reuse them and rebind
@@ -117,11 +117,11 @@ namespace MTD.Views
                         var go = GameObject.Instantiate<GameObject>(EvolveElementPrefab);
                         go.transform.SetParent(Grid.transform);
                         go.transform.localScale = Vector3.one;
-                        var ev = go.GetComponent<TowerGachaEvolveElementView>();
+                        var elementView = go.GetComponent<TowerGachaEvolveElementView>();
 
-                        ev.Init(utg, ElementSelected);
+                        elementView.Init(utg, ElementSelected);
 
-                        ElementList.Add(ev);
+                        ElementList.Add(elementView);
 
                     }
                 }
@@ -156,31 +156,31 @@ namespace MTD.Views
                     normalList.Add(utg);
                 }
             }
-            var eS = evolvingList.OrderBy(x => x.TowerGroupId);
-            var nS = normalList.OrderBy(x => x.TowerGroupId);
-            var fS = finishList.OrderBy(x => x.TowerGroupId);
+            var sortedEvolvingList = evolvingList.OrderBy(x => x.TowerGroupId);
+            var sortedNormalList = normalList.OrderBy(x => x.TowerGroupId);
+            var sortedFinishList = finishList.OrderBy(x => x.TowerGroupId);
 
             var result = new List<int>();
 
-            if (eS != null && eS.Count() > 0)
+            if (sortedEvolvingList != null && sortedEvolvingList.Count() > 0)
             {
-                foreach (UserTowerGroup item in eS)
+                foreach (UserTowerGroup item in sortedEvolvingList)
                 {
                     result.Add(item.TowerGroupId);
                 }
             }
 
-            if (nS != null && nS.Count() > 0)
+            if (sortedNormalList != null && sortedNormalList.Count() > 0)
             {
-                foreach (UserTowerGroup item in nS)
+                foreach (UserTowerGroup item in sortedNormalList)
                 {
                     result.Add(item.TowerGroupId);
                 }
             }
 
-            if (fS != null && fS.Count() > 0)
+            if (sortedFinishList != null && sortedFinishList.Count() > 0)
             {
-                foreach (UserTowerGroup item in fS)
+                foreach (UserTowerGroup item in sortedFinishList)
                 {
                     result.Add(item.TowerGroupId);
                 }
@@ -209,33 +209,33 @@ namespace MTD.Views
         /// </summary>
         public class TowerGroupComparer : IComparer<int>
         {
-            public int Compare(int towerIdA, int towerIdB)
+            public int Compare(int groupIdA, int groupIdB)
             {
                 IUserService userService;
                 Melsatra.SC.TryResolve<IUserService>(out userService);
-                var ca = userService.GetUserTowerGroup(towerIdA);
-                var cb = userService.GetUserTowerGroup(towerIdB);
-                if (ca.HaveEvolution && !cb.HaveEvolution)
+                var groupA = userService.GetUserTowerGroup(groupIdA);
+                var groupB = userService.GetUserTowerGroup(groupIdB);
+                if (groupA.HaveEvolution && !groupB.HaveEvolution)
                 {
                     return -1;
                 }
-                if (cb.HaveEvolution && !ca.HaveEvolution)
+                if (groupB.HaveEvolution && !groupA.HaveEvolution)
                 {
                     return 1;
                 }
-                if (userService.CanEvolve(ca) && !userService.CanEvolve(cb))
+                if (userService.CanEvolve(groupA) && !userService.CanEvolve(groupB))
                 {
                     return -1;
                 }
-                if (userService.CanEvolve(cb) && !userService.CanEvolve(ca))
+                if (userService.CanEvolve(groupB) && !userService.CanEvolve(groupA))
                 {
                     return 1;
                 }
-                if (towerIdA > towerIdB)
+                if (groupIdA > groupIdB)
                 {
                     return 1;
                 }
-                if (towerIdA < towerIdB)
+                if (groupIdA < groupIdB)
                 {
                     return -1;
                 }
@@ -243,10 +243,10 @@ namespace MTD.Views
             }
         }
 
-        private void ElementSelected(TowerGachaEvolveElementView ev)
+        private void ElementSelected(TowerGachaEvolveElementView elementView)
         {
             ViewManager.TowerDetailPanelView.Show();
-            ViewManager.TowerDetailPanelView.Init(ev.UserTowerGroup, false);
+            ViewManager.TowerDetailPanelView.Init(elementView.UserTowerGroup, false);
         }
 
         /// <summary>
@@ -264,9 +264,9 @@ namespace MTD.Views
                     PanelContainer.gameObject.SetActive(false);
                 });
                 CloseButton.DOFade(0, 0.2f).SetUpdate(true);
-                foreach (var p in ParticleAnimationList)
+                foreach (var particle in ParticleAnimationList)
                 {
-                    p.gameObject.SetActive(false);
+                    particle.gameObject.SetActive(false);
                 }
             }
             else
@@ -278,9 +278,9 @@ namespace MTD.Views
                 {
                     _isGachaing = false;
                 });
-                foreach (var p in ParticleAnimationList)
+                foreach (var particle in ParticleAnimationList)
                 {
-                    p.gameObject.SetActive(true);
+                    particle.gameObject.SetActive(true);
                 }
             }
         }
