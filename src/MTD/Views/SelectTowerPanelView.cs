@@ -34,19 +34,19 @@ namespace MTD.Views
             // order on each open.
             foreach (var userTowerGroup in UserService.UserTowerGroupDictionary.Values.OrderBy(x=> CommonUIFunction.SortByRarity(x.Rarity)))
             {
-                var towerView = List.FirstOrDefault(x => x.CurrentTowerId == userTowerGroup.TowerId);
-                if (towerView == null)
+                var elementView = List.FirstOrDefault(x => x.CurrentTowerId == userTowerGroup.TowerId);
+                if (elementView == null)
                 {
-                    towerView = CreateElementView(userTowerGroup);
-                    List.Add(towerView);
+                    elementView = CreateElementView(userTowerGroup);
+                    List.Add(elementView);
                 }
                 else
                 {
                     // An existing row is rebound, so its state reflects the current slot and
                     // ownership.
-                    towerView.Init(userTowerGroup, userTowerGroup != TargetUserTowerSlot.UserTowerGroup, SelectUserTower);
+                    elementView.Init(userTowerGroup, userTowerGroup != TargetUserTowerSlot.UserTowerGroup, SelectUserTower);
                 }
-                towerView.transform.SetSiblingIndex(index);
+                elementView.transform.SetSiblingIndex(index);
                 index++;
             }
             var scrollContent = GetComponentInChildren<VerticalLayoutGroup>().GetComponent<RectTransform>();
@@ -77,9 +77,9 @@ namespace MTD.Views
             // reparenting can leave a non-unit scale.
             go.transform.SetParent(SelectTowerElementGrid.transform);
             go.transform.localScale = Vector3.one;
-            var towerView = go.GetComponent<SelectTowerElementView>();
-            towerView.Init(userTowerGroup, userTowerGroup != TargetUserTowerSlot.UserTowerGroup, SelectUserTower);
-            return towerView;
+            var elementView = go.GetComponent<SelectTowerElementView>();
+            elementView.Init(userTowerGroup, userTowerGroup != TargetUserTowerSlot.UserTowerGroup, SelectUserTower);
+            return elementView;
         }
 
         public override void Close()

@@ -143,8 +143,8 @@ namespace MTD.Views
 			ResetCurrencyButton.gameObject.SetActive (MTDApplicationDetails.CurrentDetails.EnableCheat);
 			ResetButton.gameObject.SetActive (MTDApplicationDetails.CurrentDetails.EnableCheat);
 
-			foreach (var o in this.CheatObjects) {
-				o.gameObject.SetActive (MTDApplicationDetails.CurrentDetails.EnableCheat);
+			foreach (var cheatObject in this.CheatObjects) {
+				cheatObject.gameObject.SetActive (MTDApplicationDetails.CurrentDetails.EnableCheat);
 			}
 
 			RefreshLanguage ();

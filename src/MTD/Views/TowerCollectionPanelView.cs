@@ -93,8 +93,8 @@ namespace MTD.Views
             }
 
             // This scrolls the list back to the top each time the panel opens.
-            var verticalLayoutGroupVal = base.GetComponentInChildren<VerticalLayoutGroup>().GetComponent<RectTransform>();
-            verticalLayoutGroupVal.anchoredPosition = new Vector2(verticalLayoutGroupVal.anchoredPosition.x, 0);
+            var scrollContent = base.GetComponentInChildren<VerticalLayoutGroup>().GetComponent<RectTransform>();
+            scrollContent.anchoredPosition = new Vector2(scrollContent.anchoredPosition.x, 0);
 
             this.UpdateTowerCountText();
             RefreshLanguage();
