@@ -103,8 +103,7 @@ namespace MTD.Views
 
             // First throws if no tower view holds this group's current tower, so the assignment
             // must already have a view.
-            var targetTowerView = ViewManager.TowerListView.TowerViewList.First(x => x.UserTower == userTowerGroup.CurrentUserTower);
-            targetTowerView.CheckOpenTowerInfo();
+            ViewManager.TowerListView.TowerViewList.First(x => x.UserTower == userTowerGroup.CurrentUserTower).CheckOpenTowerInfo();
             
             // Assigning moves the tutorial on to closing edit mode, for whichever wave's step is
             // active.

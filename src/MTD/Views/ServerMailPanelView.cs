@@ -102,8 +102,7 @@ namespace MTD.Views
 
             var go = Instantiate(ServerMailElementPrefab);
             go.transform.localScale = Vector3.one;
-            var newView = go.GetComponent<ServerMailElementView>();
-            return newView;
+            return go.GetComponent<ServerMailElementView>();
         }
 
         /// <summary>
@@ -176,8 +175,7 @@ namespace MTD.Views
                 case "tower":
                     // Gives RewardValue pieces as common towers; a fractional value is cut down by
                     // the int cast.
-                    var gachaList = UserService.GachaTowerPiece("Coin", 0, "Common", (int)mailRewardInfo.RewardValue);
-                    ViewManager.ShowGachaAnimation(gachaList, null);
+                    ViewManager.ShowGachaAnimation(UserService.GachaTowerPiece("Coin", 0, "Common", (int)mailRewardInfo.RewardValue), null);
                     break;
                 case "double_speed":
                     UserService.EnableGameSpeed();

@@ -196,8 +196,7 @@ namespace MTD.Views
                 _isSummoning = true;
                 var result = UserService.GachaTowerPiece("Stone", _userTowerGroup.NextPieceCount, "Ultra", _userTowerGroup.CurrentUserTower.TowerId);
                 // The event id is padded to two digits, so event 7 is tracked as "eventsummon_07".
-                var eventName = string.Format("eventsummon_{0:00}", ServerEventService.EventId);
-                TrackEventService.TrackEvent(eventName);
+                TrackEventService.TrackEvent(string.Format("eventsummon_{0:00}", ServerEventService.EventId));
                 ViewManager.ShowGachaAnimation(result, () =>
                 {
                     RestartAnimation();

@@ -108,8 +108,7 @@ namespace MTD.Views
             if (!_init)
             {
                 _init = true;
-                var sortedIdList = GetSortedEvolveTowerGroupIdList();
-                foreach (var item in sortedIdList)
+                foreach (var item in GetSortedEvolveTowerGroupIdList())
                 {
                     var utg = UserService.GetUserTowerGroup(item);
                     if (utg != null)
