@@ -48,7 +48,7 @@ namespace MTD.Views
             }
             // A new glitter is added on every Init, so calling Init twice on the same row stacks
             // glitters.
-            var glitter = Instantiate(glitterPrefab) as GameObject;
+            var glitter = Instantiate(glitterPrefab);
             glitter.GetComponent<RectTransform>().SetParent(ProductIcon.transform);
             glitter.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
             glitter.transform.localScale = Vector3.one;
