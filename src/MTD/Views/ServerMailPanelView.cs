@@ -173,8 +173,7 @@ namespace MTD.Views
                     ViewManager.EarnPanelView.Init("Gem", mailRewardInfo.RewardValue, false, null);
                     break;
                 case "tower":
-                    // Gives RewardValue pieces as common towers; a fractional value is cut down by
-                    // the int cast.
+                    // Gives a free piece of the tower whose id is RewardValue.
                     ViewManager.ShowGachaAnimation(UserService.GachaTowerPiece("Coin", 0, "Common", (int)mailRewardInfo.RewardValue), null);
                     break;
                 case "double_speed":
