@@ -151,7 +151,7 @@ namespace MTD.Services {
 
 			CheckFinishUpgradeSkillTutorial();
 
-			if (userPlayerSkill.PlayerSkillId == 18) {
+			if (userPlayerSkill.PlayerSkillId == PlayerSkillId.CoinObstacleLevelUp) {
 				RestoreObstacle();
 			}
 		}
@@ -162,7 +162,7 @@ namespace MTD.Services {
 
 		public void UseUserPlayerSkillByCurrency(UserPlayerSkill userPlayerSkill) {
 			if (userPlayerSkill != null) {
-				if (userPlayerSkill.PlayerSkillId == 19) {
+				if (userPlayerSkill.PlayerSkillId == PlayerSkillId.GemObstacleSummon) {
 					SpendCurrency(userPlayerSkill.CurrentPlayerSkillUpgrade.UpgradeCurrencyType, (long)userPlayerSkill.CurrentPlayerSkillUpgrade.Amount);
 					RestoreObstacle();
 				}
