@@ -212,7 +212,7 @@ namespace MTD.Services
 
         bool CanAssignUserTower();
 
-        void AssignTower(UserTowerGroup userTower, UserTowerSlot userTowerSlot);
+        void AssignTower(UserTowerGroup userTowerGroup, UserTowerSlot userTowerSlot);
 
         bool CanUpgradeAssignedTower();
 

@@ -918,13 +918,13 @@ namespace MTD.Services
 		/// <summary>
 		/// A group placed elsewhere leaves its old slot first, so a tower stands in one slot.
 		/// </summary>
-		public void AssignTower(UserTowerGroup userTower, UserTowerSlot userTowerSlot)
+		public void AssignTower(UserTowerGroup userTowerGroup, UserTowerSlot userTowerSlot)
 		{
-			foreach (var oldSlot in UserTowerSlotList.Where(x => x != userTowerSlot && x.UserTowerGroup == userTower).ToList())
+			foreach (var oldSlot in UserTowerSlotList.Where(x => x != userTowerSlot && x.UserTowerGroup == userTowerGroup).ToList())
 			{
 				RemoveTower(oldSlot);
 			}
-			userTowerSlot.AssignTowerGroup(userTower);
+			userTowerSlot.AssignTowerGroup(userTowerGroup);
 			UserTowerSlotDao.Save(userTowerSlot);
 		}
 
