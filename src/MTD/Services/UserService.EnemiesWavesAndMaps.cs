@@ -515,11 +515,11 @@ namespace MTD.Services
 		/// </summary>
 		void SettleMasterChallengeResult(int completedWaves)
 		{
-			var wave = GetMasterWaveReward(completedWaves);
+			var waveReward = GetMasterWaveReward(completedWaves);
 			var loot = UserData.TempMasterCoinForWave;
-			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", wave, loot, completedWaves);
+			UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", waveReward, loot, completedWaves);
 			UserData.TempMasterCoinForWave = 0;
-			UserData.UserMasterCoin += wave + loot + completedWaves;
+			UserData.UserMasterCoin += waveReward + loot + completedWaves;
 		}
 
 		long GetMasterWaveReward(int clearedWaves)

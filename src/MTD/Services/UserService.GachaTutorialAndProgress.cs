@@ -411,8 +411,8 @@ namespace MTD.Services
 					var towerGroup = availableTowerGroupList[i++];
 					if(banList.Count > 0)
 					{
-						var board = towerGroup.GetUserTowerByEvolutionLevel(1);
-						if(banList.Contains(board.TowerId))
+						var firstStageUserTower = towerGroup.GetUserTowerByEvolutionLevel(1);
+						if(banList.Contains(firstStageUserTower.TowerId))
 						{
 							continue;
 						}

@@ -470,11 +470,11 @@ namespace MTD.Services
 			UserData.ActionType = "WaveLose";
 			if (CurrentMapType == "MasterChallenge")
 			{
-				long wave = GetMasterWaveReward(UserData.CurrentWave - 1);
+				long waveReward = GetMasterWaveReward(UserData.CurrentWave - 1);
 				long loot = UserData.TempMasterCoinForWave;
-				UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", wave, loot, 0);
+				UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", waveReward, loot, 0);
 				UserData.TempMasterCoinForWave = 0;
-				UserData.UserMasterCoin += wave + loot;
+				UserData.UserMasterCoin += waveReward + loot;
 			}
 			UserDataDao.Save(UserData);
 			CommitUnitOfWork();
