@@ -98,12 +98,12 @@ namespace MTD.Services
 		/// </summary>
 		public bool CanSpawnEnemy()
 		{
-			Business.Event e = Event;
-			if (e == null)
+			Business.Event gameEvent = Event;
+			if (gameEvent == null)
 			{
 				return false;
 			}
-			UltraEnemyRate rate = UserService.GetUltraEnemyRate(e.EnemyRateType, UserService.UserData.CurrentMapId);
+			UltraEnemyRate rate = UserService.GetUltraEnemyRate(gameEvent.EnemyRateType, UserService.UserData.CurrentMapId);
 			return rate != null && UnityEngine.Random.value < rate.AppearChance;
 		}
 	}

@@ -5,7 +5,7 @@ namespace MTD.Services
 {
 	public class TapjoyService
 	{
-		string _temp = string.Empty;
+		string _lastEventName = string.Empty;
 		public TapjoyService()
 		{
 
@@ -27,8 +27,8 @@ namespace MTD.Services
 		public void TrackEvent(string eventName, int value, int value2)
 		{
 			// Pads each number to three digits, so "win", 7 and 12 give "win007_012".
-			_temp = eventName + value.ToString("D3");
-			_temp += "_" + value2.ToString("D3");
+			_lastEventName = eventName + value.ToString("D3");
+			_lastEventName += "_" + value2.ToString("D3");
 
 		}
 
@@ -39,7 +39,7 @@ namespace MTD.Services
 		public void TrackTutorialEvent (string eventName, int id, string tutorialName)
 		{
 			// Id is padded to two digits, so "tut", 3 and "intro" give "tut03_intro".
-			_temp = eventName + id.ToString ("D2") + "_" + tutorialName;
+			_lastEventName = eventName + id.ToString ("D2") + "_" + tutorialName;
 		}
 
 		public void HandleConnectSuccess ()

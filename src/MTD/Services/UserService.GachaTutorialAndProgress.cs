@@ -91,11 +91,11 @@ namespace MTD.Services
 					// as the player has not unlocked that tower yet.
 					if(item.Purchased == false && item.RemainTime > 0)
 					{
-						var userTower1 = GetUserTower(GetStoreProductBundle(item.StoreProductId).TowerId);
-						if (userTower1 != null && userTower1.GachaLevel == 0 && retainTowerSet.Contains(userTower1.Tower) == false)
+						var bundleUserTower = GetUserTower(GetStoreProductBundle(item.StoreProductId).TowerId);
+						if (bundleUserTower != null && bundleUserTower.GachaLevel == 0 && retainTowerSet.Contains(bundleUserTower.Tower) == false)
 						{
-							filteredTowerList.Remove(userTower1.Tower);
-							retainTowerSet.Add(userTower1.Tower);
+							filteredTowerList.Remove(bundleUserTower.Tower);
+							retainTowerSet.Add(bundleUserTower.Tower);
 						}
 					}
 				}
@@ -107,13 +107,13 @@ namespace MTD.Services
 				// still on offer.
 				if (bundle302 != null && bundle305 != null)
 				{
-					var userTower1 = GetUserTower(GetStoreProductBundle(bundle305.StoreProductId).TowerId);
-					if (userTower1 != null && retainTowerSet.Contains(userTower1.Tower))
+					var bundleUserTower = GetUserTower(GetStoreProductBundle(bundle305.StoreProductId).TowerId);
+					if (bundleUserTower != null && retainTowerSet.Contains(bundleUserTower.Tower))
 					{
 						if (bundle302.StoreProduct.BundleDuration > bundle302.RemainTime || bundle302.Purchased)
 						{
-							filteredTowerList.Add(userTower1.Tower);
-							retainTowerSet.Remove(userTower1.Tower);
+							filteredTowerList.Add(bundleUserTower.Tower);
+							retainTowerSet.Remove(bundleUserTower.Tower);
 						}
 					}
 				}
