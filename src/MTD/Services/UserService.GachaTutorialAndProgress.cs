@@ -664,8 +664,7 @@ namespace MTD.Services
 			
 			if (_finishUpgradeSkillTutorial == false)
 			{
-				var upgradeSkillTutorials = UserTutorialDict.Values.Where(x => x.TutorialName.Contains("UpgradeSkill"));
-				foreach (var item in upgradeSkillTutorials)
+				foreach (var item in UserTutorialDict.Values.Where(x => x.TutorialName.Contains("UpgradeSkill")))
 				{
 					if (item.ActionType != "Finished")
 					{
@@ -890,8 +889,7 @@ namespace MTD.Services
 				if (_wavePowerupsDictionary == null)
 				{
 					_wavePowerupsDictionary = new Dictionary<int, Dictionary<int, WavePowerups>>();
-					var wavePowerups = WavePowerupsDao.GetAll();
-					foreach (var item in wavePowerups)
+					foreach (var item in WavePowerupsDao.GetAll())
 					{
 						if (_wavePowerupsDictionary.ContainsKey(item.MapId) == false)
 						{

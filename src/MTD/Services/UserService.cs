@@ -40,8 +40,7 @@ namespace MTD.Services {
 				// Every read reloads all rows from the DAO and overwrites entries. Repeated reads
 				// cost a query but produce the same content. Writing to the key keeps duplicate
 				// levels from throwing, and the last row wins.
-				IEnumerable<FinalAttackDamage> finalAttackDamages = FinalAttackDamageDao.GetAll ();
-				foreach (var finalAttackDamage in finalAttackDamages) {
+				foreach (var finalAttackDamage in FinalAttackDamageDao.GetAll ()) {
 					_finalAttackDamageDictionary[finalAttackDamage.Level] = finalAttackDamage.Damage;
 
 					// Only rows with a positive IceSkillLevel fill the ice table, keyed by that
@@ -100,8 +99,7 @@ namespace MTD.Services {
 		public void InitUserPlayerSkill() {
 			// Only level 1 rows are used, so there is one UserPlayerSkill per skill that has a
 			// level 1 upgrade. Running this again adds no duplicates.
-			var skillUpgrades = PlayerSkillUpgradeList.Where (x => x.Level == 1);
-			foreach (PlayerSkillUpgrade skillUpgrade in skillUpgrades) {
+			foreach (PlayerSkillUpgrade skillUpgrade in PlayerSkillUpgradeList.Where (x => x.Level == 1)) {
 				UserPlayerSkill userPlayerSkill = GetUserPlayerSkill(skillUpgrade.PlayerSkillId);
 				if (userPlayerSkill == null) {
 					userPlayerSkill = new UserPlayerSkill() { 
