@@ -470,11 +470,11 @@ namespace MTD.Services
 			UserData.ActionType = "WaveLose";
 			if (CurrentMapType == "MasterChallenge")
 			{
-				long wave = GetMasterWaveReward(UserData.CurrentWave - 1);
+				long waveReward = GetMasterWaveReward(UserData.CurrentWave - 1);
 				long loot = UserData.TempMasterCoinForWave;
-				UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", wave, loot, 0);
+				UserData.MasterChallengeResult = string.Format("{0}_{1}_{2}", waveReward, loot, 0);
 				UserData.TempMasterCoinForWave = 0;
-				UserData.UserMasterCoin += wave + loot;
+				UserData.UserMasterCoin += waveReward + loot;
 			}
 			UserDataDao.Save(UserData);
 			CommitUnitOfWork();
@@ -918,13 +918,13 @@ namespace MTD.Services
 		/// <summary>
 		/// A group placed elsewhere leaves its old slot first, so a tower stands in one slot.
 		/// </summary>
-		public void AssignTower(UserTowerGroup userTower, UserTowerSlot userTowerSlot)
+		public void AssignTower(UserTowerGroup userTowerGroup, UserTowerSlot userTowerSlot)
 		{
-			foreach (var oldSlot in UserTowerSlotList.Where(x => x != userTowerSlot && x.UserTowerGroup == userTower).ToList())
+			foreach (var oldSlot in UserTowerSlotList.Where(x => x != userTowerSlot && x.UserTowerGroup == userTowerGroup).ToList())
 			{
 				RemoveTower(oldSlot);
 			}
-			userTowerSlot.AssignTowerGroup(userTower);
+			userTowerSlot.AssignTowerGroup(userTowerGroup);
 			UserTowerSlotDao.Save(userTowerSlot);
 		}
 

@@ -91,11 +91,11 @@ namespace MTD.Services
 					// as the player has not unlocked that tower yet.
 					if(item.Purchased == false && item.RemainTime > 0)
 					{
-						var userTower1 = GetUserTower(GetStoreProductBundle(item.StoreProductId).TowerId);
-						if (userTower1 != null && userTower1.GachaLevel == 0 && retainTowerSet.Contains(userTower1.Tower) == false)
+						var bundleUserTower = GetUserTower(GetStoreProductBundle(item.StoreProductId).TowerId);
+						if (bundleUserTower != null && bundleUserTower.GachaLevel == 0 && retainTowerSet.Contains(bundleUserTower.Tower) == false)
 						{
-							filteredTowerList.Remove(userTower1.Tower);
-							retainTowerSet.Add(userTower1.Tower);
+							filteredTowerList.Remove(bundleUserTower.Tower);
+							retainTowerSet.Add(bundleUserTower.Tower);
 						}
 					}
 				}
@@ -107,13 +107,13 @@ namespace MTD.Services
 				// still on offer.
 				if (bundle302 != null && bundle305 != null)
 				{
-					var userTower1 = GetUserTower(GetStoreProductBundle(bundle305.StoreProductId).TowerId);
-					if (userTower1 != null && retainTowerSet.Contains(userTower1.Tower))
+					var bundleUserTower = GetUserTower(GetStoreProductBundle(bundle305.StoreProductId).TowerId);
+					if (bundleUserTower != null && retainTowerSet.Contains(bundleUserTower.Tower))
 					{
 						if (bundle302.StoreProduct.BundleDuration > bundle302.RemainTime || bundle302.Purchased)
 						{
-							filteredTowerList.Add(userTower1.Tower);
-							retainTowerSet.Remove(userTower1.Tower);
+							filteredTowerList.Add(bundleUserTower.Tower);
+							retainTowerSet.Remove(bundleUserTower.Tower);
 						}
 					}
 				}
@@ -411,8 +411,8 @@ namespace MTD.Services
 					var towerGroup = availableTowerGroupList[i++];
 					if(banList.Count > 0)
 					{
-						var board = towerGroup.GetUserTowerByEvolutionLevel(1);
-						if(banList.Contains(board.TowerId))
+						var firstStageUserTower = towerGroup.GetUserTowerByEvolutionLevel(1);
+						if(banList.Contains(firstStageUserTower.TowerId))
 						{
 							continue;
 						}
@@ -664,8 +664,7 @@ namespace MTD.Services
 			
 			if (_finishUpgradeSkillTutorial == false)
 			{
-				var upgradeSkillTutorials = UserTutorialDict.Values.Where(x => x.TutorialName.Contains("UpgradeSkill"));
-				foreach (var item in upgradeSkillTutorials)
+				foreach (var item in UserTutorialDict.Values.Where(x => x.TutorialName.Contains("UpgradeSkill")))
 				{
 					if (item.ActionType != "Finished")
 					{
@@ -890,8 +889,7 @@ namespace MTD.Services
 				if (_wavePowerupsDictionary == null)
 				{
 					_wavePowerupsDictionary = new Dictionary<int, Dictionary<int, WavePowerups>>();
-					var wavePowerups = WavePowerupsDao.GetAll();
-					foreach (var item in wavePowerups)
+					foreach (var item in WavePowerupsDao.GetAll())
 					{
 						if (_wavePowerupsDictionary.ContainsKey(item.MapId) == false)
 						{
